@@ -1,0 +1,9 @@
+using GalaSoft.MvvmLight;
+
+public class BaseModel:ObservableObject
+{
+    public BaseModel()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace DalviTra
+{
+    public abstract class ExtensionStyle : BaseModel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalviTra.Main.GlobalInfo.LocalInfo
+{
+    public class AnalysisInfo
+    {
+        public AnalysisInfo() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalviTra
+{
+    public class ResponseTokenModel
+    {
+        public string token { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalviTra
+{
+    public class WordExtStyle : ExtensionStyle
+    {
+        public WordModel wordData { get; set; }
+    }
+}
