@@ -14,7 +14,7 @@ namespace Update
 
         public static readonly string UpdateXmlName = "UpdateInfo.xml";
 
-        public static readonly string UriBase = "https://update.example/resource/other/download/update/";
+        public static readonly string UriBase = System.Configuration.ConfigurationManager.AppSettings["UriBase"] ?? "https://update.example/resource/other/download/update/";
 
         public static string TempDirName;
 

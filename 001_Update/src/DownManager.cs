@@ -56,6 +56,7 @@ namespace Update
             if (e.Error != null)
             {
                 Error?.Invoke(this, new Exception($"{e.UserState.ToString()}下载失败,更新失败"));
+                return;
             }
             if (e.UserState is List<Manager.FInfo>)
             {

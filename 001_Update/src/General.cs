@@ -98,9 +98,9 @@ namespace Update
         /// <returns></returns>
         public static List<Manager.FInfo> GetFInfoList(string path)
         {
-            if (!path.EndsWith("\\"))
+            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                path += "\\";
+                path += Path.DirectorySeparatorChar;
             }
             var fileinfoList = GetFileInfos(path);
             var fInfos = new List<Manager.FInfo>();
