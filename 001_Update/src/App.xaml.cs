@@ -34,7 +34,7 @@ namespace Update
 
         private static string GetPersistentPath(string filePath)
         {
-            var persistentDataPath = Path.Combine(Path.Combine(Path.Combine(General.GetLocalLowPath(), "BeijingRaldavio"), "Dalvitra"), filePath);
+            var persistentDataPath = Path.Combine(Path.Combine(Path.Combine(General.GetLocalLowPath(), "BraviLia"), "Dalvitra"), filePath);
             General.CreateParent(persistentDataPath);
             return persistentDataPath;
         }

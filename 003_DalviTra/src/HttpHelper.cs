@@ -724,6 +724,7 @@ public class HttpDownloadHelper
                         start?.Invoke(prePath);
                         });
                     callback(sourceUrl, true);
+                    return;
                     }
                 }
 

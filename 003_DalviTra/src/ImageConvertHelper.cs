@@ -60,9 +60,11 @@ public class ImageConvertHelper
             BitmapEncoder enc = new BmpBitmapEncoder();
             enc.Frames.Add(BitmapFrame.Create(bitmapImage));
             enc.Save(outStream);
-            Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-            return bitmap;
+            //GDI+位图要求流一直打开，复制一份后才能关闭流
+            using (Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+            {
+                return new Bitmap(bitmap);
+            }
         }
     }
 

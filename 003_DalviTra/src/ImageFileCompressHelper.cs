@@ -62,7 +62,7 @@ public class ImageFileCompressHelper
         try
         {
             //以下代码为保存图片时，设置压缩质量 
-            ImageCodecInfo iCodecInfo = GetEncoderInfo(ifPNG ? "PNG" : "JPEG");
+            ImageCodecInfo iCodecInfo = GetEncoderInfo(ifPNG ? "image/png" : "image/jpeg");
             // When no encoder matched, the bitmap is saved in the source's RawFormat without the
             // quality setting.
             if (iCodecInfo != null)

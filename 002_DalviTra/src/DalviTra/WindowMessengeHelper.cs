@@ -48,7 +48,7 @@ namespace DalviTra
                 Process[] pro = Process.GetProcesses();//获得本机所有的进程
                 for (int i = 0; i < pro.Length; i++)
                 {
-                    if (pro[i].ProcessName.Equals("DalviTra"))
+                    if (pro[i].ProcessName.Equals("DalviTra") && pro[i].MainWindowHandle != IntPtr.Zero)
                     {
                         DalviTraWindowHandle = pro[i].MainWindowHandle;//找到制定的进程
                         break;
@@ -89,7 +89,7 @@ namespace DalviTra
             msg.tag = tag;
 
             string json = fastJSON.JSON.ToJSON(msg);
-            Send("1", WM_DalviTra_Messenge);
+            Send(json, WM_OPEN_QJFile);
         }
        
     }

@@ -1,4 +1,5 @@
 using System;
+using PPTParse;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

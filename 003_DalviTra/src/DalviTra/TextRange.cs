@@ -1,4 +1,5 @@
 using System;
+using PPTParse;
 
 namespace DalviTra
 {
