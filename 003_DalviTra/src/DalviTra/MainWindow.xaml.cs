@@ -25,6 +25,7 @@ namespace DalviTra
             Instance = this;
             InitializeComponent();
             DataContext = new MainWindowVM();
+            pages[PageType.HomePage] = new HomeView();
 
             foreach (var page in new HashSet<UIElement>(pages.Values))
             {

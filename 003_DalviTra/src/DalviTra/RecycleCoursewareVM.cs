@@ -23,7 +23,7 @@ namespace DalviTra
             {
                 return itemDoubleClick ?? (itemDoubleClick = new RelayCommand<PresentitionItemBaseModel>((model) =>
                 {
-                    long time = TimeHelper.GetTimeStamp();
+                    long time = TimeHelper.GetTimeStamp(false);
                     if (time <= lastClickTime + 300 && lastModel == model)
                     {
                         RightMenuClickEvent(model);

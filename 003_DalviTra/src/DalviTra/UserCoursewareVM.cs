@@ -1921,7 +1921,7 @@ namespace DalviTra
             CheckIfHaveNew(model, loadingType, (success) =>
             {
                 PrepareVM.Instance.PresentationDbModel = model;
-                MainWindowVM.Instance.CurrentPage = ifPlayModel ? PageType.APPLY : PageType.CLASS;
+                MainWindowVM.Instance.CurrentPage = ifPlayModel ? PageType.PlayPage : PageType.PreparePage;
             });
         }
 
