@@ -127,8 +127,9 @@ namespace DalviTra
             pres.slides = new ObservableCollection<Slide>();
             try
             {
-                FileStream fileStream = new FileStream(pptPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                if (fileStream.Length > 0)
+                long length;
+                using (FileStream fileStream = new FileStream(pptPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) length = fileStream.Length;
+                if (length > 0)
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -706,6 +707,8 @@ namespace DalviTra
                                 }
                                 if (spMaster != null) SetPptTextShapeStyle(spMaster, res);
                                 if (spCur != null) SetPptTextShapeStyle(spCur, res);
+                                //版式和母版占位符的文字只是提示，不是内容
+                                res.TextRange.Text = "";
                             }
                             else
                             {
@@ -717,6 +720,8 @@ namespace DalviTra
                             //没有文字的转空图形
                             if (string.IsNullOrEmpty(res.TextRange.Text))
                                 res = null;
+                            else
+                                res.TextRange.Rtf = RtfHelper.GetRtf(res.TextRange);
                         }
                         catch (Exception e)
                         {
@@ -738,7 +743,7 @@ namespace DalviTra
                             {
                                 res = ShapeFactory.VideoShapeFromPresentation(path);
                                 VideoExtStyle extStyle = res.extensionStyle as VideoExtStyle;
-                                if (pptvid.Volume != Aspose.Slides.AudioVolumeMode.NotDefined) extStyle.Volume = (int)pptvid.Volume / 3;
+                                if (pptvid.Volume != Aspose.Slides.AudioVolumeMode.NotDefined) extStyle.Volume = (int)pptvid.Volume / 3f;
                                 if (pptvid.PlayMode == Aspose.Slides.VideoPlayModePreset.Auto) extStyle.AutoPlay = true;
                             }
                         }
@@ -764,7 +769,7 @@ namespace DalviTra
                                 res = ShapeFactory.AudioShapeFromPresentation(path);
 
                                 AudioExtStyle extStyle = res.extensionStyle as AudioExtStyle;
-                                if (pptaud.Volume != Aspose.Slides.AudioVolumeMode.NotDefined) extStyle.Volume = (int)pptaud.Volume / 3;
+                                if (pptaud.Volume != Aspose.Slides.AudioVolumeMode.NotDefined) extStyle.Volume = (int)pptaud.Volume / 3f;
                                 if (pptaud.PlayLoopMode) extStyle.RepeatCount = 999;
                             }
                         }
@@ -841,7 +846,7 @@ namespace DalviTra
         /// </summary>
         public static Shape GetOtherTypeShape(Aspose.Slides.IShape sp)
         {
-            string thumb_media = TimeHelper.GetTimeStamp(false) + shapeIndex++ + sp.OfficeInteropShapeId + "_otherShape_thumb.png";
+            string thumb_media = TimeHelper.GetTimeStamp(false) + "_" + shapeIndex++ + "_" + sp.OfficeInteropShapeId + "_otherShape_thumb.png";
             string thumb_path = Path.Combine(unzipPath, thumb_media);
             using (surface.Bitmap bmp = sp.GetThumbnail())
             {
@@ -902,9 +907,9 @@ namespace DalviTra
             ///如果纵向向上不设置，左右默认上下居中，内容方框会变得很大
             if (asp.TextFrame.TextFrameFormat.AnchoringType != Aspose.Slides.TextAnchorType.NotDefined)
             {
-                if (asp.TextFrame.TextFrameFormat.AnchoringType == Aspose.Slides.TextAnchorType.Top) defaultShape.shapeStyle.Anchor = "u";
-                else if (asp.TextFrame.TextFrameFormat.AnchoringType == Aspose.Slides.TextAnchorType.Bottom) defaultShape.shapeStyle.Anchor = "b";
-                else defaultShape.shapeStyle.Anchor = "m";
+                if (asp.TextFrame.TextFrameFormat.AnchoringType == Aspose.Slides.TextAnchorType.Top) defaultShape.TextRange.Anchor = "u";
+                else if (asp.TextFrame.TextFrameFormat.AnchoringType == Aspose.Slides.TextAnchorType.Bottom) defaultShape.TextRange.Anchor = "b";
+                else defaultShape.TextRange.Anchor = "m";
             }
 
             if (asp.TextFrame.Paragraphs != null && asp.TextFrame.Paragraphs.Count > 0)
@@ -926,9 +931,9 @@ namespace DalviTra
             {
                 if (paragraphFormat.Alignment != Aspose.Slides.TextAlignment.NotDefined)
                 {
-                    if (paragraphFormat.Alignment == Aspose.Slides.TextAlignment.Left) defaultShape.shapeStyle.Align = "l";
-                    else if (paragraphFormat.Alignment == Aspose.Slides.TextAlignment.Right) defaultShape.shapeStyle.Align = "r";
-                    else defaultShape.shapeStyle.Align = "c";
+                    if (paragraphFormat.Alignment == Aspose.Slides.TextAlignment.Left) defaultShape.TextRange.Align = "l";
+                    else if (paragraphFormat.Alignment == Aspose.Slides.TextAlignment.Right) defaultShape.TextRange.Align = "r";
+                    else defaultShape.TextRange.Align = "c";
                 }
                 ///有问题，行间距不准确，收集信息
                 if (!float.IsNaN(paragraphFormat.SpaceWithin) && paragraphFormat.SpaceWithin > 0)
