@@ -24,6 +24,7 @@ namespace Servers
             var listener = new HttpListener();
             listener.Prefixes.Add(prefix);
             listener.Start();
+            RelayServer.Start(prefix);
             var update = new UpdateServer(Path.GetFullPath(options["--update-dir"]));
             Console.WriteLine($"listening on {prefix} (update files from {update.Folder})");
             while (true)

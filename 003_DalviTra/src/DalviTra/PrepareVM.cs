@@ -61,6 +61,11 @@ namespace DalviTra
                         //重置isBackHomeSyncing
                         isBackHomeSyncing = false;
                     }
+                    //进入播放界面，连接手机遥控
+                    else if (message.NewPage == PageType.PlayPage)
+                    {
+                        CommunicationManager.StartConnect();
+                    }
                     break;
                     //关闭
                 case MsgID.PageClose:
