@@ -83,16 +83,6 @@ namespace DalviTra
             }
         }
 
-        /// <summary>
-        /// 文本垂直对齐 "u":上 "m":中 "b":下
-        /// </summary>
-        public string Anchor { get; set; }
-
-        /// <summary>
-        /// 文本水平对齐 "l":左 "c":中 "r":右
-        /// </summary>
-        public string Align { get; set; }
-
         public void SetRect(double x, double y, double width, double height)
         {
             X = x;
