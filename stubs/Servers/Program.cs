@@ -1,10 +1,14 @@
 /*
- * Stand-in servers for DalviTra on this machine (loopback only): replaces the update file server
- * that DalviTraUpdate's App.UriBase names. Start: Servers.exe [--port 5080] [--update-dir DIR]
+ * Stand-in servers for DalviTra on this machine (loopback only): the update file server that
+ * DalviTraUpdate's App.UriBase names, and the servers that DalviTra's App.config points here: the
+ * sign-in (oauth), the education and courseware-sync API, the file storage of uploaded courseware
+ * resources and the teacher JSON files (version info).
+ * Start: Servers.exe [--port 5080] [--update-dir DIR] [--data-dir DIR] [--version-code N] [--aes-key KEY]
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -15,7 +19,7 @@ namespace Servers
     {
         public static void Main(string[] args)
         {
-            var options = new Dictionary<string, string> { ["--port"] = "5080", ["--update-dir"] = "update" };
+            var options = new Dictionary<string, string> { ["--port"] = "5080", ["--update-dir"] = "update", ["--data-dir"] = "data", ["--aes-key"] = "YOUR_AES_KEY" };
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 options[args[i]] = args[i + 1];
@@ -25,25 +29,35 @@ namespace Servers
             listener.Prefixes.Add(prefix);
             listener.Start();
             var update = new UpdateServer(Path.GetFullPath(options["--update-dir"]));
-            Console.WriteLine($"listening on {prefix} (update files from {update.Folder})");
+            var data = Path.GetFullPath(options["--data-dir"]);
+            var signIn = new SignInServer();
+            options.TryGetValue("--version-code", out var versionCode);
+            // path prefix -> handler(context, path after the prefix): the reply body, or null for 404
+            var handlers = new Dictionary<string, Func<HttpListenerContext, string, byte[]>>
+            {
+                ["/update/"] = (context, path) => update.Get(path),
+                ["/oauth/"] = signIn.Handle,
+                ["/education/"] = new EducationServer(data, signIn).Handle,
+                ["/files/"] = new FileStorage(Path.Combine(data, "files")).Handle,
+                ["/teacher/"] = new TeacherFiles(Path.Combine(data, "teacher"), options["--aes-key"], versionCode).Handle,
+            };
+            Console.WriteLine($"listening on {prefix} (update files from {update.Folder}, data in {data})");
             while (true)
             {
                 var context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Handle(context, update));
+                ThreadPool.QueueUserWorkItem(_ => Handle(context, handlers));
             }
         }
 
-        private static void Handle(HttpListenerContext context, UpdateServer update)
+        private static void Handle(HttpListenerContext context, Dictionary<string, Func<HttpListenerContext, string, byte[]>> handlers)
         {
             var response = context.Response;
             try
             {
                 var path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
-                byte[] body = null;
-                if (path.StartsWith("/update/"))
-                {
-                    body = update.Get(path.Substring("/update/".Length));
-                }
+                // the longest prefix wins, so a handler may take over a part of another's path
+                var handler = handlers.Where(p => path.StartsWith(p.Key)).OrderByDescending(p => p.Key.Length).FirstOrDefault();
+                byte[] body = handler.Value?.Invoke(context, path.Substring(handler.Key.Length));
                 if (body == null)
                 {
                     response.StatusCode = 404;

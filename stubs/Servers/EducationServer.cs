@@ -1,0 +1,165 @@
+/*
+ * Stand-in for the education API that DalviTra's HttpParam addresses (https://education.example/api/):
+ * the teacher's user info, the courseware-sync endpoints (ketangbao/synchronizationcourseware/...)
+ * and the statistics collect endpoint. Every request needs a token that the sign-in handed out;
+ * what is posted is stored per user in education.json in the data folder.
+ * - A courseware is stored with its resource list; its version goes up by one with every add or
+ *   update, and the reply names the new version. The folder list leaves out resource and
+ *   resource_md5, as getcoursewareinfo alone carries them.
+ * - A folder gets its id here when it is added (0 is the root folder).
+ */
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Newtonsoft.Json.Linq;
+
+namespace Servers
+{
+    public class EducationServer
+    {
+        private const string Sync = "api/ketangbao/synchronizationcourseware/";
+
+        private static readonly string[] CoursewareFields = { "sid", "group_id", "name", "version", "app_version", "resource_md5", "update_time", "size", "user_id", "author", "is_recycle", "resource" };
+        private static readonly string[] FolderFields = { "id", "parent_id", "group_name", "update_time", "user_id", "is_recycle" };
+
+        private readonly SignInServer signIn;
+        private readonly string storePath;
+        private readonly JObject store;
+
+        public EducationServer(string dataFolder, SignInServer signIn)
+        {
+            this.signIn = signIn;
+            Directory.CreateDirectory(dataFolder);
+            storePath = Path.Combine(dataFolder, "education.json");
+            store = File.Exists(storePath) ? JObject.Parse(File.ReadAllText(storePath)) : new JObject();
+            foreach (var list in new[] { "course_ware_list", "folder_list", "session_list" })
+            {
+                if (store[list] == null)
+                {
+                    store[list] = new JArray();
+                }
+            }
+        }
+
+        public byte[] Handle(HttpListenerContext context, string path)
+        {
+            var user = Api.User(context, signIn);
+            if (user == null)
+            {
+                return Api.Reply(context, 400002, "token过期", null);
+            }
+            var body = Api.ReadJson(context);
+            int userId = (int)user["user_id"];
+            lock (store)
+            {
+                JToken data;
+                switch (path)
+                {
+                    case "api/information/userinfo/getteacherinfo":
+                        return Api.Reply(context, 0, "", user);
+                    case "api/ketangbao/statistics/collect":
+                        foreach (JObject session in body["session_list"] ?? new JArray())
+                        {
+                            session["user_id"] = userId;
+                            ((JArray)store["session_list"]).Add(session);
+                        }
+                        data = null;
+                        break;
+                    case Sync + "getcoursewarefolderlist":
+                        int groupId = (int?)body["group_id"] ?? 0;
+                        data = new JObject
+                        {
+                            ["course_ware_list"] = new JArray(Coursewares(userId).Where(p => (int)p["group_id"] == groupId && (int)p["is_recycle"] == 0)
+                                .Select(p => Copy(p, new JObject(), CoursewareFields.Except(new[] { "resource", "resource_md5" })))),
+                            ["folder_list"] = new JArray(Folders(userId).Where(p => (int)p["parent_id"] == groupId && (int)p["is_recycle"] == 0)),
+                        };
+                        return Api.Reply(context, 0, "", data);
+                    case Sync + "getcoursewareinfo":
+                        var found = Coursewares(userId).FirstOrDefault(p => (string)p["sid"] == (string)body["sid"]);
+                        return Api.Reply(context, 0, "", found == null || (bool?)body["need_resource"] == true ? found : Copy(found, new JObject(), CoursewareFields.Except(new[] { "resource" })));
+                    case Sync + "addcoursewareinfo":
+                        data = SaveCourseware(userId, body, true);
+                        break;
+                    case Sync + "updatecoursewareinfo":
+                        data = new JArray(((JArray)body["course_ware_list"] ?? new JArray()).Select(p => SaveCourseware(userId, (JObject)p, false)).Where(p => p != null));
+                        break;
+                    case Sync + "addcoursewarefolderinfo":
+                        var folder = Copy(body, new JObject(), FolderFields);
+                        folder["id"] = store["next_folder_id"] = ((int?)store["next_folder_id"] ?? 0) + 1;
+                        folder["user_id"] = userId;
+                        foreach (var field in new[] { "parent_id", "update_time", "is_recycle" })
+                        {
+                            folder[field] = folder[field] ?? 0;
+                        }
+                        ((JArray)store["folder_list"]).Add(folder);
+                        data = folder;
+                        break;
+                    case Sync + "updatecoursewarefolderinfo":
+                        data = new JArray(((JArray)body["folder_list"] ?? new JArray()).Select(p =>
+                        {
+                            var stored = Folders(userId).FirstOrDefault(f => (int)f["id"] == (int?)p["id"]);
+                            return stored == null ? null : Copy((JObject)p, stored, FolderFields.Except(new[] { "id", "user_id" }));
+                        }).Where(p => p != null));
+                        break;
+                    default:
+                        return Api.Reply(context, 404, "not found", null);
+                }
+                File.WriteAllText(storePath, store.ToString());
+                return Api.Reply(context, 0, "", data);
+            }
+        }
+
+        /// <summary>
+        /// Adds or updates one courseware of the user from the posted fields; its version goes up by
+        /// one. An update of a courseware that is not stored gives null.
+        /// </summary>
+        private JObject SaveCourseware(int userId, JObject posted, bool ifAdd)
+        {
+            var sid = (string)posted["sid"];
+            var stored = Coursewares(userId).FirstOrDefault(p => (string)p["sid"] == sid);
+            if (stored == null)
+            {
+                if (!ifAdd)
+                {
+                    return null;
+                }
+                stored = new JObject
+                {
+                    ["sid"] = string.IsNullOrEmpty(sid) ? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString() : sid,
+                    ["version"] = (int?)posted["version"] ?? 0, ["group_id"] = 0, ["is_recycle"] = 0, ["resource_md5"] = "", ["resource"] = new JArray()
+                };
+                ((JArray)store["course_ware_list"]).Add(stored);
+            }
+            Copy(posted, stored, CoursewareFields.Except(new[] { "sid", "version", "user_id" }));
+            stored["user_id"] = userId;
+            stored["version"] = (int)stored["version"] + 1;
+            return ifAdd ? stored : Copy(stored, new JObject(), CoursewareFields.Except(new[] { "resource" }));
+        }
+
+        private JObject[] Coursewares(int userId)
+        {
+            return store["course_ware_list"].Cast<JObject>().Where(p => (int)p["user_id"] == userId).ToArray();
+        }
+
+        private JObject[] Folders(int userId)
+        {
+            return store["folder_list"].Cast<JObject>().Where(p => (int)p["user_id"] == userId).ToArray();
+        }
+
+        /// <summary>
+        /// Copies the named fields that are given and not null (lists replace lists); gives "to".
+        /// </summary>
+        private static JObject Copy(JObject from, JObject to, System.Collections.Generic.IEnumerable<string> fields)
+        {
+            foreach (var field in fields)
+            {
+                if (from[field] != null && from[field].Type != JTokenType.Null)
+                {
+                    to[field] = from[field].DeepClone();
+                }
+            }
+            return to;
+        }
+    }
+}
