@@ -25,6 +25,7 @@ namespace DalviTra
             Instance = this;
             InitializeComponent();
             DataContext = new MainWindowVM();
+            pages[PageType.LoginPage] = new LoginView();
 
             foreach (var page in new HashSet<UIElement>(pages.Values))
             {
