@@ -67,7 +67,7 @@ namespace DalviTra
                     return;
                 }
             }
-            SyncItem changeItem = new SyncItem() { model = model, finish = finish };
+            SyncItem changeItem = new SyncItem() { model = model, finish = finish, updateAction = updateAction };
             SyncChangeItems.Add(changeItem);
             SyncChangeOne(changeItem, success =>
             {
@@ -184,7 +184,7 @@ namespace DalviTra
                 PresentationGroupDbModel dbModel = PresentationDbCommand.QueryPresentationGroupById(group.id, -1, true);
                 if (dbModel != null && dbModel.id == group.id)
                 {
-                    PresentationDbCommand.UpdatePresentaionGroupToDb(dbModel, false, false);
+                    PresentationDbCommand.UpdatePresentaionGroupToDb(group, false, false);
                 }
                 else
                 {
@@ -387,12 +387,8 @@ namespace DalviTra
         public static void SyncRecycle(List<PresentationGroupDbModel> groups, Action<bool, string> finish, int is_recycle = 1)
         {
             InfoCollectManager.Instance.AddEvent(EventType.SYNC_COURSEWARE, "提交文件夹移入回收站或从回收站移出(多ID)", "0");
-            List<int> oldTimes = new List<int>();
             foreach (var group in groups)
             {
-                oldTimes.Add(group.update_time);
-                group.is_recycle = is_recycle;
-                group.update_time = Convert.ToInt32(TimeHelper.GetTimeStamp(true));
                 if (!group.IsNeedSync)
                 {
                     // 如果该课件组有子课件和组的话 不能删除
@@ -407,7 +403,13 @@ namespace DalviTra
                         return;
                     }
                 }
-
+            }
+            List<int> oldTimes = new List<int>();
+            foreach (var group in groups)
+            {
+                oldTimes.Add(group.update_time);
+                group.is_recycle = is_recycle;
+                group.update_time = Convert.ToInt32(TimeHelper.GetTimeStamp(true));
             }
             HttpHelper.Post(HttpParam.SubmitUserCoursewareGroupsRecycle(groups), (str, res) =>
             {
