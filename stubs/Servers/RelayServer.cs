@@ -3,8 +3,8 @@
  * education API for (HttpParam.GetSocketAddress: POST .../ketangbao/socket/getsocketserverconfiginfo).
  * TCP on loopback, one JSON message per line (UTF-8, ending in '\n'), as DalviTra's SocketManager
  * speaks it: every line a client sends goes on to every other connected client, unread and unchanged.
- * It also answers that address request itself, on its own HttpListener prefix under the stand-in's
- * HTTP address: {"code":0,"msg":"成功","data":{"ip":"127.0.0.1","port":<relay port>}}.
+ * Start also gives the handler of that address request, which Program registers under
+ * /education/api/ketangbao/socket/: {"code":0,"msg":"成功","data":{"ip":"127.0.0.1","port":<relay port>}}.
  */
 using System;
 using System.Collections.Generic;
@@ -24,29 +24,15 @@ namespace Servers
         private static readonly List<StreamWriter> Clients = new List<StreamWriter>();
 
         /// <summary>
-        /// Starts the relay on 127.0.0.1:port and the address reply under httpPrefix (the stand-in's "http://127.0.0.1:5080/").
+        /// Starts the relay on 127.0.0.1:port; returns the handler of the address request.
         /// </summary>
-        public static void Start(string httpPrefix, int port = DefaultPort)
+        public static Func<HttpListenerContext, string, byte[]> Start(int port = DefaultPort)
         {
             var relay = new TcpListener(IPAddress.Loopback, port);
             relay.Start();
             var endPoint = (IPEndPoint)relay.LocalEndpoint;
             var reply = Utf8.GetBytes($"{{\"code\":0,\"msg\":\"成功\",\"validate\":\"\",\"data\":{{\"ip\":\"{endPoint.Address}\",\"port\":{endPoint.Port}}}}}");
-            var address = new HttpListener();
-            address.Prefixes.Add(httpPrefix + "education/api/ketangbao/socket/");
-            address.Start();
-            Console.WriteLine($"relay on {endPoint} (address from {httpPrefix}education/api/ketangbao/socket/getsocketserverconfiginfo)");
-            Run(() =>
-            {
-                while (true)
-                {
-                    var context = address.GetContext();
-                    context.Response.ContentType = "application/json; charset=utf-8";
-                    context.Response.ContentLength64 = reply.Length;
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                }
-            });
+            Console.WriteLine($"relay on {endPoint}");
             Run(() =>
             {
                 while (true)
@@ -55,6 +41,7 @@ namespace Servers
                     Run(() => Serve(client));
                 }
             });
+            return (context, path) => reply;
         }
 
         private static void Serve(TcpClient client)

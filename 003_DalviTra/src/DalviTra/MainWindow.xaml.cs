@@ -26,6 +26,7 @@ namespace DalviTra
             InitializeComponent();
             DataContext = new MainWindowVM();
             pages[PageType.HomePage] = new HomeView();
+            pages[PageType.LoginPage] = new LoginView();
 
             foreach (var page in new HashSet<UIElement>(pages.Values))
             {
