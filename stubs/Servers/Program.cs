@@ -44,6 +44,7 @@ namespace Servers
                 {
                     body = update.Get(path.Substring("/update/".Length));
                 }
+                body = body ?? NetPadServer.Handle(context, path);
                 if (body == null)
                 {
                     response.StatusCode = 404;
