@@ -746,6 +746,31 @@ public class HttpParam
         };
     }
 
+    /// <summary>
+    /// 获取网络画笔保存地址：id为0时新建，否则修改该作品
+    /// </summary>
+    /// <returns></returns>
+    public static string GetSaveNetPadURL(int id)
+    {
+        return id == 0 ? "https://www.netpad.net.cn/openAPI/api/v2/resources" : string.Format("https://www.netpad.net.cn/openAPI/api/v2/resources/{0}", id);
+    }
+
+    /// <summary>
+    /// 保存网络画笔作品
+    /// </summary>
+    /// <param name="style"></param>
+    /// <returns></returns>
+    public static Dictionary<string, object> SaveNetPad(NetPadExtStyle style)
+    {
+        return new Dictionary<string, object>
+        {
+            { "heading", style.heading},
+            { "summary", style.summary},
+            { "jurisdiction", style.jurisdiction},
+            { "code", GlobalConfig.NetPadCode}
+        };
+    }
+
 
     public static string GetLocalNetPadURL(string fileID, bool isEdit = false)
     {

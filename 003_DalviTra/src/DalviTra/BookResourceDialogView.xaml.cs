@@ -7,7 +7,6 @@
  * handler keeps clicks inside the dialog from reaching that hide logic.
  */
 using CefSharp;
-using SoldaLinTechnologyService;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -15,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using DalviTra;
 using System.Windows.Interop;
-using WindowToolLib;
 using CefSharp.Wpf;
 using System.Text.RegularExpressions;
 
@@ -180,7 +178,7 @@ namespace DalviTra
             System.Windows.Controls.ScrollViewer scrollViewer = (System.Windows.Controls.ScrollViewer)((Decorator)VisualTreeHelper.GetChild(listcontrol, 0)).Child;
             // The sender is the clicked page Border, and it is passed to PositionHelper together
             // with the list's ScrollViewer to centre it horizontally.
-            PositionHelper.ScrollViewToHorizontalCenter(sender as FrameworkElement, scrollViewer);
+            PositionHelper.ScrollViewToHorizontalCenter(sender as FrameworkElement, scrollViewer, scrollViewer.ActualWidth / 2);
         }
     }
 }

@@ -1,4 +1,5 @@
 using DalviTra.Helper;
+using DalviTra.Main.Application.Prepare.ViewModel.Shapes.Detail.SubViewModel;
 using System;
 using System.Windows;
 using System.Windows.Forms;

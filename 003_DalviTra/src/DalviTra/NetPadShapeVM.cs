@@ -25,6 +25,8 @@ namespace DalviTra
             {
                 if (isUpdated)
                 {
+                    Shape.extensionStyle = netPadData;
+                    CurrentNetPad = netPadData;
                     MessengerHelper.Send(MessageID.UpdateNetPadOpenState, CurrentNetPad.id);
                 }
             }));
@@ -45,7 +47,7 @@ namespace DalviTra
                 return openClick ?? (openClick = new RelayCommand(() =>
                 {
 
-                    var timeNow = TimeHelper.GetTimeStamp();
+                    var timeNow = TimeHelper.GetTimeStamp(false);
                     if (timeNow - lastClickTime > 0 && timeNow - lastClickTime < 300)
                     {
                         lastClickTime = 0;

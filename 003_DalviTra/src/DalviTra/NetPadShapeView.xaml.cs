@@ -1,4 +1,5 @@
 using CefSharp.Wpf;
+using DalviTra.Helper;
 using System;
 using System.Windows;
 using System.Windows.Controls;

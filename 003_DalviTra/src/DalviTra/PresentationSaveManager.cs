@@ -323,7 +323,7 @@ namespace DalviTra
                 case ShapeType.msoNetPad:
                     NetPadExtStyle netPadExtStyle = (NetPadExtStyle)shape.extensionStyle;
                     //视频不打包
-                    returnList.Add(netPadExtStyle.thumbnail_url);
+                    returnList.Add(netPadExtStyle.thumbnail_local_path);
                     break;
                 case ShapeType.msoChineseCharacter:
                     ChineseCharacterExtStyle chineseCharacterExtStyle = (ChineseCharacterExtStyle)shape.extensionStyle;
