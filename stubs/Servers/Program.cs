@@ -41,6 +41,8 @@ namespace Servers
                 ["/files/"] = new FileStorage(Path.Combine(data, "files")).Handle,
                 ["/teacher/"] = new TeacherFiles(Path.Combine(data, "teacher"), options["--aes-key"], versionCode).Handle,
                 ["/education/api/ketangbao/socket/"] = RelayServer.Start(),
+                ["/netpad/"] = (context, path) => NetPadServer.Handle(context, "/netpad/" + path),
+                ["/education/api/thirdparty/"] = (context, path) => NetPadServer.Handle(context, "/education/api/thirdparty/" + path),
             };
             Console.WriteLine($"listening on {prefix} (update files from {update.Folder}, data in {data})");
             while (true)
