@@ -32,7 +32,7 @@ namespace DalviTra
             {
                 type = value;
 
-                if (type == GridTableType.Black)
+                if (type == GridTableType.GradNormal)
                 {
                     foreach (TableItem item in items)
                     {
@@ -454,6 +454,7 @@ namespace DalviTra
             {
                 rowIndex = value;
                 RaisePropertyChanged("RowIndex");
+                RaisePropertyChanged("LastRowIndex");
             }
         }
         public int RowSpan
@@ -463,6 +464,7 @@ namespace DalviTra
             {
                 rowSpan = value;
                 RaisePropertyChanged("RowSpan");
+                RaisePropertyChanged("LastRowIndex");
             }
         }
 
@@ -473,6 +475,7 @@ namespace DalviTra
             {
                 columeIndex = value;
                 RaisePropertyChanged("ColumeIndex");
+                RaisePropertyChanged("LastColumeIndex");
             }
         }
         public int ColumeSpan
@@ -482,7 +485,22 @@ namespace DalviTra
             {
                 columeSpan = value;
                 RaisePropertyChanged("ColumeSpan");
+                RaisePropertyChanged("LastColumeIndex");
             }
+        }
+
+        /// <summary>
+        /// 所占的最后一行、最后一列（拖动下边线、右边线时改变它的高、宽）
+        /// </summary>
+        [JsonIgnore]
+        public int LastRowIndex
+        {
+            get { return rowIndex + rowSpan - 1; }
+        }
+        [JsonIgnore]
+        public int LastColumeIndex
+        {
+            get { return columeIndex + columeSpan - 1; }
         }
 
         [JsonIgnore]
@@ -549,7 +567,7 @@ namespace DalviTra
             TableItem tableItem = new TableItem();
             tableItem.ColumeIndex = cindex;
             tableItem.RowIndex = rindex;
-            if (type == GridTableType.Black)
+            if (type == GridTableType.GradNormal)
             {
                 if (rindex == 0)
                 {

@@ -70,7 +70,7 @@ namespace DalviTra
                     //若加载索引不一致则不在这里处理
                     if ((int)items.Tag != (int)msg.data) return;
 
-                    DalviTraRichTextBox tbox = UIFindHelper.FindChild<DalviTraRichTextBox>(items, (string)msg.tag);
+                    DalviTraRichTextBox tbox = UIFindHelper.FindChild<DalviTraRichTextBox>(items, msg.tag);
                     if (tbox != null)
                     {
                         tbox.FocusAndSelectStart();

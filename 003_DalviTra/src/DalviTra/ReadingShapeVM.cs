@@ -10,7 +10,7 @@ namespace DalviTra
     {
 
         int CurrentSort=-1;
-        string currentAudioName;
+        string currentAudioName = "";
 
         public ReadingShapeVM()
         {
@@ -105,7 +105,6 @@ namespace DalviTra
             AudioPlayer.Play(model.audio_local_path, extStyle.Times, (int)extStyle.Space,
                    () =>
                    {
-                       currentAudioName = null;
                        if (IfReadingAll)
                        {
                            foreach (var item in extStyle.pageInfo.click_data)
@@ -121,8 +120,6 @@ namespace DalviTra
                        }
                    }, () =>
                    {
-                       currentAudioName = null;
-                       //暂停可能会市区本地音频路径
                    });
         }
 

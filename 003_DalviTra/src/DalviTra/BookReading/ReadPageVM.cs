@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Command;
 using DalviTra.Main.GlobalInfo;
 using DalviTra.Main.GlobalInfo.LocalInfo;
 using DalviTra.Main.Helper;
-using DalviTra.Main.Helper.Audio;
 using DalviTra.Main.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -589,7 +588,7 @@ namespace DalviTra.BookReading
                         var state = AudioPlayer.GetPlayState();
                         switch (state)
                         {
-                            case AudioPlayerState.Stoped:
+                            case AudioPlayerState.NoStart:
                                 PalyAudio(url);
                                 break;
                             default:

@@ -18,7 +18,7 @@ namespace DalviTra.Main.Helper.CustomView
             twinkleTimer.Interval = new TimeSpan(0, 0, 0, 0, 2000);
         }
 
-        private static readonly DispatcherTimer twinkleTimer = new DispatcherTimer();
+        private readonly DispatcherTimer twinkleTimer = new DispatcherTimer();
 
         private void TwinkleTimer_Tick(object sender, EventArgs e)
         {
@@ -39,8 +39,8 @@ namespace DalviTra.Main.Helper.CustomView
             if (sender is MessageControl _control && baseValue is bool flag)
             {
                 _control.Visibility = flag ? Visibility.Visible : Visibility.Collapsed;
-                if (flag) { twinkleTimer.Start(); }
-                else { twinkleTimer.Stop(); }
+                if (flag) { _control.twinkleTimer.Start(); }
+                else { _control.twinkleTimer.Stop(); }
                 return flag;
             }
             return false;

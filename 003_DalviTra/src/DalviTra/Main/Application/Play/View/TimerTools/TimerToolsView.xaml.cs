@@ -1,4 +1,3 @@
-using DalviTra.Common.Message;
 using System;
 using System.Text.RegularExpressions;
 using System.Windows;
