@@ -93,6 +93,53 @@ namespace DalviTra
         /// 音频，下载后为课件里的文件
         /// </summary>
         public string audio_url { get; set; }
+
+        /// <summary>
+        /// 作答区域的类型，在题目图中有宽高时显示
+        /// </summary>
+        public ExerciseAreaType type { get; set; }
+
+        /// <summary>
+        /// 在题目图中的位置（题目图宽为1900时的像素）
+        /// </summary>
+        public int left { get; set; }
+
+        public int top { get; set; }
+
+        public int right { get; set; }
+
+        public int bottom { get; set; }
+
+        /// <summary>
+        /// 连线点，为0时取区域右边的中点
+        /// </summary>
+        public int point_x { get; set; }
+
+        public int point_y { get; set; }
+
+        /// <summary>
+        /// 答案：填空的文字；连线时为相连区域的序号，逗号分隔
+        /// </summary>
+        public string answer { get; set; }
+    }
+
+    /// <summary>
+    /// 作答区域的类型
+    /// </summary>
+    public enum ExerciseAreaType
+    {
+        /// <summary>
+        /// 填空
+        /// </summary>
+        Input = 0,
+        /// <summary>
+        /// 选择
+        /// </summary>
+        Choose = 1,
+        /// <summary>
+        /// 连线
+        /// </summary>
+        Line = 2,
     }
 
     /// <summary>
@@ -209,6 +256,16 @@ namespace DalviTra
         public int point_x { get; set; }
 
         public int point_y { get; set; }
+
+        /// <summary>
+        /// 作答区域的类型
+        /// </summary>
+        public ExerciseAreaType type { get; set; }
+
+        /// <summary>
+        /// 答案：填空的文字；连线时为相连区域在本题中的序号（从0起，按小题顺序），逗号分隔
+        /// </summary>
+        public string answer { get; set; }
     }
 
     /// <summary>
