@@ -106,6 +106,18 @@ namespace DalviTra
     public class BookReadingReadPageSectionModel
     {
         public List<BookReadingReadPageWordModel> words { get; set; }
+
+        /// <summary>
+        /// 翻译
+        /// </summary>
+        public string translation { get; set; }
+
+        /// <summary>
+        /// 英式、美式发音的音频
+        /// </summary>
+        public string uk_audio_url { get; set; }
+
+        public string us_audio_url { get; set; }
     }
 
     /// <summary>
@@ -113,6 +125,11 @@ namespace DalviTra
     /// </summary>
     public class BookReadingReadPageWordModel : BaseModel
     {
+        /// <summary>
+        /// 词的文字
+        /// </summary>
+        public string word { get; set; }
+
         /// <summary>
         /// 所在的页
         /// </summary>

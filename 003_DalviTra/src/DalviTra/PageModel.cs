@@ -47,6 +47,17 @@ namespace DalviTra
             }
         }
 
+        /// <summary>
+        /// 点读区域在书页图片中的位置和宽高（像素）
+        /// </summary>
+        public int x { get; set; }
+
+        public int y { get; set; }
+
+        public int width { get; set; }
+
+        public int height { get; set; }
+
         public string audio_url { get; set; }
 
         /// <summary>
