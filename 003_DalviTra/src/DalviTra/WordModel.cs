@@ -10,6 +10,21 @@ namespace DalviTra
         public string english_text { get; set; }
 
         /// <summary>
+        /// 音标
+        /// </summary>
+        public string phonetic { get; set; }
+
+        /// <summary>
+        /// 中文释义
+        /// </summary>
+        public string chinese_text { get; set; }
+
+        /// <summary>
+        /// 例句
+        /// </summary>
+        public string sentence_text { get; set; }
+
+        /// <summary>
         /// 单词发音，下载后为课件里的文件
         /// </summary>
         public string audio_url { get; set; }
