@@ -222,7 +222,7 @@ namespace DalviTra
             string temp = null;
             if (!string.IsNullOrEmpty(tagStart))
                 temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeTotalAttribute, new List<Shape> { shape }, new List<Shape> { shape }, oldValue, temp);
+            AddAction(ActionType.ShapeTotalAttribute, new List<Shape> { shape }, new List<Shape> { fastJSON.JSON.DeepCopy(shape) }, oldValue, temp);
         }
 
         public static void AddSlideTimelineAction(Action action)
@@ -262,10 +262,10 @@ namespace DalviTra
                         case ActionType.ShapeAdd:
                             {
                                 Slide s = PrepareVM.Instance.Presentation.slides[item.slideIndex];
-                                foreach (var s1 in item.target as List<Shape>)
+                                foreach (var shape in item.target as List<Shape>)
                                 {
-                                    s.shapes.Remove(s1);
-                                    ShapeVMPoolManager.RecycleOneShapeVM(s1);
+                                    s.shapes.Remove(shape);
+                                    ShapeVMPoolManager.RecycleOneShapeVM(shape);
                                 }
                                 SlideListVM.Instance.CurrentIndex = item.slideIndex;
                                 MessengerHelper.Send((int)Mediator.PrepareEditor_RefreshSelect, null, null, null);
@@ -463,10 +463,10 @@ namespace DalviTra
                         case ActionType.ShapeDelete:
                             {
                                 Slide s = PrepareVM.Instance.Presentation.slides[item.slideIndex];
-                                foreach (var s1 in item.target as List<Shape>)
+                                foreach (var shape in item.target as List<Shape>)
                                 {
-                                    s.shapes.Remove(s1);
-                                    ShapeVMPoolManager.RecycleOneShapeVM(s1);
+                                    s.shapes.Remove(shape);
+                                    ShapeVMPoolManager.RecycleOneShapeVM(shape);
                                 }
                                 SlideListVM.Instance.CurrentIndex = item.slideIndex;
                                 MessengerHelper.Send((int)Mediator.PrepareEditor_RefreshSelect, null, null, null);

@@ -291,7 +291,7 @@ namespace DalviTra
                 {
                     if (IfSlideAnimator)
                     {
-                        ActionManager.AddAction(ActionType.SlidePageAnimation, null, PrepareEditorVM.Instance.Slide.slideAnimation, null, null);
+                        ActionManager.AddAction(ActionType.SlidePageAnimation, PrepareEditorVM.Instance.Slide, null, PrepareEditorVM.Instance.Slide.slideAnimation, null);
                         PrepareEditorVM.Instance.Slide.slideAnimation = null;
                     }
                     else

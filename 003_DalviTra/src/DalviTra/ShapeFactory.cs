@@ -1,9 +1,3 @@
-using CefSharp.DevTools.CacheStorage;
-using DotNetRtfWriter;
-using Ionic.Zip;
-using tallador.teacher.classwork.api.responses.objective;
-using DalviTra.API;
-using DalviTra.PrepareChildWindows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -677,6 +671,7 @@ namespace DalviTra
             }
             else
             {
+                shape.TextRange.Text = text;
                 shape.TextRange.Rtf = RtfHelper.GetRtf(shape.TextRange);
             }           
             //宽高

@@ -63,7 +63,7 @@ namespace DalviTra
             {
                 try
                 {
-                    using (var img = Utils.ImageConvertHelper.ImageSourceToBitmap(System.Windows.Clipboard.GetImage()))
+                    using (var img = ImageConvertHelper.ImageSourceToBitmap(System.Windows.Clipboard.GetImage()))
                     {
                         var shape = ShapeFactory.ImageShapeFromClipboard(img);
                         if (PrepareEditorVM.Instance.SelectShapeVMs.Count == 0)

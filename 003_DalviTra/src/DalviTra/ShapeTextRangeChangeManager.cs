@@ -399,7 +399,7 @@ namespace DalviTra
                         range.IfCanWrite = false;
                     }
                 }
-            }, "ShapeTextFontSize");
+            }, "ShapeTextLineSpacing");
         }
     }
 }

@@ -84,7 +84,7 @@ namespace DalviTra
             set
             {
                 text = value;
-                RaisePropertyChanged("text");
+                RaisePropertyChanged("Text");
             }
         }
 
