@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 namespace DalviTra
@@ -41,7 +42,19 @@ namespace DalviTra
                 MsgID.AddOutSideResourceToOpenTextFile,
                 MsgID.OutsideRightMenuOpen,
                 MsgID.SaveShapeStyle,
-                MsgID.KeyDown
+                MsgID.KeyDown,
+                (ushort)MessengerType.LeftDownShape,
+                (ushort)MessengerType.CtrlDownShape,
+                (ushort)MessengerType.MoveShape,
+                (ushort)MessengerType.ChangeShapeSize,
+                (ushort)MessengerType.ScaleShape,
+                (ushort)MessengerType.TouchScaleShape,
+                MessageType.SelectElement,
+                MessageType.UnSelectElement,
+                (ushort)Mediator.PrepareEditor_RefreshSelect,
+                (ushort)MessageENUM.AnimateIndexChange,
+                DalviTraMsgConst.OnPageTurnNext,
+                DalviTraMsgConst.OnPageTurnPrev
             });
         }
 
@@ -188,7 +201,9 @@ namespace DalviTra
             {
                 if (slide != value)
                 {
+                    UpdateThumbnail();
                     slide = value;
+                    slideJson = value != null ? fastJSON.JSON.ToJSON(value) : null;
                     RaisePropertyChanged("Slide");
 
                     //清空选中的图形
@@ -207,6 +222,28 @@ namespace DalviTra
                 }
             }
         }
+
+        //进入页面时的内容，离开时比较，改过的页面更新缩略图
+        string slideJson;
+
+        /// <summary>
+        /// 当前页面改过时更新它的缩略图
+        /// </summary>
+        public void UpdateThumbnail()
+        {
+            if (slide == null || PrepareEditorView.Instance == null || fastJSON.JSON.ToJSON(slide) == slideJson)
+            {
+                return;
+            }
+            var item = SlideListVM.Instance.SlideItemVMs.FirstOrDefault(vm => vm.Slide == slide);
+            if (item != null)
+            {
+                SelectShapeVMManager.ClearSelect();
+                item.ThumbnailImage = PrepareEditorView.Instance.GetThumbnail();
+            }
+            slideJson = fastJSON.JSON.ToJSON(slide);
+        }
+
         /// <summary>
         /// 已经显示图形列表
         /// </summary>
@@ -224,8 +261,11 @@ namespace DalviTra
 
         private void ResetShowShapeList()
         {
-            //清空正在显示的对象
+            //停止还在播放的动画，清空选中和正在显示的对象
+            Send(MessageType.StopAnimation);
+            SelectShapeVMManager.ClearSelect();
             ShapeVMPoolManager.RecycleAllShapeFrame();
+            playStep = 0;
 
             //装载需要显示的对象
             if (Slide != null && Slide.shapes != null)
@@ -258,13 +298,110 @@ namespace DalviTra
 
             if (MainWindowVM.Instance.CurrentPage == PageType.PlayPage)
             {
-                if (slide.slideAnimation != null && slide.slideAnimation.animationType != SlideAnimationType.None)
+                if (slide.slideAnimation != null && slide.slideAnimation.animationType != AnimationType.None)
                 {
                     Send(MsgID.DoSlideAnimation, slide.slideAnimation);
                 }
             }
 
             AudioPlayer.Stop();
+            ResetAnimationIndex();
+        }
+
+        //上课时本页下一个要播放的动画在时间线中的位置
+        int playStep;
+
+        /// <summary>
+        /// 上课时的下一步：先按顺序播放本页还没播放的动画（点击触发的一个和它后面同时、之后播放的），都播完了翻到下一页
+        /// </summary>
+        public void PlayNext()
+        {
+            if (slide != null && slide.timeLine != null && playStep < slide.timeLine.Count)
+            {
+                var group = new List<ZAnimation> { slide.timeLine[playStep++] };
+                while (playStep < slide.timeLine.Count && slide.timeLine[playStep].animationCondition != AnimationCondition.Click)
+                {
+                    group.Add(slide.timeLine[playStep++]);
+                }
+                PlayAnimation(group, 0);
+            }
+            else if (SlideListVM.Instance.CurrentIndex < SlideListVM.Instance.SlideItemVMs.Count - 1)
+            {
+                SlideListVM.Instance.CurrentIndex++;
+            }
+            else
+            {
+                TipManager.Tips("已经是最后一页");
+            }
+        }
+
+        /// <summary>
+        /// 上课时回到上一页
+        /// </summary>
+        public void PlayPrevious()
+        {
+            if (SlideListVM.Instance.CurrentIndex > 0)
+            {
+                SlideListVM.Instance.CurrentIndex--;
+            }
+            else
+            {
+                TipManager.Tips("已经是第一页");
+            }
+        }
+
+        //播放一组动画中的一个：和上一个同时的立即播放，在上一个之后的等它播完
+        private void PlayAnimation(List<ZAnimation> group, int index)
+        {
+            var z = group[index];
+            var vm = GetShapeVMById(z.shapeId);
+            if (vm != null)
+            {
+                vm.IfShow = true;
+            }
+            bool ifNext = index + 1 < group.Count;
+            Send((ushort)MessengerType.PlayShapeAnimation, z, delegate
+            {
+                if (ifNext && group[index + 1].animationCondition == AnimationCondition.AfterLastOne)
+                {
+                    PlayAnimation(group, index + 1);
+                }
+            });
+            if (ifNext && group[index + 1].animationCondition == AnimationCondition.SameLastOne)
+            {
+                PlayAnimation(group, index + 1);
+            }
+        }
+
+        /// <summary>
+        /// 重算编辑时形状左上角的动画序号：点击触发的动画开始新的一步，selectIndex 是动画列表中选中的动画（从1开始，0为没有）
+        /// </summary>
+        public void ResetAnimationIndex(int selectIndex = 0)
+        {
+            var numbers = new Dictionary<int, string>();
+            ZAnimation selected = null;
+            if (MainWindowVM.Instance.CurrentPage == PageType.PreparePage && slide != null && slide.timeLine != null)
+            {
+                int step = 0;
+                foreach (var z in slide.timeLine)
+                {
+                    if (step == 0 || z.animationCondition == AnimationCondition.Click)
+                    {
+                        step++;
+                    }
+                    numbers[z.shapeId] = numbers.ContainsKey(z.shapeId) ? numbers[z.shapeId] + "," + step : step.ToString();
+                }
+                if (selectIndex > 0 && selectIndex <= slide.timeLine.Count)
+                {
+                    selected = slide.timeLine[selectIndex - 1];
+                }
+            }
+            foreach (var vm in GetCurrentShapeList())
+            {
+                string number;
+                vm.AnimationIndex = numbers.TryGetValue(vm.Shape.id, out number) ? number : null;
+                vm.IfAnimationSelect = selected != null && selected.shapeId == vm.Shape.id;
+            }
         }
 
         /// <summary>
@@ -364,12 +501,12 @@ namespace DalviTra
                 //界面切换
                 case MsgID.ChangePage:
                     PageChangeMessage message = (PageChangeMessage)msg.data;
-                    //播放模式切换到编辑模式
-                    if (message.OldPage == PageType.PreparePage && message.NewPage == PageType.PlayPage)
+                    //切换到播放模式
+                    if (message.NewPage == PageType.PlayPage)
                     {
                         ResetShowShapeList();
                     }
-                    //编辑模式切换到播放模式
+                    //播放模式切换到编辑模式
                     else if (message.OldPage == PageType.PlayPage && message.NewPage == PageType.PreparePage)
                     {
                         ResetShowShapeList();
@@ -417,7 +554,64 @@ namespace DalviTra
                     break;
 
                 case MsgID.SaveShapeStyle:
+                    ShapeStyleChangeManager.SaveChange();
                     ShapeAttachManager.Clear();
+                    break;
+
+                //单击形状选中，ctrl单击多选
+                case (ushort)MessengerType.LeftDownShape:
+                    SelectShapeVMManager.Select((int)msg.data);
+                    break;
+                case (ushort)MessengerType.CtrlDownShape:
+                    SelectShapeVMManager.CtrlSelect((int)msg.data);
+                    break;
+
+                //框选和取消选中
+                case MessageType.SelectElement:
+                    SelectShapeVMManager.SelectRect((double[])msg.data);
+                    break;
+                case MessageType.UnSelectElement:
+                    SelectShapeVMManager.ClearSelect();
+                    break;
+
+                //撤销、恢复后去掉已经不显示的选中形状
+                case (ushort)Mediator.PrepareEditor_RefreshSelect:
+                    SelectShapeVMManager.RefreshSelect();
+                    break;
+
+                //拖动、拉伸、滚轮缩放、双指缩放形状
+                case (ushort)MessengerType.MoveShape:
+                    ShapeStyleChangeManager.MoveShape((double[])msg.data);
+                    break;
+                case (ushort)MessengerType.ChangeShapeSize:
+                    ShapeStyleChangeManager.ChangeSize((double[])msg.data);
+                    break;
+                case (ushort)MessengerType.ScaleShape:
+                    int[] wheel = (int[])msg.data;
+                    ShapeStyleChangeManager.ScaleShape(wheel[0], wheel[1] > 0 ? 1.05 : 1 / 1.05);
+                    break;
+                case (ushort)MessengerType.TouchScaleShape:
+                    int[] touch = (int[])msg.data;
+                    ShapeStyleChangeManager.ScaleShape(touch[0], touch[1] / 1000.0);
+                    break;
+
+                //动画列表中选中了一个动画
+                case (ushort)MessageENUM.AnimateIndexChange:
+                    ResetAnimationIndex((int)msg.data);
+                    break;
+
+                //手机遥控翻页
+                case DalviTraMsgConst.OnPageTurnNext:
+                    if (MainWindowVM.Instance.CurrentPage == PageType.PlayPage)
+                    {
+                        PlayNext();
+                    }
+                    break;
+                case DalviTraMsgConst.OnPageTurnPrev:
+                    if (MainWindowVM.Instance.CurrentPage == PageType.PlayPage)
+                    {
+                        PlayPrevious();
+                    }
                     break;
 
                 //键盘输入响应事件
@@ -430,8 +624,9 @@ namespace DalviTra
                     {
                         TimerHelper.Deley(100, delegate
                         {
-                            //是当前vm
+                            //是当前vm，正在输入文字时只响应保存
                             if (!msg.active) return;
+                            if (Keyboard.FocusedElement is TextBoxBase && !(e.KeyboardDevice.Modifiers == ModifierKeys.Control && e.Key == Key.S)) return;
 
                             //ctrl A全选
                             if (e.KeyboardDevice.Modifiers == ModifierKeys.Control && e.Key == Key.A)
@@ -529,6 +724,22 @@ namespace DalviTra
                             }
                         });
                     }
+                    //上课界面：翻页，Esc回到编辑
+                    else if (MainWindowVM.Instance.CurrentPage == PageType.PlayPage)
+                    {
+                        if (e.Key == Key.Right || e.Key == Key.Down || e.Key == Key.PageDown || e.Key == Key.Space || e.Key == Key.Enter)
+                        {
+                            PlayNext();
+                        }
+                        else if (e.Key == Key.Left || e.Key == Key.Up || e.Key == Key.PageUp)
+                        {
+                            PlayPrevious();
+                        }
+                        else if (e.Key == Key.Escape)
+                        {
+                            MainWindowVM.Instance.CurrentPage = PageType.PreparePage;
+                        }
+                    }
                     break;
 
                 default:
@@ -620,7 +831,7 @@ namespace DalviTra
                 }
             }
 
-            if (index >= 0 && index < slide.shapes.Count - 1)
+            if (index >= 0 && index < slide.shapes.Count)
             {
                 slide.shapes.Insert(index, shape);
             }
@@ -670,6 +881,58 @@ namespace DalviTra
             {
                 //粘贴
                 Send(MsgID.EditorDoPaste);
+            });
+        }
+
+        /// <summary>
+        /// 形状右键菜单：复制、剪切、粘贴、删除和层级
+        /// </summary>
+        public void ShapeRightMenuEvent()
+        {
+            if (MainWindowVM.Instance.CurrentPage != PageType.PreparePage)
+            {
+                return;
+            }
+            RightMenuManager.Show(new List<ListAlertItem>
+            {
+                ListAlertItem.Copy,
+                ListAlertItem.Cut,
+                ListAlertItem.Paste,
+                ListAlertItem.Delete.SetSeperate(true),
+                ListAlertItem.Common("上移一层"),
+                ListAlertItem.Common("下移一层"),
+                ListAlertItem.Common("置于顶层"),
+                ListAlertItem.Common("置于底层")
+            }, delegate (int select)
+            {
+                switch (select)
+                {
+                    case 0:
+                        Send(MsgID.EditorDoCopy);
+                        break;
+                    case 1:
+                        Send(MsgID.EditorDoCopy);
+                        Send(MsgID.EditorDoDelete);
+                        break;
+                    case 2:
+                        Send(MsgID.EditorDoPaste);
+                        break;
+                    case 3:
+                        Send(MsgID.EditorDoDelete);
+                        break;
+                    case 4:
+                        Send(MsgID.EditorDoMoveUp);
+                        break;
+                    case 5:
+                        Send(MsgID.EditorDoMoveDown);
+                        break;
+                    case 6:
+                        Send(MsgID.EditorDoMoveTop);
+                        break;
+                    case 7:
+                        Send(MsgID.EditorDoMoveBottom);
+                        break;
+                }
             });
         }
 

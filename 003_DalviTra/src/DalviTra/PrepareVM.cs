@@ -373,7 +373,8 @@ namespace DalviTra
                     return;
                 }
 
-                //记录当前正在编辑的页面
+                //记录当前正在编辑的页面和它的缩略图
+                PrepareEditorVM.Instance.UpdateThumbnail();
                 presentation.lastPageIndex = SlideListVM.Instance.CurrentIndex;
 
                 PresentationSaveManager.SavePresentationToDbAndDist(PresentationDbModel, presentation);

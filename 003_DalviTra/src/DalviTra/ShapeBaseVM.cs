@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight.Command;
 using System.Windows;
 
 namespace DalviTra
@@ -71,13 +72,42 @@ namespace DalviTra
         }
 
         /// <summary>
-        /// 选中框8个拖动点和旋转点是否显示：左上、上、右上、左、右、左下、下、右下、旋转
+        /// 旋转点和选中框8个拖动点是否显示：旋转，再从左上起顺时针：左上、上、右上、右、右下、下、左下、左
         /// </summary>
         public Visibility[] ThumbVisibilities { get; } =
         {
             Visibility.Visible, Visibility.Visible, Visibility.Visible, Visibility.Visible, Visibility.Visible,
             Visibility.Visible, Visibility.Visible, Visibility.Visible, Visibility.Visible
         };
+
+        string animationIndex;
+        /// <summary>
+        /// 编辑时显示在形状左上角的动画序号
+        /// </summary>
+        public string AnimationIndex
+        {
+            get { return animationIndex; }
+            set { animationIndex = value; RaisePropertyChanged("AnimationIndex"); }
+        }
+
+        bool ifAnimationSelect;
+        /// <summary>
+        /// 动画列表中选中的动画是否属于这个形状
+        /// </summary>
+        public bool IfAnimationSelect
+        {
+            get { return ifAnimationSelect; }
+            set { ifAnimationSelect = value; RaisePropertyChanged("IfAnimationSelect"); }
+        }
+
+        RelayCommand rightMenu;
+        /// <summary>
+        /// 形状的右键菜单
+        /// </summary>
+        public RelayCommand RightMenu
+        {
+            get { return rightMenu ?? (rightMenu = new RelayCommand(() => PrepareEditorVM.Instance.ShapeRightMenuEvent())); }
+        }
 
         /// <summary>
         /// 装载了形状数据
@@ -95,6 +125,7 @@ namespace DalviTra
         {
             IfCanUse = false;
             IfSelect = false;
+            AnimationIndex = null;
         }
 
         /// <summary>

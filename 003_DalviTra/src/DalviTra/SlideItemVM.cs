@@ -82,6 +82,7 @@ namespace DalviTra
                 if (value != null && Slide != null && value is BitmapImage image)
                 {
                     Slide.thumbnailBase64 = ImageConvertHelper.BitmapImageToBase64(image);
+                    RaisePropertyChanged("ThumbnailImage");
                 }
             }
         }
