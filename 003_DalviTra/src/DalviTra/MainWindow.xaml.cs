@@ -25,6 +25,7 @@ namespace DalviTra
             Instance = this;
             InitializeComponent();
             DataContext = new MainWindowVM();
+            pages[PageType.PreparePage] = pages[PageType.PlayPage] = new PrepareView();
 
             foreach (var page in new HashSet<UIElement>(pages.Values))
             {

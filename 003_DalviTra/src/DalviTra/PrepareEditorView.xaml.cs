@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
 
 namespace DalviTra
 {
@@ -149,7 +150,7 @@ namespace DalviTra
             MessengerHelper.Send(MessageType.UnSelectElement);
             selectStartPoint = Mouse.GetPosition(ShapeList);
             selectEndPoint = selectStartPoint;
-            this.EditorGrid.Tag = selectStartPoint;
+            PrepareEditorVM.Instance.DownPoint = selectStartPoint;
             if (IfPreparePage)
             {
                 ifDraggingSelect = true;
@@ -157,6 +158,11 @@ namespace DalviTra
                 Canvas.SetTop(SelectRect, selectStartPoint.Y);
                 SelectRect.Width = 0;
                 SelectRect.Height = 0;
+            }
+            //上课时点击空白处到下一步
+            else if (IfPlayPage)
+            {
+                PrepareEditorVM.Instance.PlayNext();
             }
 
             if (e != null)
@@ -229,6 +235,26 @@ namespace DalviTra
         }
 
         #endregion
+
+        /// <summary>
+        /// 当前页面的缩略图
+        /// </summary>
+        public BitmapImage GetThumbnail()
+        {
+            if (EditorGrid.ActualWidth <= 0 || EditorGrid.ActualHeight <= 0)
+            {
+                return null;
+            }
+            int width = 320, height = (int)(width * EditorGrid.ActualHeight / EditorGrid.ActualWidth);
+            var visual = new DrawingVisual();
+            using (var context = visual.RenderOpen())
+            {
+                context.DrawRectangle(new VisualBrush(EditorGrid), null, new Rect(0, 0, width, height));
+            }
+            var bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(visual);
+            return ImageConvertHelper.RenderTargetBitmapToBitmapImage(bitmap);
+        }
 
         #region 标尺
 

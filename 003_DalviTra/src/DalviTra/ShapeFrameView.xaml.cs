@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -61,6 +62,11 @@ namespace DalviTra
             {
                 parentUI = VisualTreeHelper.GetParent(this) as ContentPresenter;
                 canvasPanel = VisualTreeHelper.GetParent(parentUI) as Canvas;
+                //形状绕中心旋转
+                var rotate = new RotateTransform();
+                BindingOperations.SetBinding(rotate, RotateTransform.AngleProperty, new Binding("Shape.shapeStyle.Rotation") { Source = DataContext });
+                parentUI.RenderTransformOrigin = new Point(0.5, 0.5);
+                parentUI.RenderTransform = rotate;
             };
             MessengerHelper.Register(this, (int)MessengerType.PlayShapeAnimation, PlayAnimationEvent);
             MessengerHelper.Register(this, (int)MessengerType.StopShapeAnimation, StopAnimationEvent);
@@ -216,6 +222,7 @@ namespace DalviTra
                     currentStoryboard.Stop(ContentGrid);
                     currentStoryboard = null;
                 }
+                ContentGrid.Visibility = Visibility.Visible;
             }
         }
 
@@ -230,6 +237,12 @@ namespace DalviTra
         private void DragStarted(object sender, DragStartedEventArgs e)
         {
             ResetScaleAndAngle();
+        }
+
+        //拉伸结束，记录这次修改
+        private void DragCompleted(object sender, DragCompletedEventArgs e)
+        {
+            MessengerHelper.Send((int)MessengerType.LeftUpShape);
         }
 
         private void TopLeft_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)

@@ -1,4 +1,3 @@
-using DalviTra.Main.Application.Prepare.ViewModel.Shapes.Detail;
 using System.Windows;
 using System.Windows.Controls;
 namespace DalviTra
