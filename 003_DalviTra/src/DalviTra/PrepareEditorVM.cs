@@ -815,8 +815,8 @@ namespace DalviTra
                 shape.id = maxId + 1;
             }
 
-            //如果最后一个插入的对象和当前插入的对象是一个类型的对象，则在上个图形的基础上进行偏移
-            if (this.Slide != null && this.Slide.shapes.Count > 0)
+            //如果最后一个插入的对象和当前插入的对象是一个类型的对象，则在上个图形的基础上进行偏移（撤销、恢复放回的不偏移）
+            if (ifRecord && this.Slide != null && this.Slide.shapes.Count > 0)
             {
                 var lastShape = this.Slide.shapes.Last();
 

@@ -65,7 +65,7 @@ namespace DalviTra
             {
                 var style = vm.Shape.shapeStyle;
                 return style.X >= left && style.X + style.Width <= right && style.Y >= top && style.Y + style.Height <= bottom;
-            }).ToList();
+            }).OrderBy(vm => vm.Sort).ToList();
             if (!list.SequenceEqual(PrepareEditorVM.Instance.SelectShapeVMs))
             {
                 SetSelect(list);
@@ -102,7 +102,7 @@ namespace DalviTra
             SetSelect(PrepareEditorVM.Instance.SelectShapeVMs.Where(vm => vm.IfCanUse && vm.IfSelect).ToList());
         }
 
-        //设置选中的形状，刷新属性栏
+        //设置选中的形状（按层级排列，删除、粘贴的记录按这个顺序对应位置），刷新属性栏
         private static void SetSelect(List<ShapeBaseVM> list)
         {
             var selectList = PrepareEditorVM.Instance.SelectShapeVMs;
@@ -115,7 +115,7 @@ namespace DalviTra
                 }
             }
             selectList.Clear();
-            foreach (var vm in list)
+            foreach (var vm in list.OrderBy(one => one.Sort))
             {
                 vm.IfSelect = true;
                 selectList.Add(vm);
