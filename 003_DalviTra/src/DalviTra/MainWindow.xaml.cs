@@ -27,6 +27,7 @@ namespace DalviTra
             DataContext = new MainWindowVM();
             pages[PageType.HomePage] = new HomeView();
             pages[PageType.LoginPage] = new LoginView();
+            pages[PageType.PreparePage] = pages[PageType.PlayPage] = new PrepareView();
 
             foreach (var page in new HashSet<UIElement>(pages.Values))
             {
