@@ -40,9 +40,10 @@ namespace DalviTra.Tests
         [Fact]
         public void PresentationRoundTripsThroughTheJsonLayerWithItsShapeSubtypes()
         {
-            var audio = new Shape { id = 7, shapeType = ShapeType.msoAudio, extensionStyle = new AudioExtStyle { Volume = 0.8f, RepeatCount = 3 } };
+            var audio = ShapeFactory.BlankShape(ShapeType.msoAudio);
+            audio.extensionStyle = new AudioExtStyle { Volume = 0.8f, RepeatCount = 3 };
             audio.shapeStyle.SetRect(10, 20, 30, 40);
-            var text = new Shape { id = 8, shapeType = ShapeType.msoTextBox };
+            var text = ShapeFactory.BlankShape(ShapeType.msoTextBox);
             text.TextRange.Text = "你好";
             var presentation = new Presentation
             {
@@ -89,7 +90,7 @@ namespace DalviTra.Tests
         public void TimestampsBecomeFriendlyText()
         {
             long now = TimeHelper.GetTimeStamp();
-            Assert.Equal("5分钟前", TimeHelper.GetDateTimeFormatStringFromTimeStamp(now - 5 * 60));
+            Assert.Equal("5分钟前", TimeHelper.GetDateTimeFormatStringFromTimeStamp(now - 5 * 60 - 30));
             Assert.Equal("1小时前", TimeHelper.GetDateTimeFormatStringFromTimeStamp((now - 90 * 60) * 1000));
             Assert.Equal("", TimeHelper.GetDateTimeFormatStringFromTimeStamp(12345));
             Assert.InRange(TimeHelper.GetTimeStamp(false) / 1000 - now, -1, 1);

@@ -2,7 +2,6 @@ using fastJSON;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using DalviTra.Database;
-using DalviTra.HttpHelp;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
