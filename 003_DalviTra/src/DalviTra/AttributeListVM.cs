@@ -80,6 +80,11 @@ namespace DalviTra
         /// 点读属性
         /// </summary>
         public bool IfShowReading { get { return ifShowReading; } set { ifShowReading = value; RaisePropertyChanged("IfShowReading"); } }
+        bool ifShowNetPad;
+        /// <summary>
+        /// 画板属性（编辑画板）
+        /// </summary>
+        public bool IfShowNetPad { get { return ifShowNetPad; } set { ifShowNetPad = value; RaisePropertyChanged("IfShowNetPad"); } }
 
         /// <summary>
         /// 按当前页和选中的形状刷新属性栏；ifForce 为真时（撤销、恢复替换了属性对象）即使选中没变也重新读取动画列表
@@ -105,6 +110,7 @@ namespace DalviTra
             IfShowGridTable = ifAll(ShapeType.msoGridTable);
             IfShowExercise = ifAll(ShapeType.msoExercise, ShapeType.msoExerciseQ);
             IfShowReading = ifAll(ShapeType.msoReading);
+            IfShowNetPad = vms.Count == 1 && ifAll(ShapeType.msoNetPad);
 
             if (IfShowAnimate && AnimateEditorVM.Instance != null)
             {
@@ -277,6 +283,15 @@ namespace DalviTra
                     }
                 }));
             }
+        }
+
+        RelayCommand editNetPadClick;
+        /// <summary>
+        /// 编辑选中的画板
+        /// </summary>
+        public RelayCommand EditNetPadClick
+        {
+            get { return editNetPadClick ?? (editNetPadClick = new RelayCommand(() => (PrepareEditorVM.Instance.SelectShapeVMs.FirstOrDefault() as NetPadShapeVM)?.OnEdit())); }
         }
 
         RelayCommand fontColorClick;

@@ -29,6 +29,7 @@ namespace DalviTra
                         this.EditorBackBack.Background = (Brush)new BrushConverter().ConvertFromString("#FFE2E9F2");
 
                         this.EditorBack.Margin = new Thickness(-1);
+                        this.PlayLesson.Visibility = Visibility.Collapsed;
                     }
                     else if (pageChangeMessage.NewPage == PageType.PlayPage)
                     {
@@ -37,6 +38,7 @@ namespace DalviTra
                         this.TopPanel.Visibility = Visibility.Hidden;
                         this.EditorBackBack.Background = (Brush)new BrushConverter().ConvertFromString("#000");
                         this.EditorBack.Margin = new Thickness(-1, -93, -1, -1);
+                        this.PlayLesson.Visibility = Visibility.Visible;
                     }
                 }
             });

@@ -25,10 +25,5 @@ namespace DalviTra
             AnimateEditorVM.Instance.TimeChange.Execute((sender as FrameworkElement).Tag);
         }
 
-        //选中点读的一项时播放它的音频
-        private void ReadingList_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            ReadingEditorVM.Instance.SelectionChanged.Execute(null);
-        }
     }
 }

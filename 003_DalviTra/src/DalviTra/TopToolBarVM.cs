@@ -73,6 +73,15 @@ namespace DalviTra
             get { return addTableClick ?? (addTableClick = new RelayCommand(() => PrepareEditorVM.Instance.AddNewShape(ShapeFactory.GridTableShape(3, 3)))); }
         }
 
+        RelayCommand addNetPadClick;
+        /// <summary>
+        /// 插入画板：打开画板资源窗口
+        /// </summary>
+        public RelayCommand AddNetPadClick
+        {
+            get { return addNetPadClick ?? (addNetPadClick = new RelayCommand(() => NetPadResourceDialogVM.Instance.Show())); }
+        }
+
         RelayCommand closeClick;
         /// <summary>
         /// 关闭课件，返回
