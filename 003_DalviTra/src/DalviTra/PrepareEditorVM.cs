@@ -54,7 +54,9 @@ namespace DalviTra
                 (ushort)Mediator.PrepareEditor_RefreshSelect,
                 (ushort)MessageENUM.AnimateIndexChange,
                 DalviTraMsgConst.OnPageTurnNext,
-                DalviTraMsgConst.OnPageTurnPrev
+                DalviTraMsgConst.OnPageTurnPrev,
+                DalviTraMsgConst.OnVolumeAdd,
+                DalviTraMsgConst.OnVolumeMinus
             });
         }
 
@@ -612,6 +614,13 @@ namespace DalviTra
                     {
                         PlayPrevious();
                     }
+                    break;
+
+                //手机遥控音量：正在播放的音频每次调10
+                case DalviTraMsgConst.OnVolumeAdd:
+                case DalviTraMsgConst.OnVolumeMinus:
+                    int volume = (int)Math.Round(AudioPlayer.GetPlayerData().Volume * 100) + (msg.msgId == DalviTraMsgConst.OnVolumeAdd ? 10 : -10);
+                    AudioPlayer.SetVolume(Math.Max(0, Math.Min(100, volume)));
                     break;
 
                 //键盘输入响应事件
