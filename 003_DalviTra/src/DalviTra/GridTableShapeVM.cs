@@ -807,6 +807,8 @@ namespace DalviTra
 
 
                 }
+                //选区左上角的单元格留下（按选中顺序找到的最小行、最小列可能不在同一个单元格）
+                lastTopItem = currentSelectList.First(item => item.RowIndex == firstRow && item.ColumeIndex == firstColume);
                 extStyle.Items.Add(lastTopItem);
                 lastTopItem.TextRange.Rtf = rtfContent;
                 lastTopItem.RowSpan = lastRow - firstRow  + 1;
