@@ -117,7 +117,7 @@ namespace DalviTra
             string temp = null;
             if (!string.IsNullOrEmpty(tagStart))
                 temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeCommonAttribute, new List<Shape> { shape }, new List<ShapeStyle> { shape.shapeStyle }, oldValue, temp);
+            AddAction(ActionType.ShapeCommonAttribute, new List<Shape> { shape }, new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) }, oldValue, temp);
         }
 
 
@@ -187,7 +187,7 @@ namespace DalviTra
             string temp = null;
             if (!string.IsNullOrEmpty(tagStart))
                 temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeExtensionAttribute, new List<Shape> { shape }, new List<ExtensionStyle> { shape.extensionStyle }, oldValue, temp);
+            AddAction(ActionType.ShapeExtensionAttribute, new List<Shape> { shape }, new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) }, oldValue, temp);
         }
 
 
