@@ -508,8 +508,8 @@ namespace DalviTra
                     {
                         ResetShowShapeList();
                     }
-                    //播放模式切换到编辑模式
-                    else if (message.OldPage == PageType.PlayPage && message.NewPage == PageType.PreparePage)
+                    //切换到编辑模式（文本框按编辑模式重新装载为可编辑，并显示动画序号）
+                    else if (message.NewPage == PageType.PreparePage)
                     {
                         ResetShowShapeList();
                     }
