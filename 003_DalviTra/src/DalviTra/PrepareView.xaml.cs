@@ -33,8 +33,8 @@ namespace DalviTra
                     }
                     else if (pageChangeMessage.NewPage == PageType.PlayPage)
                     {
-                        this.SlidePanel.Visibility = Visibility.Hidden;
-                        this.AttributePanel.Visibility = Visibility.Hidden;
+                        this.SlidePanel.Visibility = Visibility.Collapsed;
+                        this.AttributePanel.Visibility = Visibility.Collapsed;
                         this.TopPanel.Visibility = Visibility.Hidden;
                         this.EditorBackBack.Background = (Brush)new BrushConverter().ConvertFromString("#000");
                         this.EditorBack.Margin = new Thickness(-1, -93, -1, -1);
