@@ -241,7 +241,7 @@ namespace DalviTra
         /// </summary>
         public BitmapImage GetThumbnail()
         {
-            if (EditorGrid.ActualWidth <= 0 || EditorGrid.ActualHeight <= 0)
+            if (CaptureBrush == null || EditorGrid.ActualWidth <= 0 || EditorGrid.ActualHeight <= 0)
             {
                 return null;
             }
@@ -249,7 +249,7 @@ namespace DalviTra
             var visual = new DrawingVisual();
             using (var context = visual.RenderOpen())
             {
-                context.DrawRectangle(new VisualBrush(EditorGrid), null, new Rect(0, 0, width, height));
+                context.DrawRectangle(CaptureBrush, null, new Rect(0, 0, width, height));
             }
             var bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);
