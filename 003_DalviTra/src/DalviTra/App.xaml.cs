@@ -31,13 +31,30 @@ namespace DalviTra
 
             MainWindow = new MainWindow();
             MainWindow.Show();
+            //登录后第一次进入首页时导入
+            if (fileMsgId != 0)
+            {
+                startFileMsgId = fileMsgId;
+                startFile = file;
+                MessengerHelper.Register(this, MsgID.ChangePage, ImportStartFile);
+            }
             MainWindowVM.Instance.CurrentPage = UserInfo.IfLogin ? PageType.HomePage : PageType.LoginPage;
 
             VersionUpdateHelper.CheckIfHaveNewVersion();
+        }
 
-            if (fileMsgId != 0)
+        ushort startFileMsgId;
+        string startFile;
+
+        /// <summary>
+        /// 启动时带的课件或PPT：进入首页（我的课件已显示）后交给我的课件导入
+        /// </summary>
+        void ImportStartFile(MsgBase msg)
+        {
+            if (((PageChangeMessage)msg.data).NewPage == PageType.HomePage)
             {
-                MessengerHelper.Send(fileMsgId, file);
+                MessengerHelper.UnRegister(this);
+                MessengerHelper.Send(startFileMsgId, startFile);
             }
         }
 
