@@ -6,7 +6,7 @@ namespace DalviTra
     /// <summary>
     /// 作业习题原版：题干图和题目图上下排列，题目图上有音频、填空、选择和连线区域
     /// </summary>
-    public class ExerciseShapeVM : ShapeBaseVM
+    public class ExerciseShapeVM : ExerciseAreaShapeVM
     {
         public ExerciseExtStyle ExtStyle
         {
@@ -30,33 +30,6 @@ namespace DalviTra
         /// </summary>
         public List<ExerciseClickAreaModel> AudioAreas { get; private set; } = new List<ExerciseClickAreaModel>();
 
-        /// <summary>
-        /// 填空、选择、连线区域
-        /// </summary>
-        public List<ExerciseAreaItem> InputItems { get; private set; } = new List<ExerciseAreaItem>();
-        public List<ExerciseAreaItem> ChooseItems { get; private set; } = new List<ExerciseAreaItem>();
-        public List<ExerciseAreaItem> LineItems { get; private set; } = new List<ExerciseAreaItem>();
-
-        private bool ifShowAnswer;
-        /// <summary>
-        /// 是否显示答案（显示时不能作答）
-        /// </summary>
-        public bool IfShowAnswer
-        {
-            get { return ifShowAnswer; }
-            set
-            {
-                ifShowAnswer = value;
-                RaisePropertyChanged("IfShowAnswer");
-                RaisePropertyChanged("IfAnswering");
-            }
-        }
-
-        public bool IfAnswering
-        {
-            get { return !ifShowAnswer; }
-        }
-
         private string currentAudioName = "";
         private RelayCommand<ExerciseClickAreaModel> playAreaAudio;
         /// <summary>
@@ -77,11 +50,7 @@ namespace DalviTra
         public override void OnDataLoaded()
         {
             base.OnDataLoaded();
-            IfShowAnswer = false;
             var audioAreas = new List<ExerciseClickAreaModel>();
-            var inputs = new List<ExerciseAreaItem>();
-            var chooses = new List<ExerciseAreaItem>();
-            var lines = new List<ExerciseAreaItem>();
             double titleHeight = TitleHeight;
             if (ExtStyle?.questionInfo?.area != null)
             {
@@ -96,20 +65,15 @@ namespace DalviTra
                         bool noPoint = area.point_x == 0 && area.point_y == 0;
                         var item = ExerciseAreaItem.Create(area.name, area.left, area.top + titleHeight, area.right, area.bottom + titleHeight,
                             area.point_x, noPoint ? 0 : area.point_y + titleHeight, area.answer);
-                        (area.type == ExerciseAreaType.Line ? lines : area.type == ExerciseAreaType.Choose ? chooses : inputs).Add(item);
+                        AddArea(area.type, item);
                     }
                 }
             }
             AudioAreas = audioAreas;
-            InputItems = inputs;
-            ChooseItems = chooses;
-            LineItems = lines;
             RaisePropertyChanged("ExtStyle");
             RaisePropertyChanged("TitleHeight");
             RaisePropertyChanged("AudioAreas");
-            RaisePropertyChanged("InputItems");
-            RaisePropertyChanged("ChooseItems");
-            RaisePropertyChanged("LineItems");
+            RaiseAreas();
         }
 
         public override void OnUnUsed()
