@@ -15,14 +15,14 @@ namespace DalviTra
         }
 
         /// <summary>
-        /// 第一次显示对话框时放进主窗口：页面之上，加载框和提示之下
+        /// 第一次显示对话框时放进主窗口：页面、PPT导入进度和加载框之上，提示之下
         /// </summary>
         public static void Attach()
         {
             if (instance == null)
             {
                 instance = new DialogLayerView();
-                MainWindow.Instance.ContentGrid.Children.Insert(1, instance);
+                MainWindow.Instance.ContentGrid.Children.Insert(3, instance);
             }
         }
     }
