@@ -23,9 +23,10 @@ namespace WindowToolLib
 
         public MaskCanvas()
         {
-            // A background, even a transparent one, lets the canvas receive the mouse inside the
-            // mask's hole.
-            Background = Brushes.Transparent;
+            // A background lets the canvas receive the mouse inside the mask's hole and the frame;
+            // nearly transparent, not fully: a layered window passes clicks on fully transparent
+            // pixels through to the window below.
+            Background = new SolidColorBrush(Color.FromArgb(0x01, 0, 0, 0));
             SelectionRegion = Rect.Empty;
             indicator = new IndicatorObject(this) { Visibility = Visibility.Collapsed };
             Children.Add(indicator);
