@@ -354,13 +354,13 @@ namespace DalviTra
                                 return;
                             }
 
+                            IsMyNetPad = false;
                             NetPadExtsList.Clear();
                             TotalPage = responseData.response.content.last_page;
                             foreach (var item in responseData.response.content.data)
                             {
                                 NetPadExtsList.Add(item);
                             }
-                            IsMyNetPad = false;
 
                             SetLoadFinishString();
                         }
