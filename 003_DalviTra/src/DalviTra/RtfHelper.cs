@@ -213,11 +213,10 @@ namespace DalviTra
         private static string Escape(string text)
         {
             var sb = new StringBuilder();
-            foreach (char c in text ?? "")
+            foreach (char c in (text ?? "").Replace("\r\n", "\n").Replace('\r', '\n'))
             {
                 if (c == '\\' || c == '{' || c == '}') sb.Append('\\').Append(c);
                 else if (c == '\n') sb.Append("\\par ");
-                else if (c == '\r') continue;
                 else if (c > 127) sb.Append("\\u").Append((short)c).Append('?');
                 else sb.Append(c);
             }
