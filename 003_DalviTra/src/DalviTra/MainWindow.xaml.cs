@@ -1,3 +1,4 @@
+using DalviTra.PPTParse;
 using fastJSON;
 using System;
 using System.Collections.Generic;
@@ -66,6 +67,15 @@ namespace DalviTra
         private void CloseLoading_Click(object sender, RoutedEventArgs e)
         {
             LoadingManager.Hide();
+        }
+
+        //导入中取消：PPTParseManager 在下一步停止，导入不成功
+        private void CancelPPT_Click(object sender, RoutedEventArgs e)
+        {
+            if (PPTParseManager.Status == PPTParseStatus.Started)
+            {
+                PPTParseManager.Status = PPTParseStatus.Cancling;
+            }
         }
 
         protected override void OnSourceInitialized(EventArgs e)
