@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Media;
 namespace DalviTra
 {
@@ -38,6 +39,14 @@ namespace DalviTra
             };
             RichText.TextChanged += (a, b) => ifEdited |= !ifUpdating;
             RichText.LostKeyboardFocus += (a, b) => SaveText();
+            //输入时按 Ctrl+S：先写回输入的文字，再由编辑界面保存
+            RichText.PreviewKeyDown += (a, b) =>
+            {
+                if (b.KeyboardDevice.Modifiers == ModifierKeys.Control && b.Key == Key.S)
+                {
+                    SaveText();
+                }
+            };
         }
 
         private void ShapeVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
