@@ -96,6 +96,8 @@ namespace DalviTra
         }
         private void RightMenuEvent()
         {
+            //右键按下时列表不选中页面：菜单作用于右键的页面
+            SlideListVM.Instance.CurrentIndex = Sort;
             RightMenuManager.Show(new List<ListAlertItem>
             {
                 ListAlertItem.Copy,
