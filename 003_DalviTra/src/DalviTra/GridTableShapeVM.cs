@@ -341,9 +341,10 @@ namespace DalviTra
         }
         void RightMenuClickEvent(TableItem itemModel)
         {
+            //右键没选中的单元格时先选中它
             if(itemModel.SelectState == 0)
             {
-                return;
+                SingleSelect(itemModel);
             }
             ShowRightMenu(itemModel);
             

@@ -175,6 +175,12 @@ namespace DalviTra
             e.Handled = IfOperated;
         }
 
+        //操作单元格时右键不弹形状菜单（它在按下时弹出、占住鼠标），弹起时由单元格弹表格菜单
+        private void UserControl_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = IfOperated;
+        }
+
         #region 文本框鼠标事件
 
         //文本框鼠标左键按下-----------------------
