@@ -95,6 +95,11 @@ namespace DalviTra
                 KeyEventArgs keyArgs = msg.data as KeyEventArgs;
                 ModifierKeys key1 = keyArgs.KeyboardDevice.Modifiers;
                 Key key = keyArgs.Key;
+                //正在单元格里输入文字时，按键（Tab 外）编辑文字
+                if (Keyboard.FocusedElement is DalviTraRichTextBox && key != Key.Tab)
+                {
+                    return;
+                }
                 if ( key1== ModifierKeys.None)
                 {
                     if (key == Key.Return)  //回车,进入编辑状态
