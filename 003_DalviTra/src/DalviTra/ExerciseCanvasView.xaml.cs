@@ -233,6 +233,33 @@ namespace DalviTra
             }
         }
 
+        //形状不再使用（IfCanUse 为 false）时清掉连线，复用时从头作答
+        private void CanvasView_IsHitTestVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            FrameworkElement control = sender as FrameworkElement;
+            if (!control.IsHitTestVisible)
+            {
+                if (rightAnswerLineList != null)
+                {
+                    foreach (ExerciseLineInfo line in rightAnswerLineList)
+                    {
+                        line.start.IfLined = false;
+                        line.end.IfLined = false;
+                        CanvasView.Children.Remove(line.line);
+                    }
+                    rightAnswerLineList = null;
+                }
+
+                foreach (ExerciseLineInfo line in userAnswerLineList)
+                {
+                    line.start.IfLined = false;
+                    line.end.IfLined = false;
+                    CanvasView.Children.Remove(line.line);
+                }
+                userAnswerLineList.Clear();
+            }
+        }
+
         
     }
 }
