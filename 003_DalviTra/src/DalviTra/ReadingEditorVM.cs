@@ -71,6 +71,18 @@ namespace DalviTra
         }
 
         /// <summary>
+        /// 按sort就地排列点读区域：选中一个形状时就是它的click_data，新的顺序随课件保存，全部点读也按它播放
+        /// </summary>
+        private void SortTotalClickData()
+        {
+            var sorted = totalClickData.OrderBy(item => item.sort).ToList();
+            for (int i = 0; i < sorted.Count; i++)
+            {
+                totalClickData.Move(totalClickData.IndexOf(sorted[i]), i);
+            }
+        }
+
+        /// <summary>
         /// upbutton
         /// 除该主文均上顺
         /// </summary>
@@ -114,7 +126,7 @@ namespace DalviTra
                     item.sort = upSortMax;
                 }
             }
-            totalClickData = new ObservableCollection<PageClickModel>(totalClickData.OrderBy(item => item.sort));
+            SortTotalClickData();
 
             //重新绑定部分
             if (Click_data[currentIndex].sort == upSortMax)//上顺过程中原本current为下一项，移动过程中自动变为current，要手动调整index
@@ -175,7 +187,7 @@ namespace DalviTra
                     item.sort = downSortMax;
                 }
             }
-            totalClickData = new ObservableCollection<PageClickModel>(totalClickData.OrderBy(item => item.sort));
+            SortTotalClickData();
             RefreshSort();
             if (Click_data[currentIndex].sort == downSortMax)//若此过程中current为下一项，移动过程中自动变为current，要手动调整index
             {
