@@ -82,6 +82,15 @@ namespace DalviTra
             get { return addNetPadClick ?? (addNetPadClick = new RelayCommand(() => NetPadResourceDialogVM.Instance.Show())); }
         }
 
+        RelayCommand addBookClick;
+        /// <summary>
+        /// 插入教材资源：打开书本资源对话框
+        /// </summary>
+        public RelayCommand AddBookClick
+        {
+            get { return addBookClick ?? (addBookClick = new RelayCommand(() => Send((ushort)ExerciseQuestionEvents.ShowBook))); }
+        }
+
         RelayCommand closeClick;
         /// <summary>
         /// 关闭课件，返回
