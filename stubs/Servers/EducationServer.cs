@@ -7,6 +7,8 @@
  *   update, and the reply names the new version. The folder list leaves out resource and
  *   resource_md5, as getcoursewareinfo alone carries them.
  * - A folder gets its id here when it is added (0 is the root folder).
+ * - Textbook resources (the book resource dialog): the seeded books, pages and questions of
+ *   BookResources.cs; the books a teacher picks are stored per user (book_mapping).
  */
 using System;
 using System.IO;
@@ -31,6 +33,7 @@ namespace Servers
         {
             this.signIn = signIn;
             Directory.CreateDirectory(dataFolder);
+            BookResources.Seed(dataFolder);
             storePath = Path.Combine(dataFolder, "education.json");
             store = File.Exists(storePath) ? JObject.Parse(File.ReadAllText(storePath)) : new JObject();
             foreach (var list in new[] { "course_ware_list", "folder_list", "session_list" })
@@ -63,6 +66,31 @@ namespace Servers
                         {
                             session["user_id"] = userId;
                             ((JArray)store["session_list"]).Add(session);
+                        }
+                        data = null;
+                        break;
+                    // textbook resources of the book resource dialog
+                    case "api/resource/book/getbooksgroupbytype":
+                        return Api.Reply(context, 0, "", BookResources.BookTypes());
+                    case "api/resource/book/getbookquestionpages":
+                        return Api.Reply(context, 0, "", BookResources.Pages((int?)body["book_id"] ?? 0));
+                    case "api/resource/book/getbookpageimgquestions":
+                        return Api.Reply(context, 0, "", BookResources.ImgQuestions((int?)body["page_id"] ?? 0));
+                    case "api/ketangbao/book/getteacherselectedbooks":
+                        return Api.Reply(context, 0, "", new JArray(BookMapping().Where(p => (int)p["user_id"] == userId).Select(p => BookResources.Book((int)p["book_id"]))));
+                    case "api/ketangbao/book/submitteacherbookmapping":
+                        int bookId = (int?)body["book_id"] ?? 0;
+                        if (BookResources.Book(bookId) == null)
+                        {
+                            return Api.Reply(context, 404, "没有这本教材", null);
+                        }
+                        foreach (var picked in BookMapping().Where(p => (int)p["user_id"] == userId && (int)p["book_id"] == bookId).ToList())
+                        {
+                            picked.Remove();
+                        }
+                        if ((int?)body["operation_type"] == 1)
+                        {
+                            BookMapping().Add(new JObject { ["user_id"] = userId, ["book_id"] = bookId });
                         }
                         data = null;
                         break;
@@ -135,6 +163,14 @@ namespace Servers
             stored["user_id"] = userId;
             stored["version"] = (int)stored["version"] + 1;
             return ifAdd ? stored : Copy(stored, new JObject(), CoursewareFields.Except(new[] { "resource" }));
+        }
+
+        /// <summary>
+        /// The books the teachers picked: {user_id, book_id}.
+        /// </summary>
+        private JArray BookMapping()
+        {
+            return (JArray)(store["book_mapping"] ?? (store["book_mapping"] = new JArray()));
         }
 
         private JObject[] Coursewares(int userId)
