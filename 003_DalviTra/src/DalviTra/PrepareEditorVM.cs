@@ -744,6 +744,11 @@ namespace DalviTra
                         {
                             PlayPrevious();
                         }
+                        //Esc先关闭手机发来的图片
+                        else if (e.Key == Key.Escape && PlayRemoteVM.Instance.PictureUrl != null)
+                        {
+                            PlayRemoteVM.Instance.PictureUrl = null;
+                        }
                         else if (e.Key == Key.Escape)
                         {
                             MainWindowVM.Instance.CurrentPage = PageType.PreparePage;
