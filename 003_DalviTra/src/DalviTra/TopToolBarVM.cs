@@ -55,6 +55,24 @@ namespace DalviTra
             get { return addTextClick ?? (addTextClick = new RelayCommand(() => PrepareEditorVM.Instance.AddNewShape(ShapeFactory.BlankTextShape()))); }
         }
 
+        RelayCommand addFourLineClick;
+        /// <summary>
+        /// 插入四线三格
+        /// </summary>
+        public RelayCommand AddFourLineClick
+        {
+            get { return addFourLineClick ?? (addFourLineClick = new RelayCommand(() => PrepareEditorVM.Instance.AddNewShape(ShapeFactory.BlankFourLineShape()))); }
+        }
+
+        RelayCommand addChineseCharacterClick;
+        /// <summary>
+        /// 插入拼音汉字
+        /// </summary>
+        public RelayCommand AddChineseCharacterClick
+        {
+            get { return addChineseCharacterClick ?? (addChineseCharacterClick = new RelayCommand(() => PrepareEditorVM.Instance.AddNewShape(ShapeFactory.GetChineseCharacterShape()))); }
+        }
+
         RelayCommand addResourceClick;
         /// <summary>
         /// 插入本地图片、动图、音频、视频
