@@ -40,6 +40,7 @@ namespace Servers
                     store[list] = new JArray();
                 }
             }
+            SeedCharacterFiles(Path.Combine(dataFolder, "files", "character"));
         }
 
         public byte[] Handle(HttpListenerContext context, string path)
@@ -58,6 +59,8 @@ namespace Servers
                 {
                     case "api/information/userinfo/getteacherinfo":
                         return Api.Reply(context, 0, "", user);
+                    case "api/character":
+                        return Character(context, (string)body["character"]);
                     case "api/ketangbao/statistics/collect":
                         foreach (JObject session in body["session_list"] ?? new JArray())
                         {
@@ -145,6 +148,92 @@ namespace Servers
         private JObject[] Folders(int userId)
         {
             return store["folder_list"].Cast<JObject>().Where(p => (int)p["user_id"] == userId).ToArray();
+        }
+
+        // character: a small seeded table of Chinese characters with their readings; each one's stroke
+        // animation (an SVG that draws the character's outline) and each reading's audio (a short tone,
+        // not speech) are files of the file storage (files/character/). An unknown one gets code 400010.
+
+        private const string CharacterFiles = "https://files.example/character/";
+
+        // character, file name, readings
+        private static readonly (string Character, string Name, string[] Pinyin)[] Characters =
+        {
+            ("山", "shan", new[] { "shān" }),
+            ("人", "ren", new[] { "rén" }),
+            ("大", "da", new[] { "dà", "dài" }),
+            ("长", "chang", new[] { "cháng", "zhǎng" }),
+        };
+
+        /// <summary>
+        /// The character's readings and the addresses of its files; code 400010 for one not in the table.
+        /// </summary>
+        private static byte[] Character(HttpListenerContext context, string character)
+        {
+            var found = Characters.FirstOrDefault(p => p.Character == character);
+            if (found.Character == null)
+            {
+                return Api.Reply(context, 400010, "没有找到这个汉字：" + character, null);
+            }
+            return Api.Reply(context, 0, "", new JObject
+            {
+                ["character"] = character,
+                ["animation_url"] = CharacterFiles + found.Name + ".svg",
+                ["pinyin"] = new JArray(found.Pinyin.Select((p, i) => new JObject { ["text"] = p, ["audio_url"] = CharacterFiles + found.Name + "_" + (i + 1) + ".wav" })),
+            });
+        }
+
+        /// <summary>
+        /// Writes the table's files into the file storage's folder where they are missing.
+        /// </summary>
+        private static void SeedCharacterFiles(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            foreach (var item in Characters)
+            {
+                var svg = Path.Combine(folder, item.Name + ".svg");
+                if (!File.Exists(svg))
+                {
+                    File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 100 100\"><style>text{font-size:80px;fill:none;stroke:#c00;" +
+                        "stroke-width:1.5;stroke-dasharray:300;stroke-dashoffset:300;animation:s 3s linear forwards}@keyframes s{to{stroke-dashoffset:0;fill:#333}}</style>" +
+                        "<text x=\"50\" y=\"80\" text-anchor=\"middle\">" + item.Character + "</text></svg>");
+                }
+                for (int i = 0; i < item.Pinyin.Length; i++)
+                {
+                    var wav = Path.Combine(folder, item.Name + "_" + (i + 1) + ".wav");
+                    if (!File.Exists(wav))
+                    {
+                        File.WriteAllBytes(wav, Tone(440 * (i + 1)));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A 0.4 s tone as a WAV file (8 kHz, 16 bit, mono).
+        /// </summary>
+        private static byte[] Tone(double hz)
+        {
+            const int rate = 8000, samples = rate * 2 / 5;
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+            writer.Write(36 + samples * 2);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+            writer.Write(16);
+            writer.Write((short)1);
+            writer.Write((short)1);
+            writer.Write(rate);
+            writer.Write(rate * 2);
+            writer.Write((short)2);
+            writer.Write((short)16);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+            writer.Write(samples * 2);
+            for (int i = 0; i < samples; i++)
+            {
+                writer.Write((short)(Math.Sin(2 * Math.PI * hz * i / rate) * 8000));
+            }
+            return stream.ToArray();
         }
 
         /// <summary>
