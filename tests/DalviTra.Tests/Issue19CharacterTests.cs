@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DalviTra.Database;
 using Xunit;
 
@@ -46,17 +45,7 @@ namespace DalviTra.Tests
             var slide = SlideFactory.BlankSlide();
             slide.shapes.Add(shape);
             var presentation = new Presentation { version = 1, width = 960, ratio = 16f / 9, slides = new ObservableCollection<Slide> { slide } };
-            var editor = new PrepareVM();
-            typeof(PrepareVM).GetField("presentationDbModel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(editor, model);
-            try
-            {
-                PresentationSaveManager.SavePresentationToDbAndDist(model, presentation);
-            }
-            finally
-            {
-                MessengerHelper.UnRegister(editor);
-                PrepareVM.Instance = null;
-            }
+            SaveAsEditor(model, presentation);
 
             var index = fastJSON.JSON.ToObject<List<PresentationResource>>(File.ReadAllText(Path.Combine(model.unzip_path, "resource")));
             Assert.Equal(new[] { "a.svg", "data", "p1.wav", "p2.wav", "resource" }, index.Select(r => r.name).OrderBy(n => n));

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DalviTra.Database;
 using Xunit;
 
@@ -69,18 +68,7 @@ namespace DalviTra.Tests
             }));
             var presentation = WithShapes(Media(ShapeType.msoPicture, "a.png"), Media(ShapeType.msoAudio, "b.mp3"));
 
-            // the courseware open in the editor (PrepareVM's setter also fills the slide list, which needs WPF)
-            var editor = new PrepareVM();
-            typeof(PrepareVM).GetField("presentationDbModel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(editor, model);
-            try
-            {
-                PresentationSaveManager.SavePresentationToDbAndDist(model, presentation);
-            }
-            finally
-            {
-                MessengerHelper.UnRegister(editor);
-                PrepareVM.Instance = null;
-            }
+            SaveAsEditor(model, presentation);
 
             var index = fastJSON.JSON.ToObject<List<PresentationResource>>(File.ReadAllText(Path.Combine(folder, "resource")));
             Assert.Equal(new[] { "a.png", "b.mp3", "data", "resource" }, index.Select(r => r.name).OrderBy(n => n));

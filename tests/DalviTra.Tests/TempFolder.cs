@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 
 namespace DalviTra.Tests
 {
@@ -21,6 +22,25 @@ namespace DalviTra.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
             return path;
+        }
+
+        /// <summary>
+        /// Saves the courseware as the editor does, with it open in a PrepareVM (its PresentationDbModel
+        /// setter goes on to the WPF slide list, so the field is set).
+        /// </summary>
+        protected static void SaveAsEditor(PresentationDbModel model, Presentation presentation)
+        {
+            var editor = new PrepareVM();
+            typeof(PrepareVM).GetField("presentationDbModel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(editor, model);
+            try
+            {
+                PresentationSaveManager.SavePresentationToDbAndDist(model, presentation);
+            }
+            finally
+            {
+                MessengerHelper.UnRegister(editor);
+                PrepareVM.Instance = null;
+            }
         }
 
         public void Dispose()
