@@ -45,6 +45,7 @@ namespace DalviTra.Tests
             Assert.Equal(text, shape.TextRange.Text);
             Assert.Equal(text, RtfHelper.RtfToString(shape.TextRange.Rtf));
             Assert.Equal("", RtfHelper.RtfToString(ShapeFactory.BlankTextShape().TextRange.Rtf));
+            Assert.Equal("", RtfHelper.RtfToString(ShapeFactory.BlankFourLineShape().TextRange.Rtf));
         }
 
         [Fact]

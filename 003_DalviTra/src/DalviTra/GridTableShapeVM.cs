@@ -95,8 +95,8 @@ namespace DalviTra
                 KeyEventArgs keyArgs = msg.data as KeyEventArgs;
                 ModifierKeys key1 = keyArgs.KeyboardDevice.Modifiers;
                 Key key = keyArgs.Key;
-                //正在单元格里输入文字时，按键（Tab 外）编辑文字
-                if (Keyboard.FocusedElement is DalviTraRichTextBox && key != Key.Tab)
+                //只选中一个单元格、正在里面输入文字时，按键（Tab 外）编辑文字；选中多个单元格时按键作用于整个选区
+                if (currentSelectList.Count == 1 && Keyboard.FocusedElement is DalviTraRichTextBox && key != Key.Tab)
                 {
                     return;
                 }
@@ -157,6 +157,11 @@ namespace DalviTra
                         TableItemPaste();
                         msg.active = false;
                     }
+                }
+                //表格处理了的按键不再交给单元格的文本框（否则 Ctrl+V 还会把剪贴板粘进焦点所在的单元格）
+                if (!msg.active)
+                {
+                    keyArgs.Handled = true;
                 }
             }
         }

@@ -685,6 +685,8 @@ namespace DalviTra
         public static Shape BlankFourLineShape()
         {
             Shape shape = BlankShape(ShapeType.msoFourLine);
+            //和文本框一样，从文字的字体、字号、颜色开始
+            shape.TextRange.Rtf = RtfHelper.GetRtf(shape.TextRange);
             //宽高
             shape.shapeStyle.SetRect(-150, -75, 300, 150);
             return shape;
