@@ -130,5 +130,17 @@ namespace DalviTra.Tests
             Assert.Equal("http://127.0.0.1:5080/education/api/x?y=1", WebRequest.Create("https://education.example/api/x?y=1").RequestUri.ToString());
             Assert.Equal("https://elsewhere.example/a", WebRequest.Create("https://elsewhere.example/a").RequestUri.ToString());
         }
+
+        [Fact]
+        public void BackgroundWorkThatThrowsIsLoggedAndStillFinishes()
+        {
+            string marker = Guid.NewGuid().ToString("N");
+            var finished = new System.Threading.ManualResetEventSlim();
+
+            AsynHelper.AsynDo(() => throw new InvalidOperationException(marker), finished.Set);
+
+            Assert.True(finished.Wait(5000));
+            Assert.Contains(marker, File.ReadAllText(FileManager.GetLogPath()));
+        }
     }
 }

@@ -19,9 +19,11 @@ namespace DalviTra
                     action();
             });
             // RunWorkerCompleted is raised on the synchronization context that was current when
-            // RunWorkerAsync was called. It fires even if action threw.
+            // RunWorkerAsync was called. It fires even if action threw: the error is logged first.
             bw.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(delegate (object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
             {
+                if (e.Error != null)
+                    LogHelper.Log(e.Error);
                 if (finish != null)
                     finish();
             });
