@@ -4,14 +4,14 @@
  * sign's latest stamp, which every timer checks when it fires.
  */
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Windows;
 
 namespace DalviTra
 {
     public class TimerHelper
     {
-        public static Dictionary<string, long> Signs = new Dictionary<string, long>();
+        public static ConcurrentDictionary<string, long> Signs = new ConcurrentDictionary<string, long>();
 
         public static void Deley(int millSecond, Action action, string sign = null)
         {
