@@ -131,24 +131,24 @@ namespace WindowToolLib
             {
                 top = 0;
             }
-            // For example, with a screen width of 1920 and an ActualWidth of 400, left is capped
-            // at 1520. These upper checks run after the zero checks, so they win when both apply.
-            if(left >= (maxWidth - ActualWidth))
+            // For example, with a screen width of 1920 and a Width of 400, left is capped at 1520.
+            // Width and Height are the size just set by Resize (ActualWidth lags until the next
+            // layout pass). These upper checks run after the zero checks, so they win when both apply.
+            if(left >= (maxWidth - Width))
             {
-                left = maxWidth - ActualWidth;
+                left = maxWidth - Width;
             }
-            if (top >= (maxHeight - ActualHeight))
+            if (top >= (maxHeight - Height))
             {
-                top = maxHeight - ActualHeight;
+                top = maxHeight - Height;
             }
             //防止指示框超过 <<< 
 
             Canvas.SetLeft(this, left);
             Canvas.SetTop(this, top);
-            // For example, with a screen height of 1080 and an ActualHeight of 300, any top of 730
-            // or more leaves under 50 units below the frame. The bottom margin then becomes 0
-            // instead of -50.
-            if (top >= maxHeight - (ActualHeight + 50))
+            // For example, with a screen height of 1080 and a Height of 300, any top of 730 or more
+            // leaves under 50 units below the frame. The bottom margin then becomes 0 instead of -50.
+            if (top >= maxHeight - (Height + 50))
             {
                 ToolBarMargin = new Thickness(-350, 0, 0, 0);
             }
@@ -156,8 +156,6 @@ namespace WindowToolLib
             {
                 ToolBarMargin = new Thickness(-350, 0, 0, -50);
             }
-            // The reported size uses Width and Height, while the clamping above uses ActualWidth
-            // and ActualHeight.
             canvasOwner.UpdateSelectionRegion(new Rect(left, top, Width, Height));
         }
 
