@@ -162,13 +162,14 @@ public class FileManager
     //获得目录下所有文件名及后缀，包含子目录
     public static List<string> GetAllFileSubPathsFromDirectory(string path, string originalPath = null)
     {
-        if (!path.EndsWith("/") || !path.EndsWith("\\"))
+        if (!path.EndsWith("/") && !path.EndsWith("\\"))
         {
             path = path + "/";
         }
         if (originalPath == null)
         {
-            originalPath = path;
+            //与子项的FullName同一写法，才能去掉前缀
+            originalPath = new DirectoryInfo(path).FullName;
         }
         List<string> list = new List<string>();
         DirectoryInfo fileInfo = new DirectoryInfo(path);
@@ -525,9 +526,9 @@ public class FileManager
 
     #region 文件写入
     /// <summary>
-    /// 创建本地文件
+    /// 创建本地文件，成功返回true
     /// </summary>
-    public static void CreatFile(byte[] bytes, string savePath)
+    public static bool CreatFile(byte[] bytes, string savePath)
     {
         try
         {
@@ -546,7 +547,9 @@ public class FileManager
         catch (Exception error)
         {
             LogHelper.Log("文件创建失败：" + savePath + ":   " + error.ToString());
+            return false;
         }
+        return true;
     }
 
     #endregion
@@ -668,6 +671,10 @@ public class FileManager
         }
 
         string destPath = FileManager.GetPresentationPath(md5);
+        if (destPath == null)
+        {
+            return null;
+        }
 
         FileManager.CreateParent(destPath);
 
