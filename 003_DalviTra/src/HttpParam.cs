@@ -346,7 +346,7 @@ public class HttpParam
     /// <returns></returns>
 	public static string PictureCatalogsRequestModel()
     {
-        return "https://teacher.example/resource/other/picture/bid" + UserInfo.User.business_id + (UserInfo.User.book_type == 1 ? "_beginone" : "") + "/data_key.json";
+        return "https://teacher.example/resource/other/picture/bid_" + UserInfo.User.business_id + (UserInfo.User.book_type == 1 ? "_beginone" : "") + "/data_key.json";
     }
 
 
