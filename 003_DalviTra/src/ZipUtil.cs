@@ -126,6 +126,7 @@ public class ZipUtil
 
         // Save without a name writes back to the file that was read.
         zipFile.Save();
+        zipFile.Dispose();
     }
 
 
@@ -237,7 +238,8 @@ public class ZipUtil
     {
         if (string.IsNullOrEmpty(rootpath))
         {
-            rootpath = path.Replace("/", "\\");
+            // The full form without a trailing separator, as the FullName of the folders below.
+            rootpath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
         }
         var di = new DirectoryInfo(path);
         var directories = di.GetDirectories();
@@ -264,14 +266,10 @@ public class ZipUtil
                     }
                     else
                     {
-                        CheckFolderFile(item2.FullName, di.Name + "/" + item.Name);
-                        temp = parentPath + "/" + item.Name + "/";
+                        CheckFolderFile(item2.FullName, parentPath + item.Name);
+                        temp = parentPath + item.Name + "/";
                     }
 
-                    if (!string.IsNullOrEmpty(parentPath))
-                    {
-                        parentPath = parentPath + "/" + di.Name + "/";
-                    }
                     pathList.Add(new CheckFile() { Path = item2.FullName, ParentPath = temp });
                 }
             }
