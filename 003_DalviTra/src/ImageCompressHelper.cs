@@ -86,15 +86,16 @@ public class ImageCompressHelper
 
     /// <summary>
     /// An existing file counts as success without re-encoding. PNG sources stay PNG, others are
-    /// written at quality 90, and the image is disposed after saving.
+    /// written at quality 90, and the image is disposed in either case.
     /// </summary>
     public static bool CompressImageTo(System.Drawing.Image image, string toPath, int maxWidthOrHeight = 1500)
     {
         if (FileManager.IsFileExist(toPath))
         {
+            image.Dispose();
             return true;
         }
-        bool ret = ImageFileCompressHelper.CompressImage(image, toPath, maxWidthOrHeight, 90, image.RawFormat == ImageFormat.Png);
+        bool ret = ImageFileCompressHelper.CompressImage(image, toPath, maxWidthOrHeight, 90, image.RawFormat.Equals(ImageFormat.Png));
         image.Dispose();
         return ret;
     }

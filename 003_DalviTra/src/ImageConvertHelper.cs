@@ -76,7 +76,9 @@ public class ImageConvertHelper
         var backgroundHandle = new Bitmap(width, height);
         Graphics backgroundGraphics;
         backgroundGraphics = Graphics.FromImage(backgroundHandle);
-        backgroundGraphics.FillRectangle(new SolidBrush(cl), new Rectangle(0, 0, width, height));
+        using (SolidBrush brush = new SolidBrush(cl))
+            backgroundGraphics.FillRectangle(brush, new Rectangle(0, 0, width, height));
+        backgroundGraphics.Dispose();
         return backgroundHandle;
     }
     /// <summary>
@@ -160,9 +162,8 @@ public class ImageConvertHelper
     public static Bitmap BytesToBitmap(byte[] bytes)
     {
         MemoryStream ss = new MemoryStream(bytes);
+        //GDI+位图要求流一直打开，不关闭内存流（它随位图一起回收），位图保留原格式RawFormat
         Bitmap bitmap = new Bitmap(ss);
-        ss.Close();
-        ss.Dispose();
         return bitmap;
     }
 
@@ -236,11 +237,16 @@ public class ImageConvertHelper
     ///  截图函数
     /// </summary>
     /// <param name="canvas"> InkCanvas对象 </param>
-    /// <returns> 返回BitmapSource对象 </returns>
+    /// <returns> 返回BitmapSource对象，没有笔迹时返回null </returns>
     public static BitmapSource ToBitmapSource(InkCanvas canvas)
     {
         // 求出Bitmap的边界.
         var strokeBounds = canvas.Strokes.GetBounds();
+        // 没有笔迹时边界为空(Rect.Empty)，无法裁剪
+        if (strokeBounds.IsEmpty)
+        {
+            return null;
+        }
 
         // 获得InkCanvas DrawingAttributes的画笔宽高像素.
         var width = canvas.DefaultDrawingAttributes.Width;

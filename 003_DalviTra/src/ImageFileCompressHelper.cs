@@ -16,7 +16,7 @@ public class ImageFileCompressHelper
     public static bool CompressImage(string sFile, string dFile, int maxWidthOrHeight, int flag)
     {
         Image iSource = Image.FromFile(sFile);
-        bool isPNG = iSource.RawFormat == ImageFormat.Png; //在转换成bitmap的时候会丢失该信息
+        bool isPNG = iSource.RawFormat.Equals(ImageFormat.Png); //在转换成bitmap的时候会丢失该信息
         return CompressImage(iSource, dFile, maxWidthOrHeight, flag, isPNG, sFile);
     }
 
