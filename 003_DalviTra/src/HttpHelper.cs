@@ -211,8 +211,10 @@ public class HttpHelper
 
     public void GetRequest(RequestModel requestModel)
         {
-        // With no body to write, the response goes straight to GetResponseString.
-        requestModel.request.BeginGetResponse(new AsyncCallback(GetResponseString), requestModel);
+        // With no body to write, the response goes straight to GetResponseString; the timeout is
+        // enforced as in ReadCallback.
+        var result = requestModel.request.BeginGetResponse(new AsyncCallback(GetResponseString), requestModel);
+        ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(TimeoutCallback), requestModel, requestModel.request.Timeout, true);
         }
 
     /// <summary>
@@ -258,8 +260,8 @@ public class HttpHelper
         }
 
     /// <summary>
-    /// Shared abort-and-fail routine for both a real timeout and an error in ReadCallback; when the
-    /// wait completes in time (timedOut false) it does nothing.
+    /// Shared abort-and-fail routine for both a real timeout (of a POST, a GET or a download) and an
+    /// error in ReadCallback; when the wait completes in time (timedOut false) it does nothing.
     /// </summary>
     private static void TimeoutCallback(object state, bool timedOut)
         {
@@ -299,7 +301,13 @@ public class HttpHelper
             catch (WebException err)
                 {
                 // A non-success HTTP status arrives as a WebException; its Response still holds
-                // the server's body, so an error envelope is parsed like a normal reply.
+                // the server's body, so a POST's error envelope is parsed like a normal reply. A GET
+                // has no envelope, so its error status goes to the catch below as a failure.
+                if (requestModel.request.Method.Equals("GET"))
+                    {
+                    err.Response?.Close();
+                    throw;
+                    }
                 myHttpWebResponse = (HttpWebResponse)err.Response;
                 }
             Stream stream = myHttpWebResponse.GetResponseStream();
@@ -545,8 +553,9 @@ public class HttpHelper
     public void ToDownloadRequest(RequestModel requestModel)
         {
         // Starts the download on the calling thread; DownloadResponseData then reads the body on
-        // the completion thread.
-        requestModel.request.BeginGetResponse(new AsyncCallback(DownloadResponseData), requestModel);
+        // the completion thread. The 10 s timeout is enforced as in ReadCallback.
+        var result = requestModel.request.BeginGetResponse(new AsyncCallback(DownloadResponseData), requestModel);
+        ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(TimeoutCallback), requestModel, requestModel.request.Timeout, true);
         }
 
     // 开始异步获取下载流
@@ -676,7 +685,7 @@ public class HttpHelper
         // counts as unreachable.
         try
             {
-            WebRequest.Create(url).GetResponse();
+            WebRequest.Create(url).GetResponse().Close();
             return true;
             }
         catch
@@ -723,7 +732,12 @@ public class HttpDownloadHelper
                     Application.Current.Dispatcher.Invoke(() => {
                         start?.Invoke(prePath);
                         });
-                    callback(sourceUrl, true);
+                    if (callback != null)
+                        {
+                        Application.Current.Dispatcher.Invoke(() => {
+                            callback(sourceUrl, true);
+                            });
+                        }
                     return;
                     }
                 }

@@ -125,7 +125,8 @@ public static class HttpRquestHelper
             {
                 // Error statuses arrive here as a WebException before Response.Code is assigned. A
                 // 404 is therefore reported with Code still RequestTimeout and the status text
-                // only in Message.
+                // only in Message. The error response is closed so its connection is released.
+                (e as WebException)?.Response?.Close();
                 Response.Message = e.Message;
                 failCallBack?.Invoke(Response);
                 LogHelper.Log(e.Message);
@@ -206,7 +207,10 @@ public static class HttpRquestHelper
                 catch (WebException ex)
                 {
                     // For an error status the response is taken from the exception, so Code shows
-                    // the server's actual status, for example 401, while Message stays empty.
+                    // the server's actual status, for example 401, while Message stays empty. With
+                    // no response (a timeout or no connection) the outer catch reports the error.
+                    if (ex.Response == null)
+                        throw;
                     using (resp = (HttpWebResponse)ex.Response)
                     {
                         Response.Code = resp.StatusCode;
