@@ -38,6 +38,83 @@ namespace DalviTra.Tests
         }
 
         [Fact]
+        public void CoursewareFolderZipsIncrementallyOntoAnExistingArchiveWithDeepFolders()
+        {
+            Write(Path.Combine("course", "data"), "new");
+            Write(Path.Combine("course", "A", "a.txt"), "a");
+            Write(Path.Combine("course", "A", "B", "C", "D", "deep.txt"), "d");
+            Write(Path.Combine("course", "A", "B", "C", "D", "E", "deeper.txt"), "e");
+            var zip = Path.Combine(Dir, "c.qj");
+            ZipUtil.Zip(zip, Write("data", "old"));
+
+            ZipUtil.ZipIncremental(zip, Path.Combine(Dir, "course") + Path.DirectorySeparatorChar);
+
+            var target = Path.Combine(Dir, "unzipped");
+            ZipUtil.Unzip(zip, target);
+            Assert.Equal(new[] { "A/B/C/D/E/deeper.txt", "A/B/C/D/deep.txt", "A/a.txt", "data" },
+                FileManager.GetAllFileSubPathsFromDirectory(target).Select(p => p.Replace('\\', '/')).OrderBy(p => p, StringComparer.Ordinal));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(target, "data")));
+        }
+
+        [Fact]
+        public void FilesOfAFolderAreListedByTheirPathsInsideIt()
+        {
+            Write("a.txt", "a");
+            Write(Path.Combine("sub", "b.txt"), "b");
+            var expected = new[] { "a.txt", Path.Combine("sub", "b.txt") };
+
+            Assert.Equal(expected, FileManager.GetAllFileSubPathsFromDirectory(Dir).OrderBy(p => p));
+            Assert.Equal(expected, FileManager.GetAllFileSubPathsFromDirectory(Dir + Path.DirectorySeparatorChar).OrderBy(p => p));
+            Assert.Equal(expected, FileManager.GetAllFileSubPathsFromDirectory(Path.Combine(Dir, "sub", "..")).OrderBy(p => p));
+        }
+
+        [Fact]
+        public void AFileIsNotCopiedIntoACoursewareWhenNoneIsOpen()
+        {
+            var editor = new PrepareVM();
+            try
+            {
+                Assert.Null(FileManager.CopyFileToPresentation(Write("a.mp3", "x")));
+            }
+            finally
+            {
+                MessengerHelper.UnRegister(editor);
+                PrepareVM.Instance = null;
+            }
+        }
+
+        static byte[] Picture(int width, int height, System.Drawing.Imaging.ImageFormat format)
+        {
+            using (var bitmap = new System.Drawing.Bitmap(width, height))
+            using (var stream = new MemoryStream())
+            {
+                bitmap.SetPixel(0, 0, System.Drawing.Color.Red);
+                bitmap.Save(stream, format);
+                return stream.ToArray();
+            }
+        }
+
+        [Fact]
+        public void DownloadedPicturesAreStoredAsJpegOrPngAndShrunk()
+        {
+            var bmp = Path.Combine(Dir, "bmp");
+            var big = Path.Combine(Dir, "big");
+            var png = Path.Combine(Dir, "png");
+
+            Assert.True(ImageCompressHelper.CompressBytesTo(Picture(40, 20, System.Drawing.Imaging.ImageFormat.Bmp), bmp, 1500));
+            Assert.True(ImageCompressHelper.CompressBytesTo(Picture(40, 20, System.Drawing.Imaging.ImageFormat.Bmp), big, 10));
+            Assert.True(ImageCompressHelper.CompressBytesTo(Picture(40, 20, System.Drawing.Imaging.ImageFormat.Png), png, 1500));
+
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(bmp).Take(2));
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(png).Take(4));
+            using (var shrunk = System.Drawing.Image.FromFile(big))
+            {
+                Assert.Equal(new[] { 10, 5 }, new[] { shrunk.Width, shrunk.Height });
+                Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, shrunk.RawFormat);
+            }
+        }
+
+        [Fact]
         public void PresentationRoundTripsThroughTheJsonLayerWithItsShapeSubtypes()
         {
             var audio = ShapeFactory.BlankShape(ShapeType.msoAudio);
@@ -75,6 +152,16 @@ namespace DalviTra.Tests
             var search = HttpParam.GetWordListByKey("apple");
             Assert.Equal("https://education.example/api/course/inner/getwordlistbykey", search["url"]);
             Assert.Equal(DataHelper.Md5("apple&SIGN_SALT_PLACEHOLDER"), search["sign"]);
+
+            UserInfo.User = new UserModel { business_id = 3, book_type = 1 };
+            try
+            {
+                Assert.Equal("https://teacher.example/resource/other/picture/bid_3_beginone/data_key.json", HttpParam.PictureCatalogsRequestModel());
+            }
+            finally
+            {
+                UserInfo.User = null;
+            }
         }
 
         [Fact]
