@@ -180,6 +180,15 @@ namespace DalviTra
                     LoadingManager.Hide();
                 }
                 PresentationGroupDbModel one = res.GetData<PresentationGroupDbModel>();
+                if (one == null)
+                {
+                    if (ifShowLoading)
+                    {
+                        LoadingManager.HideDelay("新建课件组失败，请检查网络后重试");
+                    }
+                    finish?.Invoke(false);
+                    return;
+                }
                 group.id = one.id;
                 PresentationGroupDbModel dbModel = PresentationDbCommand.QueryPresentationGroupById(group.id, -1, true);
                 if (dbModel != null && dbModel.id == group.id)
@@ -357,7 +366,7 @@ namespace DalviTra
                 List<PresentationDbModel> models2 = res.GetListData<PresentationDbModel>();
                 foreach (var model in models)
                 {
-                    int index = models2.FindIndex(p => p.sid == model.sid);
+                    int index = models2 != null ? models2.FindIndex(p => p.sid == model.sid) : -1;
                     if (index >= 0 && models2.Count > index)
                     {
                         model.version = models2[index].version;
@@ -468,7 +477,7 @@ namespace DalviTra
                 List<PresentationDbModel> models2 = res.GetListData<PresentationDbModel>();
                 foreach (var model in models)
                 {
-                    int index = models2.FindIndex(p => p.sid == model.sid);
+                    int index = models2 != null ? models2.FindIndex(p => p.sid == model.sid) : -1;
                     if (index >= 0 && models2.Count > index)
                     {
                         model.version = models2[index].version;
