@@ -207,8 +207,8 @@ namespace DalviTra
                         PresentationDbCommand.UpdatePresentaionToDb(webModel);
                         if (!model.resource_md5.Equals(webModel.resource_md5))
                         {
-                            List<PresentationResource> modelResources = new List<PresentationResource>(model.resource);
-                            List<PresentationResource> webResources = new List<PresentationResource>(webModel.resource);
+                            List<PresentationResource> modelResources = new List<PresentationResource>(model.resource ?? new List<PresentationResource>());
+                            List<PresentationResource> webResources = webModel.resource == null ? null : new List<PresentationResource>(webModel.resource);
                             if (webResources == null)
                             {
                                 webResources = new List<PresentationResource>();
