@@ -99,6 +99,10 @@ namespace DalviTra.Tests
             Assert.Equal(new object[] { "7", "第一课", 3, GlobalConfig.VersionId }, new object[] { info.sid, info.name, info.version, info.app_version });
             Assert.Equal(png, File.ReadAllBytes(Path.Combine(imported, "a.png")));
             Assert.Equal("a.png", OpenPresentationManager.Instance.GetPresentationFromPath(imported).slides.Single().shapes.Single().media);
+
+            // a package that cannot be written (here its folder is a file) is reported as a failure
+            PresentationSaveManager.ExportQjFileToZip(model, Path.Combine(qj, "第一课.qj"), (success, message) => exported = success);
+            Assert.False(exported);
         }
 
         [Fact]

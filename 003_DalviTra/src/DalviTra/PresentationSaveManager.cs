@@ -27,9 +27,15 @@ namespace DalviTra
             {
                 if (!toPath.EndsWith(".qj"))
                     toPath = toPath + ".qj";
-                ExportQjFileToZip(presentationDbModel, toPath);
-                LoadingManager.HideDelay("导出课件成功！");
-                return toPath;
+                bool exported = false;
+                ExportQjFileToZip(presentationDbModel, toPath, (result, message) => exported = result);
+                if (exported)
+                {
+                    LoadingManager.HideDelay("导出课件成功！");
+                    return toPath;
+                }
+                LoadingManager.HideDelay("导出课件失败");
+                return null;
             }
             LoadingManager.Hide();
             return null;
@@ -47,13 +53,14 @@ namespace DalviTra
                 presentationDbModel.app_version = GlobalConfig.VersionId;
                 FileManager.CreatFile(DataHelper.StringToBytes(fastJSON.JSON.ToJSON(presentationDbModel)), Path.Combine(presentationDbModel.unzip_path, "ModelInfo"));
 
+                bool zipped = true;
                 if (File.Exists(toPath))
                     ZipUtil.ZipIncremental(toPath, presentationDbModel.unzip_path);
                 else
-                    ZipUtils.ZipDirectory(presentationDbModel.unzip_path,toPath);
-                //成功
+                    zipped = ZipUtils.ZipDirectory(presentationDbModel.unzip_path,toPath);
+                //成功（压缩失败时报告失败）
                 if (message != null)
-                    message(true, null);
+                    message(zipped, zipped ? null : "课件压缩失败");
             }
             catch (Exception e)
             {
