@@ -434,6 +434,19 @@ namespace DalviTra
                             finish(true);
                         }
                     }
+                    //保存的课件文件已不在
+                    else
+                    {
+                        if (ifShowLoading)
+                        {
+                            LoadingManager.HideDelay("保存失败");
+                        }
+
+                        if (finish != null)
+                        {
+                            finish(false);
+                        }
+                    }
                     return;
                 }
             });
