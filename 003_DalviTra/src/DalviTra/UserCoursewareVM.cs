@@ -561,19 +561,20 @@ namespace DalviTra
             {
                 return;
             }
+            PresentitionItemBaseModel deleteItem = ItemList[index];
             ConfirmDialogVM.Instance.Show(this, "确认删除所选文件/文件夹吗？", (obj, res) =>
               {
                   if (obj.GetType() == this.GetType())
                   {
                       if (res)
                       {
-                          if (ItemList[index].IfGroup)
+                          if (deleteItem.IfGroup)
                           {
-                              DeletePresentationGroup(ItemList[index] as PresentationGroupDbModel);
+                              DeletePresentationGroup(deleteItem as PresentationGroupDbModel);
                           }
                           else
                           {
-                              DeletePresentation(ItemList[index] as PresentationDbModel);
+                              DeletePresentation(deleteItem as PresentationDbModel);
                           }
 
                       }
@@ -608,7 +609,7 @@ namespace DalviTra
                         {
                             AsynHelper.AsynDo(() =>
                             {
-                                PresentationDbModel newModel = CopyPresentation(ItemList[index] as PresentationDbModel);
+                                PresentationDbModel newModel = CopyPresentation(model);
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
                                 {
                                     ItemList.Insert(index, newModel);
@@ -681,7 +682,7 @@ namespace DalviTra
                     foreach (var item in ItemList)
                     {
                         item.IsSelect = false;
-                        if (item.NameText.Equals(SelectPresententionItem?.NameText))
+                        if (item == SelectPresententionItem)
                         {
                             item.IsSelect = true;
                         }
@@ -1735,6 +1736,8 @@ namespace DalviTra
             catch (Exception ex)
             {
                 Console.WriteLine($"复制课件失败:{ex}");
+                ItemList.Remove(copyModel);
+                PresentationDbCommand.DeletePresentaionFromDb(copyModel);
                 return false;
             }
             return true;
