@@ -326,6 +326,11 @@ namespace DalviTra
         /// </summary>
         public static void SendRequestData<T>(string command, T request = null) where T : RequestBaseModel
         {
+            if (request == null)
+            {
+                SendRequestData(command);
+                return;
+            }
             request.base_info.command = command;
             request.base_info.send_time_miles = TimeHelper.GetTimeStamp(true);
             var json = request.ToJsonString();
