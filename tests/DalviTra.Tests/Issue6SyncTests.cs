@@ -177,6 +177,22 @@ namespace DalviTra.Tests
         }
 
         [Fact]
+        public void RecyclingFoldersWhenOneIsNotEmptyChangesNoneOfThem()
+        {
+            var empty = new PresentationGroupDbModel { id = 7, parent_id = 5, user_id = 9, group_name = "a", update_time = 100 };
+            var full = new PresentationGroupDbModel { id = 8, parent_id = 5, user_id = 9, group_name = "b", update_time = 100 };
+            PresentationDbCommand.AddPresentationGroupToDb(empty, false, false);
+            PresentationDbCommand.AddPresentationGroupToDb(full, false, false);
+            PresentationDbCommand.AddPresentationToDb(new PresentationDbModel { sid = "in", name = "in", group_id = 8, user_id = 9, version = 2, unzip_path = "/c/in" });
+            string message = null;
+
+            CoursewareSyncManager.SyncRecycle(new List<PresentationGroupDbModel> { empty, full }, (ok, msg) => message = msg);
+
+            Assert.Equal("请先清空课件组", message);
+            Assert.Equal(new[] { 0, 0, 100, 100 }, new[] { empty.is_recycle, full.is_recycle, empty.update_time, full.update_time });
+        }
+
+        [Fact]
         public void UnsyncedCoursewareIsNotUpdatedFromTheServer()
         {
             bool? finished = null;
