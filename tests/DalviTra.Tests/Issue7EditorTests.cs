@@ -219,5 +219,19 @@ namespace DalviTra.Tests
             Assert.Equal(new[] { true, true, false, false },
                 new[] { ShapeFactory.BlankFourLineShape(), rect, line, ShapeFactory.AudioShapeFromPresentation("a.mp3") }.Select(s => s.IfTextType));
         }
+
+        [Fact]
+        public void AShapeWithoutParagraphsOrRangesTakesATextRange()
+        {
+            // an audio shape has no paragraph list; a text shape may come with an empty range list
+            var text = ShapeFactory.BlankTextShape("a");
+            text.textParagraphs[0].textRangeList.Clear();
+            foreach (var shape in new[] { ShapeFactory.AudioShapeFromPresentation("a.mp3"), text })
+            {
+                var range = new TextRange { Text = "b" };
+                shape.TextRange = range;
+                Assert.Same(range, shape.TextRange);
+            }
+        }
     }
 }

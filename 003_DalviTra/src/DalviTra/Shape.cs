@@ -46,7 +46,14 @@ namespace DalviTra
                 return null;
             }
             set {
-                textParagraphs[0].textRangeList[0] = value;
+                if (textParagraphs == null || textParagraphs.Count == 0)
+                    textParagraphs = new List<TextParagraph> { new TextParagraph() };
+                if (textParagraphs[0].textRangeList == null)
+                    textParagraphs[0].textRangeList = new List<TextRange>();
+                if (textParagraphs[0].textRangeList.Count == 0)
+                    textParagraphs[0].textRangeList.Add(value);
+                else
+                    textParagraphs[0].textRangeList[0] = value;
                 RaisePropertyChanged("TextRange");
             }
         }
