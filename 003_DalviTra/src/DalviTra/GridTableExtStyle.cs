@@ -156,6 +156,8 @@ namespace DalviTra
                 }
                 Rows.Insert(0, new TableRow());
                 Rows[0].Star = HeaderStar;
+                //原来的表头行变回普通行高
+                Rows[1].Star = 1;
                 for (int i = 0; i < Columes.Count; i++)
                 {
                     Items.Add(TableItem.DefaultTableItem(i, 0, type));

@@ -593,7 +593,6 @@ namespace DalviTra
             {            
                         if (ifTop == true)
                         {
-                            info =GridTableExtStyle.HeaderStar;
                             extStyle.InsertNewRow(0);
                         }
                         else
@@ -779,21 +778,23 @@ namespace DalviTra
                 int firstColume = 10000;
                 int lastRow = -1;
                 int firstRow = 10000;
-                string rtfContent = "";
+                //各单元格的文字各成一段接起来，合并后的单元格按自己的样式生成一份RTF
+                string textContent = "";
                 TableItem lastTopItem= null;
                 for (int i = 0; i < currentSelectList.Count; i++)
                 {
                     TableItem tableItem = currentSelectList[i];
                     extStyle.Items.Remove(tableItem);
-                    if (!string.IsNullOrEmpty(tableItem.TextRange.Rtf))
+                    string itemText = RtfHelper.RtfToString(tableItem.TextRange.Rtf);
+                    if (!string.IsNullOrEmpty(itemText))
                     {
-                        if (i == 0)
+                        if (textContent.Length == 0)
                         {
-                            rtfContent += tableItem.TextRange.Rtf;
+                            textContent += itemText;
                         }
                         else
                         {
-                            rtfContent += tableItem.TextRange.Rtf;
+                            textContent += "\n" + itemText;
                         }
 
                     }
@@ -821,7 +822,8 @@ namespace DalviTra
                 //选区左上角的单元格留下（按选中顺序找到的最小行、最小列可能不在同一个单元格）
                 lastTopItem = currentSelectList.First(item => item.RowIndex == firstRow && item.ColumeIndex == firstColume);
                 extStyle.Items.Add(lastTopItem);
-                lastTopItem.TextRange.Rtf = rtfContent;
+                lastTopItem.TextRange.Text = textContent;
+                lastTopItem.TextRange.Rtf = RtfHelper.GetRtf(lastTopItem.TextRange);
                 lastTopItem.RowSpan = lastRow - firstRow  + 1;
                 lastTopItem.ColumeSpan = lastColume - firstColume + 1;
                 SingleSelect(lastTopItem);
