@@ -230,8 +230,11 @@ namespace DalviTra
                 {
                     model.title_image_local_path = titleImageName;
                     ImageCache cache = ImageCacheHelper.GetImageCache(titleImageName, 0);
-                    model.titleImageRectHeight = cache.bitmapImage.PixelHeight;
-                    model.titleImageRectWidth = cache.bitmapImage.PixelWidth;
+                    if (cache != null)
+                    {
+                        model.titleImageRectHeight = cache.bitmapImage.PixelHeight;
+                        model.titleImageRectWidth = cache.bitmapImage.PixelWidth;
+                    }
                 }
                 //再下载题目主图
                 HttpDownloadHelper.DownloadFileToPresentation(model.content_image_url, (string contentImageName, bool ifContentDownSuccess) =>
@@ -243,7 +246,8 @@ namespace DalviTra
                         //计算彩图的宽高
                         ImageCache cache = ImageCacheHelper.GetImageCache(contentImageName, 0);
                         model.contentImageRectWidth = 1900;
-                        model.contentImageRectHeight = 1900f * cache.bitmapImage.PixelHeight / cache.bitmapImage.PixelWidth;
+                        if (cache != null)
+                            model.contentImageRectHeight = 1900f * cache.bitmapImage.PixelHeight / cache.bitmapImage.PixelWidth;
                     }
                     //设置shape虚框的宽高
                     float height =model.Height * 520 / model.contentImageRectWidth;
@@ -450,7 +454,8 @@ namespace DalviTra
             }
 
 
-            int totalDown = 2 + model.sentence_audio_url.Count;
+            //只下载、保存、播放第一个例句音频
+            int totalDown = 2 + Math.Min(1, model.sentence_audio_url.Count);
             int currentDown = 0;
             progress?.Invoke(currentDown, totalDown);
 

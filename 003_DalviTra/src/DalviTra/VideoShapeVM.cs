@@ -28,9 +28,9 @@ namespace DalviTra
                         {
                             success = FileManager.MoveFileTo(sourcePath, sourcePath + ".mp4");
                         }
-                        sourcePath += ".mp4";
                         if (success)
                         {
+                            sourcePath += ".mp4";
                             Shape.media += ".mp4";
                         }
 

@@ -50,7 +50,10 @@ namespace DalviTra
         }
         private void SentenceShapeAudioBtnEvent()
         {
-            AudioPlayer.Play(WordData.sentence_audio_url[0]);
+            if (WordData.sentence_audio_url != null && WordData.sentence_audio_url.Count > 0)
+            {
+                AudioPlayer.Play(WordData.sentence_audio_url[0]);
+            }
         }
 
         public override void OnDataLoaded()
