@@ -17,6 +17,7 @@ namespace DalviTra
         public List<ExerciseLineInfo> rightAnswerLineList;
 
         public List<ExerciseLineInfo> userAnswerLineList = new List<ExerciseLineInfo>();
+        private Grid contentGrid;
         #region init func
 
         public ExerciseCanvasView()
@@ -24,7 +25,7 @@ namespace DalviTra
             InitializeComponent();
             this.Loaded += (x, y) =>
             {
-                var grid = UIFindHelper.FindParent<Grid>(this, "ExciseContentGrid");
+                var grid = contentGrid = UIFindHelper.FindParent<Grid>(this, "ExciseContentGrid");
                 grid.AddHandler(MouseMoveEvent, new MouseEventHandler(Grid_MouseMove));
                 grid.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(Grid_MouseLeftButtonUp));
                 TempLine = new Line()
@@ -33,6 +34,13 @@ namespace DalviTra
                     Opacity = 0
                 };
                 CanvasView.Children.Add(TempLine);
+            };
+            //卸载时去掉装载时加的处理和临时线，再装载时重新加
+            this.Unloaded += (x, y) =>
+            {
+                contentGrid.RemoveHandler(MouseMoveEvent, new MouseEventHandler(Grid_MouseMove));
+                contentGrid.RemoveHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(Grid_MouseLeftButtonUp));
+                CanvasView.Children.Remove(TempLine);
             };
         }
 

@@ -300,7 +300,7 @@ namespace DalviTra
 
             if (MainWindowVM.Instance.CurrentPage == PageType.PlayPage)
             {
-                if (slide.slideAnimation != null && slide.slideAnimation.animationType != AnimationType.None)
+                if (slide != null && slide.slideAnimation != null && slide.slideAnimation.animationType != AnimationType.None)
                 {
                     Send(MsgID.DoSlideAnimation, slide.slideAnimation);
                 }
@@ -631,6 +631,11 @@ namespace DalviTra
                     //编辑界面
                     if (MainWindowVM.Instance.CurrentPage == PageType.PreparePage)
                     {
+                        //ctrl x 剪切由编辑界面处理，按键不再往下传（要在传下去之前标记，正在输入文字时除外）
+                        if (e.KeyboardDevice.Modifiers == ModifierKeys.Control && e.Key == Key.X && !(Keyboard.FocusedElement is TextBoxBase))
+                        {
+                            e.Handled = true;
+                        }
                         TimerHelper.Deley(100, delegate
                         {
                             //是当前vm，正在输入文字时只响应保存
@@ -667,7 +672,6 @@ namespace DalviTra
                                 ShapeOrSlideCopyManager.Copy(false);
                                 //执行删除操作
                                 ShapeOrSlideCopyManager.DeleteShape();
-                                e.Handled = true;
                             }
                             //ctrl v 粘贴
                             else if (e.KeyboardDevice.Modifiers == ModifierKeys.Control && e.Key == Key.V)

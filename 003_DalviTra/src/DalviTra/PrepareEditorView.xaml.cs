@@ -275,7 +275,7 @@ namespace DalviTra
                 indicator_text.Margin = new Thickness(4);
             }
 
-            PrepareEditorVM.Instance.IndicatorHeight = indicatorGrid.ActualHeight + showRect.StrokeThickness * 2 + 1;
+            PrepareEditorVM.Instance.IndicatorHeight = indicatorGrid.Height + showRect.StrokeThickness * 2 + 1;
         }
 
         private void hideIndicator()

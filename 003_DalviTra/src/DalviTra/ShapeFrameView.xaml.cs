@@ -60,6 +60,9 @@ namespace DalviTra
             InitializeComponent();
             Loaded += (a, b) =>
             {
+                //每次装载都重新注册，卸载时注销
+                MessengerHelper.Register(this, (int)MessengerType.PlayShapeAnimation, PlayAnimationEvent);
+                MessengerHelper.Register(this, (int)MessengerType.StopShapeAnimation, StopAnimationEvent);
                 parentUI = VisualTreeHelper.GetParent(this) as ContentPresenter;
                 canvasPanel = VisualTreeHelper.GetParent(parentUI) as Canvas;
                 //形状绕中心旋转
@@ -68,8 +71,6 @@ namespace DalviTra
                 parentUI.RenderTransformOrigin = new Point(0.5, 0.5);
                 parentUI.RenderTransform = rotate;
             };
-            MessengerHelper.Register(this, (int)MessengerType.PlayShapeAnimation, PlayAnimationEvent);
-            MessengerHelper.Register(this, (int)MessengerType.StopShapeAnimation, StopAnimationEvent);
             Unloaded += (a, b) => { MessengerHelper.UnRegister(this); };
         }
 
