@@ -66,7 +66,7 @@ namespace DalviTra
             base.OnDataLoaded();
             Instance = this;
             RaisePropertyChanged("BookReadingData");
-            IsShowDirectoryBtn = BookReadingData.chapters != null && BookReadingData.chapters.Count > 0;
+            IsShowDirectoryBtn = BookReadingData?.chapters != null && BookReadingData.chapters.Count > 0;
             ReadPage.LoadData();
         }
 

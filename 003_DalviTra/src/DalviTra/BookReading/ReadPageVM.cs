@@ -136,7 +136,7 @@ namespace DalviTra.BookReading
         /// <summary>
         /// 拿到当前绘本的封面数据
         /// </summary>
-        public BookReadingCoverModel CoverData { get { return CurrentBookReading.BookReadingData.cover; } }
+        public BookReadingCoverModel CoverData { get { return CurrentBookReading.BookReadingData?.cover; } }
 
         /// <summary>
         /// 拿到全部文本图片资源
@@ -513,7 +513,7 @@ namespace DalviTra.BookReading
                     CurrentPageIndex--;
                     if (IsShowCover)
                     {
-                        LoadMediaData(CoverData.audio_url);
+                        LoadMediaData(CoverData?.audio_url);
                     }
                     else
                     {
@@ -629,9 +629,9 @@ namespace DalviTra.BookReading
                     currentPlayType = TranslatePlayType.ENG;
                     if (IsTranslatePlayEng)
                     {
-                        twinkleTimer.Start();
-
                         StopAudio();
+
+                        twinkleTimer.Start();
 
                         AudioPlayer.Play(url, () =>
                         {
@@ -642,6 +642,7 @@ namespace DalviTra.BookReading
                         {
                             IsTranslatePlayEng = false;
                             IsTranslatePlayUSA = false;
+                            twinkleTimer.Stop();
                         });
                     }
                 }));
@@ -670,9 +671,9 @@ namespace DalviTra.BookReading
                      currentPlayType = TranslatePlayType.USA;
                      if (IsTranslatePlayUSA)
                      {
-                         twinkleTimer.Start();
-
                          StopAudio();
+
+                         twinkleTimer.Start();
 
                          AudioPlayer.Play(url, () =>
                          {
@@ -683,6 +684,7 @@ namespace DalviTra.BookReading
                          {
                              IsTranslatePlayEng = false;
                              IsTranslatePlayUSA = false;
+                             twinkleTimer.Stop();
                          });
                      }
                  }));
@@ -735,7 +737,7 @@ namespace DalviTra.BookReading
         private bool ChangeAudio()
         {
             audioIndex++;
-            if (audioIndex >= CurrentPageData.audio_list.Count)
+            if (IsShowCover || audioIndex >= CurrentPageData.audio_list.Count)
             {
                 audioIndex = 0;
                 return false;
@@ -762,6 +764,7 @@ namespace DalviTra.BookReading
             if (CurrentPageData?.sections == null || CurrentPageData.sections.Count == 0) { return; }
             foreach (var section in CurrentPageData.sections)
             {
+                if (section.words == null) { continue; }
                 foreach (var word in section.words)
                 {
                     word.IsReaded = false;
@@ -787,7 +790,7 @@ namespace DalviTra.BookReading
         {
             if (IsShowCover) { return; }
             var sections = CurrentPageData.sections;
-            if (sections_index == sections.Count)
+            if (sections == null || sections_index == sections.Count)
             {
                 return;
             }
@@ -955,8 +958,10 @@ namespace DalviTra.BookReading
                     var showEnglish = false;
                     foreach (var page in ReadPageList)
                     {
+                        if (page.sections == null) { continue; }
                         foreach (var section in page.sections)
                         {
+                            if (section.words == null) { continue; }
                             foreach (var word in section.words)
                             { word.IsTranslationEnabled = showEnglish; }
                         }
@@ -965,9 +970,9 @@ namespace DalviTra.BookReading
             }
 
             //加载封面
-            CoverImg = CoverData.image_url;
+            CoverImg = CoverData?.image_url;
             CurrentPageIndex = -1;
-            LoadMediaData(CoverData.audio_url);
+            LoadMediaData(CoverData?.audio_url);
 
             RaisePropertyChanged(nameof(AudioData));
             RaisePropertyChanged(nameof(CoverData));
