@@ -95,7 +95,7 @@ public static class AudioPlayer
                     _currentState = AudioPlayerState.WaitingDelayTime;
                     // The wait is the clip length times the multiplier plus 500 ms. For example, a
                     // 4000 ms clip with space 0.5 waits 2500 ms; the audio name is the same key
-                    // that Stop and Pause pass to CancelDelay.
+                    // that Stop, Pause and Continue pass to CancelDelay.
                     TimerHelper.Deley((int)(GetAudioLenght() * _endWaitSpace + 500), () =>
                     {
                         _currentState = AudioPlayerState.NoStart;
@@ -141,9 +141,9 @@ public static class AudioPlayer
                 }
                 if (_progressAction != null)
                 {
-                    // Reports the current time against the clip length, both in milliseconds, from
-                    // GetAudioLenght.
-                    _progressAction(SourceProvider.MediaPlayer.Time, GetAudioLenght());
+                    // Reports the time into the clip (from its begin time) against the clip length,
+                    // both in milliseconds, from GetAudioLenght.
+                    _progressAction(SourceProvider.MediaPlayer.Time - _beginTime, GetAudioLenght());
                 }
             }
         }), System.Windows.Threading.DispatcherPriority.Send);
@@ -293,9 +293,10 @@ public static class AudioPlayer
             }
             else if (_currentState == AudioPlayerState.WaitingDelayTime || _currentState == AudioPlayerState.WaitingDelayTimeAndPausing)
             {
-                // From either waiting state, continuing ends the wait at once and reports finish,
-                // without restarting the timer.
+                // From either waiting state, continuing ends the wait at once, cancels the timer
+                // so it cannot report finish again, and reports finish.
                 _currentState = AudioPlayerState.NoStart;
+                TimerHelper.CancelDelay(_currentAudioName);
                 _finishAction?.Invoke();
             }
             return true;
