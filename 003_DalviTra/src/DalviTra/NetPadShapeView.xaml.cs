@@ -127,6 +127,7 @@ namespace DalviTra
             }
 
             string url = GetUrl(id);
+            var lastBrowser = browser;
             try
             {
 
@@ -139,6 +140,11 @@ namespace DalviTra
 
                 if (browser == null || browser.GetBrowser() == null || browser.GetBrowser().MainFrame == null)
                 {
+                    if (browser != null)
+                    {
+                        webGrid.Children.Remove(browser);
+                        browser.Dispose();
+                    }
                     this.browser = WebBrowserHelper.CreateBrowser(url, true, null, true);
                     webGrid.Children.Add(browser);
                 }
@@ -152,7 +158,19 @@ namespace DalviTra
             {
                 LogHelper.Log("画板加载出错");
                 LogHelper.Log(err);
+                if (this.browser != null)
+                {
+                    webGrid.Children.Remove(browser);
+                    browser.Dispose();
+                }
                 this.browser = null;
+                //新建的浏览器也出错时不再重试，显示重试按钮
+                if (lastBrowser == null)
+                {
+                    txtMsg.Text = "加载失败，请检查网络后";
+                    btnRetry.Visibility = Visibility.Visible;
+                    return;
+                }
                 ShowWeb(id);
             }
         }
