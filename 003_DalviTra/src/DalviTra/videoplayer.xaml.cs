@@ -160,6 +160,8 @@ namespace DalviTra
                         ifEnd = true;
                         sourceProvider.MediaPlayer.Position = 1;
                     }
+                    sourceProvider.MediaPlayer.TimeChanged -= MediaPlayer_TimeChanged;
+                    sourceProvider.MediaPlayer.EndReached -= MediaPlayer_EndReached;
 
                     if (!IsShowDetail)
                     {
@@ -320,7 +322,7 @@ namespace DalviTra
                 isStart = false;
             }
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
-                if (sourceProvider.MediaPlayer.Audio.Volume != (int)(volumeSlider.Value * 100)) {
+                if (!ifNeedGetSnapshot && sourceProvider.MediaPlayer.Audio.Volume != (int)(volumeSlider.Value * 100)) {
                     sourceProvider.MediaPlayer.Audio.Volume = (int)(volumeSlider.Value * 100);
                 }
 
