@@ -115,7 +115,8 @@ namespace DalviTra
                                    return;
                                }
                            }
-                           //如果没有下个点读区域，设置为结束状态
+                           //如果没有下个点读区域，设置为结束状态，下次全部点读从头开始
+                           CurrentSort = -1;
                            IfReadingAll = false;
                        }
                    }, () =>
@@ -162,6 +163,10 @@ namespace DalviTra
             if(!string.IsNullOrEmpty(translateText) && IfTranslate)
             {
                 ShowTranslate(translateText);
+            }
+            else
+            {
+                HideTranslate();
             }
             if(currentValue != null)
             {
