@@ -958,13 +958,13 @@ namespace DalviTra
         {
             try
             {
-                if (SelectedNetPadIndex < 0)
+                var selectedModel = NetPadExtsList.FirstOrDefault(p => p.id == id);
+                if (selectedModel != null)
                 {
-                    var selectedModel = NetPadExtsList.FirstOrDefault(p => p.id == id);
                     SelectedNetPadIndex = NetPadExtsList.IndexOf(selectedModel);
                 }
 
-                var netPadModel = NetPadExtsList[SelectedNetPadIndex];
+                var netPadModel = selectedModel;
                 if (netPadModel != null)
                 {
                     //先把文件下载到user/presentation文件下
@@ -1075,7 +1075,7 @@ namespace DalviTra
             var model = item as NetPadCategory;
             if (model != null)
             {
-                if (model.childrens?.Count == 0)
+                if (model.childrens == null || model.childrens.Count == 0)
                 {
                     CurrentCategory = model;
                 }
