@@ -46,6 +46,7 @@ public class ImageFileCompressHelper
         // even when its size already fits.
         if (!needShink && !string.IsNullOrEmpty(sFile))
         {
+            iSource.Dispose();
             FileManager.CopyFileTo(sFile, dFile, false);
             return true;
         }
