@@ -221,6 +221,7 @@ namespace DalviTra.Tests
         [Fact]
         public void BackgroundWorkThatThrowsIsLoggedAndStillFinishes()
         {
+            FileManager.PersistentPath = Dir;
             string marker = Guid.NewGuid().ToString("N");
             var finished = new System.Threading.ManualResetEventSlim();
 
