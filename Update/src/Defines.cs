@@ -5,7 +5,7 @@ namespace Update
     /// <summary>
     /// 错误事件
     /// </summary>
-    public delegate void ErrorHanler(object sender, Exception e);
+    public delegate void ErrorHandler(object sender, Exception e);
 
     /// <summary>
     /// 操作类型

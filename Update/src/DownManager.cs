@@ -11,7 +11,7 @@ namespace Update
     {
         public event EventHandler Complete;
 
-        public event ErrorHanler Error;
+        public event ErrorHandler Error;
 
         public event ProgressChangedEventHandler ProgressChanged;
 
@@ -55,7 +55,7 @@ namespace Update
         {
             if (e.Error != null)
             {
-                Error?.Invoke(this, new Exception($"{e.UserState.ToString()}下载失败,更新失败"));
+                Error?.Invoke(this, new Exception($"{e.UserState}下载失败,更新失败"));
                 return;
             }
             if (e.UserState is List<Manager.FInfo>)
@@ -109,7 +109,7 @@ namespace Update
             ProgressChanged?.Invoke(sender, e);
         }
 
-        public void Shop()
+        public void Stop()
         {
             webClient.CancelAsync();
             if (!Directory.Exists(App.UpdateDir))
@@ -139,17 +139,17 @@ namespace Update
                 OnComplete();
                 return;
             }
-            Manager.FInfo fINfo = downList.Dequeue();
-            var tempPath = Path.Combine(App.TempDirName, fINfo.FilePath);
+            Manager.FInfo fInfo = downList.Dequeue();
+            var tempPath = Path.Combine(App.TempDirName, fInfo.FilePath);
             General.CreateParent(tempPath);
-            webClient.DownloadFileAsync(new Uri(Path.Combine(App.UriBase, fINfo.FilePath)), tempPath, fINfo.FilePath);
+            webClient.DownloadFileAsync(new Uri(Path.Combine(App.UriBase, fInfo.FilePath)), tempPath, fInfo.FilePath);
         }
 
         protected void OnComplete()
         {
             if (!CompleteCheck())
             {
-                Error?.Invoke(this, new Exception($"文件下载错误!"));
+                Error?.Invoke(this, new Exception("文件下载错误!"));
                 return;
             }
             if (Directory.Exists(App.UpdateDir))

@@ -21,14 +21,14 @@ namespace Update
         public static void CreateParent(string filename)
         {
             var dirinfo = new DirectoryInfo(filename);
-            var stake = new Stack<DirectoryInfo>();
+            var stack = new Stack<DirectoryInfo>();
             while (true)
             {
                 if (dirinfo.Parent is null) break;
-                stake.Push(dirinfo.Parent);
+                stack.Push(dirinfo.Parent);
                 dirinfo = dirinfo.Parent;
             }
-            foreach (var parent in stake)
+            foreach (var parent in stack)
             {
                 if (!parent.Exists)
                 {
@@ -65,7 +65,7 @@ namespace Update
                         case "":
                             continue;
                         default:
-                            fileInfos.Add(((FileInfo)fsystem));
+                            fileInfos.Add((FileInfo)fsystem);
                             break;
                     }
                 }

@@ -10,7 +10,7 @@ namespace Update
     {
         public event EventHandler Complete;
 
-        public event ErrorHanler Error;
+        public event ErrorHandler Error;
 
         public event ProgressChangedEventHandler ProgressChanged;
 
@@ -67,7 +67,7 @@ namespace Update
             ProgressChanged?.Invoke(sender, e);
         }
 
-        public void Shop()
+        public void Stop()
         {
         }
 
@@ -79,7 +79,7 @@ namespace Update
             switch (OperationType)
             {
                 case OperationType.Inset:
-                    var th = new System.Threading.Thread(Inset) { IsBackground = true };
+                    var th = new Thread(Inset) { IsBackground = true };
                     th.Start();
                     break;
                 case OperationType.InsetAndDown:
@@ -111,10 +111,10 @@ namespace Update
                 ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(70, null));
                 sw.WriteLine($"rd \"{App.UpdateDir}\" /s /q");
                 ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(90, null));
-                sw.WriteLine($"start \"{"DalviTra"}\" \"{Path.Combine(App.BasePath, "DalviTra.exe")}\"");
+                sw.WriteLine($"start \"DalviTra\" \"{Path.Combine(App.BasePath, "DalviTra.exe")}\"");
                 ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(100, null));
             }
-            Microsoft.VisualBasic.Interaction.Shell(Path.Combine(App.BasePath, "update.bat"), Microsoft.VisualBasic.AppWinStyle.Hide, false, 3000);
+            Microsoft.VisualBasic.Interaction.Shell(batFilePath, Microsoft.VisualBasic.AppWinStyle.Hide, false, 3000);
             Environment.Exit(0);
         }
 
