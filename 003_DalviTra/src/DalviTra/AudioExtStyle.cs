@@ -1,3 +1,8 @@
+/*
+ * Holds an audio element's playback settings. Each setter stores the value and raises a change
+ * notification named after the property, even when the value is unchanged. The defaults are half
+ * volume, one repeat, no autoplay and zero duration.
+ */
 namespace DalviTra
 {
     /// <summary>

@@ -1,3 +1,7 @@
+/*
+ * Holds a video element's playback settings, with the same notifying setters and defaults as the
+ * audio style.
+ */
 namespace DalviTra
 {
     public class VideoExtStyle : ExtensionStyle
@@ -6,6 +10,10 @@ namespace DalviTra
         private float volume = 0.5f;
         private bool autoPlay;
         private long duration;
+        /// <summary>
+        /// Snapshot starts as an empty string rather than null, so bindings reading it see no null
+        /// until a caller assigns one.
+        /// </summary>
         private string snapshot = "";
 
         public float Volume
