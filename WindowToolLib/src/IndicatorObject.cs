@@ -23,7 +23,7 @@ namespace WindowToolLib
         /// </summary>
         private MaskCanvas canvasOwner;
         public static readonly DependencyProperty CancelCommandProperty;
-        public static readonly DependencyProperty CommandProperty;
+        public static readonly DependencyProperty SaveCommandProperty;
         public static readonly DependencyProperty ToolBarMarginProperty;
         public static readonly DependencyProperty ToolBarVisibilityProperty;
         
@@ -38,9 +38,7 @@ namespace WindowToolLib
             CancelCommandProperty = DependencyProperty.Register(
                 "CancelCommand", typeof(ICommand), typeof(IndicatorObject), new PropertyMetadata());
 
-            // The registered name is "SaveCommand", matching the SaveCommand wrapper, even though
-            // the field is named CommandProperty.
-            CommandProperty = DependencyProperty.Register(
+            SaveCommandProperty = DependencyProperty.Register(
                 "SaveCommand", typeof(ICommand), typeof(IndicatorObject), new PropertyMetadata());
             // The default bottom margin of -30 applies only until the first Move call replaces it.
             ToolBarMarginProperty = DependencyProperty.Register(
@@ -70,13 +68,13 @@ namespace WindowToolLib
         /// </summary>
         public ICommand SaveCommand
         {
-            get { return (ICommand)GetValue(CommandProperty); }
-            set { this.SetValue(CommandProperty,value); }
+            get { return (ICommand)GetValue(SaveCommandProperty); }
+            set { this.SetValue(SaveCommandProperty,value); }
         }
 
 
         /// <summary>
-        /// 图像编辑面板外衣
+        /// 图像编辑面板外边距
         /// </summary>
         public Thickness ToolBarMargin
         {
