@@ -42,17 +42,17 @@ public class HttpHelper
     public static bool IfNetworkReachable()
         {
         // Receives the connection flags; it is only read when the call reports a connection.
-        int i = 0;
-        if (InternetGetConnectedState(ref i, 0))
+        int connectionFlags = 0;
+        if (InternetGetConnectedState(ref connectionFlags, 0))
             {
             // A connection counts as reachable only through the modem or LAN bit; a connection
             // reporting neither bit returns false even though the API said connected.
-            if ((i & INTERNET_CONNECTION_MODEM) != 0)
+            if ((connectionFlags & INTERNET_CONNECTION_MODEM) != 0)
                 {
                 LogHelper.Log("LocalConnectionStatus--采用调制解调器上网。");
                 return true;
                 }
-            else if ((i & INTERNET_CONNECTION_LAN) != 0)
+            else if ((connectionFlags & INTERNET_CONNECTION_LAN) != 0)
                 {
                 LogHelper.Log("LocalConnectionStatus--采用网卡上网。");
                 return true;
@@ -577,10 +577,10 @@ public class HttpHelper
                 TotalBytes = Convert.ToInt32(header[HttpResponseHeader.ContentLength]);
                 }
             MemoryStream ms = new MemoryStream();
-            byte[] temp = new byte[15240];
-            while ((ReadCount = stream.Read(temp, 0, temp.Length)) > 0)
+            byte[] buffer = new byte[15240];
+            while ((ReadCount = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                ms.Write(temp, 0, ReadCount);
+                ms.Write(buffer, 0, ReadCount);
                 BytesReceived = BytesReceived + ReadCount;
                 if (requestModel.downloadProgress != null && TotalBytes > 0)
                     {
