@@ -147,9 +147,9 @@ public class FileManager
     {
         List<string> list = new List<string>();
 
-        DirectoryInfo fileInfo = new DirectoryInfo(path);
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
 
-        var files = fileInfo.GetFiles();
+        var files = directoryInfo.GetFiles();
 
         foreach (var item in files)
         {
@@ -172,19 +172,19 @@ public class FileManager
             originalPath = new DirectoryInfo(path).FullName;
         }
         List<string> list = new List<string>();
-        DirectoryInfo fileInfo = new DirectoryInfo(path);
-        if (fileInfo.Exists)
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
+        if (directoryInfo.Exists)
         {
-            var files = fileInfo.GetFiles();
+            var files = directoryInfo.GetFiles();
 
             foreach (var item in files)
             {
                 list.Add(item.FullName.Replace(originalPath, ""));
             }
-            var dictories = fileInfo.GetDirectories();
-            foreach(var dic in dictories)
+            var subDirectories = directoryInfo.GetDirectories();
+            foreach(var subDirectory in subDirectories)
             {
-                list.AddRange(GetAllFileSubPathsFromDirectory(dic.FullName, originalPath));
+                list.AddRange(GetAllFileSubPathsFromDirectory(subDirectory.FullName, originalPath));
             }
         }
         return list;
@@ -196,9 +196,9 @@ public class FileManager
 
         List<string> list = new List<string>();
 
-        DirectoryInfo path1 = new DirectoryInfo(path);
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
 
-        var directoryList = path1.GetDirectories();
+        var directoryList = directoryInfo.GetDirectories();
 
         if (directoryList != null)
         {
