@@ -129,10 +129,10 @@ public class FileManager
 
     public static string GetFileExtName(string name,string defaultExtName="")
     {
-        int n = name.LastIndexOf('.');
-        if (n >= 0 && name.Length > n + 1 && n > name.LastIndexOf('/') && n > name.LastIndexOf("\\"))
+        int dotIndex = name.LastIndexOf('.');
+        if (dotIndex >= 0 && name.Length > dotIndex + 1 && dotIndex > name.LastIndexOf('/') && dotIndex > name.LastIndexOf("\\"))
         {
-            return name.Substring(n + 1);
+            return name.Substring(dotIndex + 1);
         }
         else
         {
@@ -632,8 +632,8 @@ public class FileManager
     {
         FileManager.CreateDirectory(dPath);
 
-        DirectoryInfo testfolder = new DirectoryInfo(sPath);
-        FileInfo[] allFileInfo = testfolder.GetFiles();
+        DirectoryInfo sourceFolder = new DirectoryInfo(sPath);
+        FileInfo[] allFileInfo = sourceFolder.GetFiles();
 
         if (allFileInfo != null && allFileInfo.Length != 0)
         {
@@ -643,7 +643,7 @@ public class FileManager
             }
         }
 
-        DirectoryInfo[] allDir = testfolder.GetDirectories();
+        DirectoryInfo[] allDir = sourceFolder.GetDirectories();
 
         if (allDir != null && allDir.Length != 0)
         {
@@ -752,9 +752,9 @@ public class FileManager
         if (deleteSelf)
         {
             try { Directory.Delete(target_dir, false); }
-            catch (Exception ignore)
+            catch (Exception error)
             {
-                LogHelper.Log("删除文件夹失败：" + target_dir + ignore.ToString());
+                LogHelper.Log("删除文件夹失败：" + target_dir + error.ToString());
             }
         }
 
