@@ -693,8 +693,7 @@ public class FileManager
         }
         var tempPath = FileManager.GetTempPath(fileName);
         var presentationPath = Path.Combine(DalviTra.PrepareVM.Instance.PresentationDbModel.unzip_path, fileName);
-        var value = FileManager.CopyFileTo(tempPath, presentationPath, ifCover);
-        return value;
+        return FileManager.CopyFileTo(tempPath, presentationPath, ifCover);
     }
 
     public static void DeleteFile(string fullPath)
