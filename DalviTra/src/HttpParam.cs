@@ -1185,10 +1185,10 @@ public class HttpParam
     /// <returns></returns>
     public static Dictionary<string, object> SubmitUserCoursewareGroupsRecycle(List<PresentationGroupDbModel> groups)
     {
-        List<Object> courseWareList = new List<Object>();
+        List<Object> folderList = new List<Object>();
         foreach (var group in groups)
         {
-            courseWareList.Add(new Dictionary<string, object>
+            folderList.Add(new Dictionary<string, object>
             {
                 { "id", group.id },
                 { "is_recycle", group.is_recycle },
@@ -1199,7 +1199,7 @@ public class HttpParam
         return new Dictionary<string, object>
         {
             { "url",  GetHttpPre(HttpUrlTypes.Education)+"ketangbao/synchronizationcourseware/updatecoursewarefolderinfo"},
-            { "folder_list", courseWareList }
+            { "folder_list", folderList }
         };
     }
 
