@@ -129,10 +129,10 @@ public class FileManager
 
     public static string GetFileExtName(string name,string defaultExtName="")
     {
-        int n = name.LastIndexOf('.');
-        if (n >= 0 && name.Length > n + 1 && n > name.LastIndexOf('/') && n > name.LastIndexOf("\\"))
+        int dotIndex = name.LastIndexOf('.');
+        if (dotIndex >= 0 && name.Length > dotIndex + 1 && dotIndex > name.LastIndexOf('/') && dotIndex > name.LastIndexOf("\\"))
         {
-            return name.Substring(n + 1);
+            return name.Substring(dotIndex + 1);
         }
         else
         {
@@ -147,9 +147,9 @@ public class FileManager
     {
         List<string> list = new List<string>();
 
-        DirectoryInfo fileInfo = new DirectoryInfo(path);
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
 
-        var files = fileInfo.GetFiles();
+        var files = directoryInfo.GetFiles();
 
         foreach (var item in files)
         {
@@ -172,19 +172,19 @@ public class FileManager
             originalPath = new DirectoryInfo(path).FullName;
         }
         List<string> list = new List<string>();
-        DirectoryInfo fileInfo = new DirectoryInfo(path);
-        if (fileInfo.Exists)
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
+        if (directoryInfo.Exists)
         {
-            var files = fileInfo.GetFiles();
+            var files = directoryInfo.GetFiles();
 
             foreach (var item in files)
             {
                 list.Add(item.FullName.Replace(originalPath, ""));
             }
-            var dictories = fileInfo.GetDirectories();
-            foreach(var dic in dictories)
+            var subDirectories = directoryInfo.GetDirectories();
+            foreach(var subDirectory in subDirectories)
             {
-                list.AddRange(GetAllFileSubPathsFromDirectory(dic.FullName, originalPath));
+                list.AddRange(GetAllFileSubPathsFromDirectory(subDirectory.FullName, originalPath));
             }
         }
         return list;
@@ -196,9 +196,9 @@ public class FileManager
 
         List<string> list = new List<string>();
 
-        DirectoryInfo path1 = new DirectoryInfo(path);
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
 
-        var directoryList = path1.GetDirectories();
+        var directoryList = directoryInfo.GetDirectories();
 
         if (directoryList != null)
         {
@@ -632,8 +632,8 @@ public class FileManager
     {
         FileManager.CreateDirectory(dPath);
 
-        DirectoryInfo testfolder = new DirectoryInfo(sPath);
-        FileInfo[] allFileInfo = testfolder.GetFiles();
+        DirectoryInfo sourceFolder = new DirectoryInfo(sPath);
+        FileInfo[] allFileInfo = sourceFolder.GetFiles();
 
         if (allFileInfo != null && allFileInfo.Length != 0)
         {
@@ -643,7 +643,7 @@ public class FileManager
             }
         }
 
-        DirectoryInfo[] allDir = testfolder.GetDirectories();
+        DirectoryInfo[] allDir = sourceFolder.GetDirectories();
 
         if (allDir != null && allDir.Length != 0)
         {
@@ -693,8 +693,7 @@ public class FileManager
         }
         var tempPath = FileManager.GetTempPath(fileName);
         var presentationPath = Path.Combine(DalviTra.PrepareVM.Instance.PresentationDbModel.unzip_path, fileName);
-        var value = FileManager.CopyFileTo(tempPath, presentationPath, ifCover);
-        return value;
+        return FileManager.CopyFileTo(tempPath, presentationPath, ifCover);
     }
 
     public static void DeleteFile(string fullPath)
@@ -752,9 +751,9 @@ public class FileManager
         if (deleteSelf)
         {
             try { Directory.Delete(target_dir, false); }
-            catch (Exception ignore)
+            catch (Exception error)
             {
-                LogHelper.Log("删除文件夹失败：" + target_dir + ignore.ToString());
+                LogHelper.Log("删除文件夹失败：" + target_dir + error.ToString());
             }
         }
 
