@@ -31,7 +31,7 @@ namespace DalviTra
             DependencyProperty.Register("Duration", typeof(long), typeof(VideoPlayer));
 
         public static readonly DependencyProperty volumeProperty =
-            DependencyProperty.Register("Volume", typeof(double), typeof(VideoPlayer), new PropertyMetadata((double)0.7));
+            DependencyProperty.Register("Volume", typeof(double), typeof(VideoPlayer), new PropertyMetadata(0.7));
 
         public static readonly DependencyProperty isAutoProperty =
             DependencyProperty.Register("IsAutoPlay", typeof(bool), typeof(VideoPlayer));
@@ -132,12 +132,12 @@ namespace DalviTra
                     }
                     else
                     {
-                        var currentAssembly = System.Windows.Forms.Application.StartupPath;
-                        var currentDirectory = new DirectoryInfo(Path.Combine(currentAssembly, @"libvlc/win-x86/"));
+                        var startupPath = System.Windows.Forms.Application.StartupPath;
+                        var libVlcDirectory = new DirectoryInfo(Path.Combine(startupPath, @"libvlc/win-x86/"));
                         sourceProvider = new Vlc.DotNet.Wpf.VlcVideoSourceProvider(Dispatcher);
 
                         //Create a new Media Player with a directory to look for the libvlc.dll
-                        sourceProvider.CreatePlayer(currentDirectory);
+                        sourceProvider.CreatePlayer(libVlcDirectory);
                     }
                 }
 
