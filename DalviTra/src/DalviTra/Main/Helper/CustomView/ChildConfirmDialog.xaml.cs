@@ -18,11 +18,11 @@ namespace DalviTra.Main.Helper.CustomView
 
         public static readonly DependencyProperty IsShowProperty = DependencyProperty.Register("IsShow", typeof(bool), typeof(ChildConfirmDialog), new PropertyMetadata(false, null, (DependencyObject d, object baseValue) =>
         {
-            if (d is ChildConfirmDialog sender && baseValue is bool flag)
+            if (d is ChildConfirmDialog dialog && baseValue is bool isShow)
             {
-                sender.Visibility = flag ? Visibility.Visible : Visibility.Collapsed;
-                sender.ResultIsOk = false;
-                return flag;
+                dialog.Visibility = isShow ? Visibility.Visible : Visibility.Collapsed;
+                dialog.ResultIsOk = false;
+                return isShow;
             }
             return false;
         }));

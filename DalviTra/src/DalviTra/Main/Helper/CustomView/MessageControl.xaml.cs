@@ -36,12 +36,12 @@ namespace DalviTra.Main.Helper.CustomView
         public static readonly DependencyProperty IsShowProperty =
             DependencyProperty.Register("IsShow", typeof(bool), typeof(MessageControl), new PropertyMetadata(false, null, (DependencyObject sender, object baseValue) =>
         {
-            if (sender is MessageControl _control && baseValue is bool flag)
+            if (sender is MessageControl control && baseValue is bool isShow)
             {
-                _control.Visibility = flag ? Visibility.Visible : Visibility.Collapsed;
-                if (flag) { _control.twinkleTimer.Start(); }
-                else { _control.twinkleTimer.Stop(); }
-                return flag;
+                control.Visibility = isShow ? Visibility.Visible : Visibility.Collapsed;
+                if (isShow) { control.twinkleTimer.Start(); }
+                else { control.twinkleTimer.Stop(); }
+                return isShow;
             }
             return false;
         }));
