@@ -138,17 +138,17 @@ namespace DalviTra.Main.Application.Play.View.TimerTools
 
         private void MiniMode_OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var p = miniMode.TranslatePoint(new Point(0, 0), canvas);
-            var p2 = unfoldMode.TranslatePoint(new Point(0, 0), canvas);
+            var miniPosition = miniMode.TranslatePoint(new Point(0, 0), canvas);
+            var unfoldPosition = unfoldMode.TranslatePoint(new Point(0, 0), canvas);
             if ((bool)e.NewValue)
             {
-                Canvas.SetLeft(miniMode, p2.X);
-                Canvas.SetTop(miniMode, p2.Y);
+                Canvas.SetLeft(miniMode, unfoldPosition.X);
+                Canvas.SetTop(miniMode, unfoldPosition.Y);
             }
             else
             {
-                Canvas.SetLeft(unfoldMode, p.X);
-                Canvas.SetTop(unfoldMode, p.Y);
+                Canvas.SetLeft(unfoldMode, miniPosition.X);
+                Canvas.SetTop(unfoldMode, miniPosition.Y);
             }
         }
 
@@ -159,7 +159,7 @@ namespace DalviTra.Main.Application.Play.View.TimerTools
 
             if (!(bool)e.NewValue)
             {
-                Grid grid = (Grid)(unfoldMode.Visibility == Visibility.Visible ? unfoldMode : miniMode);
+                Grid grid = unfoldMode.Visibility == Visibility.Visible ? unfoldMode : miniMode;
                 AlignToCenter(grid);
                 TimerHelper.Deley(500, () =>
                 {
