@@ -124,8 +124,7 @@ namespace DalviTra.BookReading
                     var datas = page.audio_list;
                     if (datas != null && 0 <= audioIndex && audioIndex < datas.Count)
                     {
-                        var current = datas[audioIndex];
-                        return current;
+                        return datas[audioIndex];
                     }
                 }
 
@@ -709,7 +708,7 @@ namespace DalviTra.BookReading
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
+        private void Word_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var word_item = (BookReadingReadPageWordModel)sender;
         }
@@ -725,7 +724,7 @@ namespace DalviTra.BookReading
                 if (section_item.words == null) { return; }
                 foreach (var word_item in section_item.words)
                 {
-                    word_item.PropertyChanged += PropertyChangedEventHandler;
+                    word_item.PropertyChanged += Word_PropertyChanged;
                 }
             }
         }
@@ -1065,10 +1064,10 @@ namespace DalviTra.BookReading
                 var resources = value.image_resource;
                 var sections = value.sections;
 
-                bool r = resources != null && resources.Count > 0;
-                bool s = sections != null && sections.Count > 0;
+                bool hasImages = resources != null && resources.Count > 0;
+                bool hasSections = sections != null && sections.Count > 0;
 
-                if (r && s)
+                if (hasImages && hasSections)
                 {
                     //图文模式
                     CurrentPageStyle = PageStyle.TextAndImage;
@@ -1076,7 +1075,7 @@ namespace DalviTra.BookReading
                 else
                 {
                     //只显示图片或者只显示文字
-                    CurrentPageStyle = s ? PageStyle.OnlyText : PageStyle.OnlyImage;
+                    CurrentPageStyle = hasSections ? PageStyle.OnlyText : PageStyle.OnlyImage;
                 }
             }
 
