@@ -803,32 +803,32 @@ namespace DalviTra
         /// <summary>
         /// 新建画板按钮的触发事件
         /// </summary>
-        private RelayCommand newAddNetPadBtn;
+        private RelayCommand newAddCommand;
         public RelayCommand NewAddCommand
         {
             get
             {
-                if (newAddNetPadBtn == null)
+                if (newAddCommand == null)
                 {
-                    newAddNetPadBtn = new RelayCommand((NewAddNetPadBtnEvent));
+                    newAddCommand = new RelayCommand((NewAddNetPadBtnEvent));
                 }
-                return newAddNetPadBtn;
+                return newAddCommand;
             }
         }
 
         /// <summary>
         /// 插入画板按钮的触发事件
         /// </summary>
-        private RelayCommand<int> insertNetPadBtn;
+        private RelayCommand<int> insertCommand;
         public RelayCommand<int> InsertCommand
         {
             get
             {
-                if (insertNetPadBtn == null)
+                if (insertCommand == null)
                 {
-                    insertNetPadBtn = new RelayCommand<int>((id) => InsertNetPadBtnEvent(id));
+                    insertCommand = new RelayCommand<int>((id) => InsertNetPadBtnEvent(id));
                 }
-                return insertNetPadBtn;
+                return insertCommand;
             }
         }
 
@@ -964,17 +964,16 @@ namespace DalviTra
                     SelectedNetPadIndex = NetPadExtsList.IndexOf(selectedModel);
                 }
 
-                var netPadModel = selectedModel;
-                if (netPadModel != null)
+                if (selectedModel != null)
                 {
                     //先把文件下载到user/presentation文件下
-                    HttpDownloadHelper.DownloadFileToPresentation(netPadModel.thumbnail_url, (name, ifSuccess) =>
+                    HttpDownloadHelper.DownloadFileToPresentation(selectedModel.thumbnail_url, (name, ifSuccess) =>
                     {
                         if (ifSuccess)
                         {
                             //因为这个服务器请求的图片地址有问题
-                            netPadModel.thumbnail_local_path = name;
-                            PrepareEditorVM.Instance.AddNewShape(ShapeFactory.GetNetPadShape(netPadModel));
+                            selectedModel.thumbnail_local_path = name;
+                            PrepareEditorVM.Instance.AddNewShape(ShapeFactory.GetNetPadShape(selectedModel));
                             IsShow = Visibility.Collapsed;
                         }
                     });
