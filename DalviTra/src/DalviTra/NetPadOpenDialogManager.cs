@@ -270,12 +270,12 @@ namespace DalviTra
             if (res)
             {
                 isUpdated = true;
-                var netPadStyle = fastJSON.JSON.ToObject<NetPadExtStyle>(info);
+                var savedStyle = fastJSON.JSON.ToObject<NetPadExtStyle>(info);
                 MessengerHelper.Send(MessengerKeys.DLG_RETURN);
-                if (netPadStyle != null && netPadStyle.id != 0)
+                if (savedStyle != null && savedStyle.id != 0)
                 {
-                    NetPadStyle = CloneUtil.LightClone<NetPadExtStyle>(netPadStyle);
-                    string url = netPadStyle.thumbnail_url;
+                    NetPadStyle = CloneUtil.LightClone<NetPadExtStyle>(savedStyle);
+                    string url = savedStyle.thumbnail_url;
                     NetPadStyle.thumbnail_url = null;
                     if (IsFromShape)
                     {
