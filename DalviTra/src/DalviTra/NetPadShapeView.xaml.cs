@@ -113,8 +113,7 @@ namespace DalviTra
             {
                 return string.Empty;
             }
-            string url = HttpParam.GetLocalNetPadURL(padId, false);
-            return url;
+            return HttpParam.GetLocalNetPadURL(padId, false);
         }
         private void ShowWeb(string id)
         {
