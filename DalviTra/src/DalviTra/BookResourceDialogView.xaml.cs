@@ -35,11 +35,11 @@ namespace DalviTra
             Title.MouseMove += Title_MouseMove;
             // handledEventsToo is true because the list's own ScrollViewer marks wheel events
             // handled, which would otherwise keep this handler from ever running.
-            listcontrol.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(scrollbar_ScrollChanged), true);
+            listcontrol.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(listcontrol_MouseWheel), true);
 
         }
 
-        private void scrollbar_ScrollChanged(object sender, System.Windows.Input.MouseWheelEventArgs e)
+        private void listcontrol_MouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
             // This assumes the first visual child of the ListBox template is a Decorator wrapping
             // the ScrollViewer, so it only works after the template is applied.
