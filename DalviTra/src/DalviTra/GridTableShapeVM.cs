@@ -20,11 +20,11 @@ namespace DalviTra
         public GridTableShapeVM()
         {
             Register(new List<ushort>() { 
-                (ushort)MessageID.TableColumDragChange,
-                (ushort)MessageID.TableRowDragChange,
-                (ushort)MessageID.TableMutiSelect,
-                (ushort)MessageID.TableSingleSelect,
-                (ushort)MessageID.KeyDown,
+                MessageID.TableColumDragChange,
+                MessageID.TableRowDragChange,
+                MessageID.TableMutiSelect,
+                MessageID.TableSingleSelect,
+                MessageID.KeyDown,
             });
         }
 
@@ -40,7 +40,7 @@ namespace DalviTra
                 return;
             }
             base.ProcessEvent(msg);
-            if (msg.msgId == (ushort)MessageID.TableColumDragChange)   //上边框
+            if (msg.msgId == MessageID.TableColumDragChange)   //上边框
             {
                 double[] changeData = msg.data as double[];
                 if (Shape.id == changeData[0])
@@ -48,7 +48,7 @@ namespace DalviTra
                     ColumeLineDragChange((int)changeData[1], changeData[2], changeData[3]);    
                 }
             }
-            else if (msg.msgId == (ushort)MessageID.TableRowDragChange)  //左边框
+            else if (msg.msgId == MessageID.TableRowDragChange)  //左边框
             {
                 double[] changeData = msg.data as double[];
                 if (Shape.id == changeData[0])
@@ -56,7 +56,7 @@ namespace DalviTra
                     RowLineDragChange((int)changeData[1], changeData[2], changeData[3]);   
                 }
             }
-            else if (msg.msgId == (ushort)MessageID.TableMutiSelect)
+            else if (msg.msgId == MessageID.TableMutiSelect)
             {
                 object[] shapeData = msg.data as object[];
                 if (Shape.id == (int)shapeData[0])
@@ -67,7 +67,7 @@ namespace DalviTra
 
                 }
             }
-            else if (msg.msgId == (ushort)MessageID.TableSingleSelect)
+            else if (msg.msgId == MessageID.TableSingleSelect)
             {
                 object[] shapeData = msg.data as object[];
                 if (Shape.id == (int)shapeData[0])
@@ -78,7 +78,7 @@ namespace DalviTra
                 }
             }
 
-            else if (msg.msgId == (ushort)MessageID.KeyDown)
+            else if (msg.msgId == MessageID.KeyDown)
             {
                 if (MainWindowVM.Instance.CurrentPage != PageType.PreparePage)
                 {
@@ -93,14 +93,14 @@ namespace DalviTra
                     return;
                 }
                 KeyEventArgs keyArgs = msg.data as KeyEventArgs;
-                ModifierKeys key1 = keyArgs.KeyboardDevice.Modifiers;
+                ModifierKeys modifiers = keyArgs.KeyboardDevice.Modifiers;
                 Key key = keyArgs.Key;
                 //只选中一个单元格、正在里面输入文字时，按键（Tab 外）编辑文字；选中多个单元格时按键作用于整个选区
                 if (currentSelectList.Count == 1 && Keyboard.FocusedElement is DalviTraRichTextBox && key != Key.Tab)
                 {
                     return;
                 }
-                if ( key1== ModifierKeys.None)
+                if ( modifiers== ModifierKeys.None)
                 {
                     if (key == Key.Return)  //回车,进入编辑状态
                     {
@@ -139,7 +139,7 @@ namespace DalviTra
                         msg.active = false;
                     }
                 }
-                else if (key1 == ModifierKeys.Control)
+                else if (modifiers == ModifierKeys.Control)
                 {
                     if (key == Key.C)
                     {
