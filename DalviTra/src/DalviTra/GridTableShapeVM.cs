@@ -644,28 +644,28 @@ namespace DalviTra
             }
             else
             {
-                int firstIndex = -1;
-                int lastIndex = 10000;
+                int lastIndex = -1;
+                int firstIndex = 10000;
                 foreach (var item in currentSelectList)
                 {
-                    if (firstIndex < item.ColumeIndex + item.ColumeSpan - 1)
+                    if (lastIndex < item.ColumeIndex + item.ColumeSpan - 1)
                     {
-                        firstIndex = item.ColumeIndex + item.ColumeSpan - 1;
+                        lastIndex = item.ColumeIndex + item.ColumeSpan - 1;
                     }
-                    if (lastIndex > item.ColumeIndex)
+                    if (firstIndex > item.ColumeIndex)
                     {
-                        lastIndex = item.ColumeIndex;
+                        firstIndex = item.ColumeIndex;
                     }
                 }   
            
            
                if(ifLeft)
                {
-                   extStyle.InsertNewColume(lastIndex);
+                   extStyle.InsertNewColume(firstIndex);
                }
                else
                {
-                   extStyle.InsertNewColume(firstIndex + 1);
+                   extStyle.InsertNewColume(lastIndex + 1);
                }
             }
         
@@ -676,20 +676,20 @@ namespace DalviTra
             ClearUnusedSelectItem();
             if (currentSelectList.Count > 0)
             {
-                int firstIndex = -1;
-                int lastIndex = 10000;
+                int lastIndex = -1;
+                int firstIndex = 10000;
                 foreach (var item in currentSelectList)
                 {
-                    if (firstIndex < item.RowIndex + item.RowSpan - 1)
+                    if (lastIndex < item.RowIndex + item.RowSpan - 1)
                     {
-                        firstIndex = item.RowIndex + item.RowSpan - 1;
+                        lastIndex = item.RowIndex + item.RowSpan - 1;
                     }
-                    if (lastIndex > item.RowIndex)
+                    if (firstIndex > item.RowIndex)
                     {
-                        lastIndex = item.RowIndex;
+                        firstIndex = item.RowIndex;
                     }
                 }
-                if (lastIndex == 0 && firstIndex == extStyle.Rows.Count - 1)  //表格不可以为空，不删除任何东西
+                if (firstIndex == 0 && lastIndex == extStyle.Rows.Count - 1)  //表格不可以为空，不删除任何东西
                 {
                     return;
                 }
@@ -698,13 +698,13 @@ namespace DalviTra
                 for (int i = 0; i < extStyle.Rows.Count; i++)
                 {
                     zong += extStyle.Rows[i].Star;
-                    if (i >= lastIndex && i <= firstIndex)
+                    if (i >= firstIndex && i <= lastIndex)
                     {
                         cha += extStyle.Rows[i].Star;
                     }
                 }
                 Shape.shapeStyle.Height *= (zong - cha) / zong;
-                for (int i = firstIndex; i >= lastIndex; i--)
+                for (int i = lastIndex; i >= firstIndex; i--)
                 {
                     extStyle.DeleteRow(i);
                 }
@@ -720,24 +720,24 @@ namespace DalviTra
             ClearUnusedSelectItem();
             if (currentSelectList.Count > 0)
             {
-                int firstIndex = -1;
-                int lastIndex = 10000;
+                int lastIndex = -1;
+                int firstIndex = 10000;
                 foreach (var item in currentSelectList)
                 {
-                    if (firstIndex < item.ColumeIndex + item.ColumeSpan - 1)
+                    if (lastIndex < item.ColumeIndex + item.ColumeSpan - 1)
                     {
-                        firstIndex = item.ColumeIndex + item.ColumeSpan - 1;
+                        lastIndex = item.ColumeIndex + item.ColumeSpan - 1;
                     }
-                    if (lastIndex > item.ColumeIndex)
+                    if (firstIndex > item.ColumeIndex)
                     {
-                        lastIndex = item.ColumeIndex;
+                        firstIndex = item.ColumeIndex;
                     }
                 }
-                if (lastIndex == 0 && firstIndex == extStyle.Columes.Count - 1)  //表格不可以为空，不删除任何东西
+                if (firstIndex == 0 && lastIndex == extStyle.Columes.Count - 1)  //表格不可以为空，不删除任何东西
                 {
                     return;
                 }
-                for (int i = firstIndex; i >= lastIndex; i--)
+                for (int i = lastIndex; i >= firstIndex; i--)
                 {
                     extStyle.DeleteColume(i);
                 }
