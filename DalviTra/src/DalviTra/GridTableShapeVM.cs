@@ -494,12 +494,12 @@ namespace DalviTra
                 }
                 foreach (var item in extStyle.Items)
                 {
-                    foreach (var current in copyItemList)
+                    foreach (var copiedItem in copyItemList)
                     {
-                        if (item.RowIndex - currentTopItem.RowIndex == current.RowIndex - copyTopItem.RowIndex
-                            && item.ColumeIndex - currentTopItem.ColumeIndex == current.ColumeIndex - copyTopItem.ColumeIndex)
+                        if (item.RowIndex - currentTopItem.RowIndex == copiedItem.RowIndex - copyTopItem.RowIndex
+                            && item.ColumeIndex - currentTopItem.ColumeIndex == copiedItem.ColumeIndex - copyTopItem.ColumeIndex)
                         {
-                            item.TextRange.Rtf = current.TextRange.Rtf;
+                            item.TextRange.Rtf = copiedItem.TextRange.Rtf;
                             break;
                         }
                     }
@@ -588,7 +588,7 @@ namespace DalviTra
             {
                 totalStar += extStyle.Rows[i].Star;
             }
-            double info = 1;
+            double newRowStar = 1;
             if (currentSelectList.Count == 0)
             {            
                         if (ifTop == true)
@@ -624,7 +624,7 @@ namespace DalviTra
                             extStyle.InsertNewRow(lastIndex + 1);
                         }
                     }
-            Shape.shapeStyle.Height *= (totalStar + info) / totalStar;
+            Shape.shapeStyle.Height *= (totalStar + newRowStar) / totalStar;
             
         }
 
@@ -693,17 +693,17 @@ namespace DalviTra
                 {
                     return;
                 }
-                double cha = 0;
-                double zong = 0;
+                double deletedStar = 0;
+                double totalStar = 0;
                 for (int i = 0; i < extStyle.Rows.Count; i++)
                 {
-                    zong += extStyle.Rows[i].Star;
+                    totalStar += extStyle.Rows[i].Star;
                     if (i >= firstIndex && i <= lastIndex)
                     {
-                        cha += extStyle.Rows[i].Star;
+                        deletedStar += extStyle.Rows[i].Star;
                     }
                 }
-                Shape.shapeStyle.Height *= (zong - cha) / zong;
+                Shape.shapeStyle.Height *= (totalStar - deletedStar) / totalStar;
                 for (int i = lastIndex; i >= firstIndex; i--)
                 {
                     extStyle.DeleteRow(i);
@@ -780,7 +780,7 @@ namespace DalviTra
                 int firstRow = 10000;
                 //各单元格的文字各成一段接起来，合并后的单元格按自己的样式生成一份RTF
                 string textContent = "";
-                TableItem lastTopItem= null;
+                TableItem topLeftItem= null;
                 for (int i = 0; i < currentSelectList.Count; i++)
                 {
                     TableItem tableItem = currentSelectList[i];
@@ -805,7 +805,7 @@ namespace DalviTra
                     if (firstColume > tableItem.ColumeIndex)
                     {
                         firstColume = tableItem.ColumeIndex;
-                        lastTopItem = tableItem;
+                        topLeftItem = tableItem;
                     }
                     if (lastRow < tableItem.RowIndex + tableItem.RowSpan - 1)
                     {
@@ -814,19 +814,19 @@ namespace DalviTra
                     if (firstRow > tableItem.RowIndex)
                     {
                         firstRow = tableItem.RowIndex;
-                        lastTopItem = tableItem;
+                        topLeftItem = tableItem;
                     }
 
 
                 }
                 //选区左上角的单元格留下（按选中顺序找到的最小行、最小列可能不在同一个单元格）
-                lastTopItem = currentSelectList.First(item => item.RowIndex == firstRow && item.ColumeIndex == firstColume);
-                extStyle.Items.Add(lastTopItem);
-                lastTopItem.TextRange.Text = textContent;
-                lastTopItem.TextRange.Rtf = RtfHelper.GetRtf(lastTopItem.TextRange);
-                lastTopItem.RowSpan = lastRow - firstRow  + 1;
-                lastTopItem.ColumeSpan = lastColume - firstColume + 1;
-                SingleSelect(lastTopItem);
+                topLeftItem = currentSelectList.First(item => item.RowIndex == firstRow && item.ColumeIndex == firstColume);
+                extStyle.Items.Add(topLeftItem);
+                topLeftItem.TextRange.Text = textContent;
+                topLeftItem.TextRange.Rtf = RtfHelper.GetRtf(topLeftItem.TextRange);
+                topLeftItem.RowSpan = lastRow - firstRow  + 1;
+                topLeftItem.ColumeSpan = lastColume - firstColume + 1;
+                SingleSelect(topLeftItem);
             }
 
         }
@@ -838,24 +838,24 @@ namespace DalviTra
             ClearUnusedSelectItem();
             if (ifCanUnMerge)
             {
-                TableItem lastTopItem = currentSelectList[0];
+                TableItem topLeftItem = currentSelectList[0];
                 TableItem lastItem = null;
-                for (int i = 0; i < lastTopItem.ColumeSpan; i++)
+                for (int i = 0; i < topLeftItem.ColumeSpan; i++)
                 {
-                    for (int j = 0; j < lastTopItem.RowSpan; j++)
+                    for (int j = 0; j < topLeftItem.RowSpan; j++)
                     {
                         if (i == 0 && j == 0)
                         {
                             continue;
                         }
-                        TableItem item = TableItem.DefaultTableItem(lastTopItem.ColumeIndex+i,lastTopItem.RowIndex+j,extStyle.Type);
+                        TableItem item = TableItem.DefaultTableItem(topLeftItem.ColumeIndex+i,topLeftItem.RowIndex+j,extStyle.Type);
                         extStyle.Items.Add(item);
                         lastItem = item;
                     }
                 }
-                lastTopItem.ColumeSpan = 1;
-                lastTopItem.RowSpan = 1;
-                MutiSelect(lastTopItem, lastItem);    
+                topLeftItem.ColumeSpan = 1;
+                topLeftItem.RowSpan = 1;
+                MutiSelect(topLeftItem, lastItem);    
 
             }
         }
@@ -937,18 +937,18 @@ namespace DalviTra
 
         public void ClearUnusedSelectItem()
         {
-            List<TableItem> tempArray = new List<TableItem>();
+            List<TableItem> unusedItems = new List<TableItem>();
             foreach(var item in currentSelectList)
             {
                 if(!extStyle.Items.Contains(item))
                 {
-                    tempArray.Add(item);
+                    unusedItems.Add(item);
                 }else if(item.SelectState == 0)
                 {
-                    tempArray.Add(item);
+                    unusedItems.Add(item);
                 }
             }
-            foreach(var item in tempArray)
+            foreach(var item in unusedItems)
             {
                 currentSelectList.Remove(item);
             }
