@@ -104,8 +104,8 @@ namespace DalviTra
                 bool present = false;
                 List<ExerciseLineInfo> willDelLines = new List<ExerciseLineInfo>();
                 //if there's already an same item inside
-                foreach (ExerciseLineInfo item2 in userAnswerLineList)
-                    if (item2.start == startPoint && item2.end == endPoint)
+                foreach (ExerciseLineInfo userLine in userAnswerLineList)
+                    if (userLine.start == startPoint && userLine.end == endPoint)
                     {
                         present = true;
                         break;
@@ -113,9 +113,9 @@ namespace DalviTra
                     else
                     {
                         if (!IfMutipleLines)
-                            if (item2.start == startPoint || item2.end == startPoint || item2.start == endPoint || item2.end == endPoint)
+                            if (userLine.start == startPoint || userLine.end == startPoint || userLine.start == endPoint || userLine.end == endPoint)
                             {
-                                willDelLines.Add(item2);
+                                willDelLines.Add(userLine);
                             }
                     }
 
@@ -169,22 +169,22 @@ namespace DalviTra
                     {
                         if (!string.IsNullOrEmpty(item.RightAnswer))
                         {
-                            string[] stringArr = item.RightAnswer.Split(',');
+                            string[] answerTags = item.RightAnswer.Split(',');
                             string index = item.Tag as string;
-                            foreach (string str in stringArr)
+                            foreach (string answerTag in answerTags)
                             {
-                                if (!presentMatch.Contains(index + "," + str) && !presentMatch.Contains(str + "," + index))
+                                if (!presentMatch.Contains(index + "," + answerTag) && !presentMatch.Contains(answerTag + "," + index))
                                 {
-                                    foreach (ExerciseLineItemView item2 in pointsItems)
+                                    foreach (ExerciseLineItemView answerItem in pointsItems)
                                     {
-                                        if (item2.Tag.Equals(str))
+                                        if (answerItem.Tag.Equals(answerTag))
                                         {
                                             Line line = new Line()
                                             {
                                                 X1 = item.LinePoint.X,
                                                 Y1 = item.LinePoint.Y,
-                                                X2 = item2.LinePoint.X,
-                                                Y2 = item2.LinePoint.Y,
+                                                X2 = answerItem.LinePoint.X,
+                                                Y2 = answerItem.LinePoint.Y,
                                                 Stroke = item.LineBrushColor,
                                                 StrokeThickness = 10
                                             };
@@ -192,9 +192,9 @@ namespace DalviTra
                                             ExerciseLineInfo info = new ExerciseLineInfo();
                                             info.line = line;
                                             info.start = item;
-                                            info.end = item2;
+                                            info.end = answerItem;
                                             rightAnswerLineList.Add(info);
-                                            presentMatch.Add(index + "," + str);
+                                            presentMatch.Add(index + "," + answerTag);
                                             break;
                                         }
                                     }
@@ -205,17 +205,17 @@ namespace DalviTra
                 }
 
                 //let useranswer hide , and right answer Show
-                foreach (ExerciseLineInfo line in userAnswerLineList)
+                foreach (ExerciseLineInfo lineInfo in userAnswerLineList)
                 {
-                    line.line.Opacity = 0;
-                    line.start.IfLined = false;
-                    line.end.IfLined = false;
+                    lineInfo.line.Opacity = 0;
+                    lineInfo.start.IfLined = false;
+                    lineInfo.end.IfLined = false;
                 }
-                foreach (ExerciseLineInfo line in rightAnswerLineList)
+                foreach (ExerciseLineInfo lineInfo in rightAnswerLineList)
                 {
-                    line.line.Opacity = 1;
-                    line.start.IfLined = true;
-                    line.end.IfLined = true;
+                    lineInfo.line.Opacity = 1;
+                    lineInfo.start.IfLined = true;
+                    lineInfo.end.IfLined = true;
                 }
             }
         }
@@ -226,17 +226,17 @@ namespace DalviTra
             {
                 IfShowingAnswer = false;
                 if(rightAnswerLineList!=null)
-                foreach (ExerciseLineInfo line in rightAnswerLineList)
+                foreach (ExerciseLineInfo lineInfo in rightAnswerLineList)
                 {
-                    line.line.Opacity = 0;
-                    line.start.IfLined = false;
-                    line.end.IfLined = false;
+                    lineInfo.line.Opacity = 0;
+                    lineInfo.start.IfLined = false;
+                    lineInfo.end.IfLined = false;
                 }
-                foreach (ExerciseLineInfo line in userAnswerLineList)
+                foreach (ExerciseLineInfo lineInfo in userAnswerLineList)
                 {
-                    line.line.Opacity = 1;
-                    line.start.IfLined = true;
-                    line.end.IfLined = true;
+                    lineInfo.line.Opacity = 1;
+                    lineInfo.start.IfLined = true;
+                    lineInfo.end.IfLined = true;
                 }
             }
         }
@@ -249,20 +249,20 @@ namespace DalviTra
             {
                 if (rightAnswerLineList != null)
                 {
-                    foreach (ExerciseLineInfo line in rightAnswerLineList)
+                    foreach (ExerciseLineInfo lineInfo in rightAnswerLineList)
                     {
-                        line.start.IfLined = false;
-                        line.end.IfLined = false;
-                        CanvasView.Children.Remove(line.line);
+                        lineInfo.start.IfLined = false;
+                        lineInfo.end.IfLined = false;
+                        CanvasView.Children.Remove(lineInfo.line);
                     }
                     rightAnswerLineList = null;
                 }
 
-                foreach (ExerciseLineInfo line in userAnswerLineList)
+                foreach (ExerciseLineInfo lineInfo in userAnswerLineList)
                 {
-                    line.start.IfLined = false;
-                    line.end.IfLined = false;
-                    CanvasView.Children.Remove(line.line);
+                    lineInfo.start.IfLined = false;
+                    lineInfo.end.IfLined = false;
+                    CanvasView.Children.Remove(lineInfo.line);
                 }
                 userAnswerLineList.Clear();
             }

@@ -97,8 +97,8 @@ namespace DalviTra
                 bool present = false;
                 List<ExerciseQLineInfo> willDelLines = new List<ExerciseQLineInfo>();
                 //if there's already an same item inside
-                foreach (ExerciseQLineInfo item2 in userAnswerLineList)
-                    if (item2.start == startPoint && item2.end == endPoint)
+                foreach (ExerciseQLineInfo userLine in userAnswerLineList)
+                    if (userLine.start == startPoint && userLine.end == endPoint)
                     {
                         present = true;
                         break;
@@ -106,8 +106,8 @@ namespace DalviTra
                     else
                     {
                         if (!IfMutipleLines)
-                            if (item2.start == startPoint || item2.end == startPoint || item2.start == endPoint || item2.end == endPoint)
-                                willDelLines.Add(item2);
+                            if (userLine.start == startPoint || userLine.end == startPoint || userLine.start == endPoint || userLine.end == endPoint)
+                                willDelLines.Add(userLine);
                     }
 
                 if (!present)
@@ -160,22 +160,22 @@ namespace DalviTra
                     {
                         if (!string.IsNullOrEmpty(item.RightAnswer))
                         {
-                            string[] stringArr = item.RightAnswer.Split(',');
+                            string[] answerTags = item.RightAnswer.Split(',');
                             int index = (int)item.Tag;
-                            foreach (string str in stringArr)
+                            foreach (string answerTag in answerTags)
                             {
-                                if (!presentMatch.Contains(index + "," + str) && !presentMatch.Contains(str + "," + index))
+                                if (!presentMatch.Contains(index + "," + answerTag) && !presentMatch.Contains(answerTag + "," + index))
                                 {
-                                    foreach (ExerciseQLineItemView item2 in pointsItems)
+                                    foreach (ExerciseQLineItemView answerItem in pointsItems)
                                     {
-                                        if (item2.Tag.ToString() == str)
+                                        if (answerItem.Tag.ToString() == answerTag)
                                         {
                                             Line line = new Line()
                                             {
                                                 X1 = item.LinePoint.X,
                                                 Y1 = item.LinePoint.Y,
-                                                X2 = item2.LinePoint.X,
-                                                Y2 = item2.LinePoint.Y,
+                                                X2 = answerItem.LinePoint.X,
+                                                Y2 = answerItem.LinePoint.Y,
                                                 Stroke = item.LineBrushColor,
                                                 StrokeThickness = 4
                                             };
@@ -183,9 +183,9 @@ namespace DalviTra
                                             ExerciseQLineInfo info = new ExerciseQLineInfo();
                                             info.line = line;
                                             info.start = item;
-                                            info.end = item2;
+                                            info.end = answerItem;
                                             rightAnswerLineList.Add(info);
-                                            presentMatch.Add(index + "," + str);
+                                            presentMatch.Add(index + "," + answerTag);
                                             break;
                                         }
                                     }
@@ -196,17 +196,17 @@ namespace DalviTra
                 }
 
                 //let useranswer hide , and right answer Show
-                foreach (ExerciseQLineInfo line in userAnswerLineList)
+                foreach (ExerciseQLineInfo lineInfo in userAnswerLineList)
                 {
-                    line.line.Opacity = 0;
-                    line.start.IfLined = false;
-                    line.end.IfLined = false;
+                    lineInfo.line.Opacity = 0;
+                    lineInfo.start.IfLined = false;
+                    lineInfo.end.IfLined = false;
                 }
-                foreach (ExerciseQLineInfo line in rightAnswerLineList)
+                foreach (ExerciseQLineInfo lineInfo in rightAnswerLineList)
                 {
-                    line.line.Opacity = 1;
-                    line.start.IfLined = true;
-                    line.end.IfLined = true;
+                    lineInfo.line.Opacity = 1;
+                    lineInfo.start.IfLined = true;
+                    lineInfo.end.IfLined = true;
                 }
             }
         }
@@ -217,17 +217,17 @@ namespace DalviTra
             {
                 IfShowingAnswer = false;
                 if (rightAnswerLineList != null)
-                    foreach (ExerciseQLineInfo line in rightAnswerLineList)
+                    foreach (ExerciseQLineInfo lineInfo in rightAnswerLineList)
                     {
-                        line.line.Opacity = 0;
-                        line.start.IfLined = false;
-                        line.end.IfLined = false;
+                        lineInfo.line.Opacity = 0;
+                        lineInfo.start.IfLined = false;
+                        lineInfo.end.IfLined = false;
                     }
-                foreach (ExerciseQLineInfo line in userAnswerLineList)
+                foreach (ExerciseQLineInfo lineInfo in userAnswerLineList)
                 {
-                    line.line.Opacity = 1;
-                    line.start.IfLined = true;
-                    line.end.IfLined = true;
+                    lineInfo.line.Opacity = 1;
+                    lineInfo.start.IfLined = true;
+                    lineInfo.end.IfLined = true;
                 }
             }
         }
@@ -239,20 +239,20 @@ namespace DalviTra
             {
                 if (rightAnswerLineList != null)
                 {
-                    foreach (ExerciseQLineInfo line in rightAnswerLineList)
+                    foreach (ExerciseQLineInfo lineInfo in rightAnswerLineList)
                     {
-                        line.start.IfLined = false;
-                        line.end.IfLined = false;
-                        CanvasView.Children.Remove(line.line);
+                        lineInfo.start.IfLined = false;
+                        lineInfo.end.IfLined = false;
+                        CanvasView.Children.Remove(lineInfo.line);
                     }
                     rightAnswerLineList = null;
                 }
 
-                foreach (ExerciseQLineInfo line in userAnswerLineList)
+                foreach (ExerciseQLineInfo lineInfo in userAnswerLineList)
                 {
-                    line.start.IfLined = false;
-                    line.end.IfLined = false;
-                    CanvasView.Children.Remove(line.line);
+                    lineInfo.start.IfLined = false;
+                    lineInfo.end.IfLined = false;
+                    CanvasView.Children.Remove(lineInfo.line);
                 }
                 userAnswerLineList.Clear();
             }
