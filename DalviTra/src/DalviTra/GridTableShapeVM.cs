@@ -20,11 +20,11 @@ namespace DalviTra
         public GridTableShapeVM()
         {
             Register(new List<ushort>() { 
-                (ushort)MessageID.TableColumDragChange,
-                (ushort)MessageID.TableRowDragChange,
-                (ushort)MessageID.TableMutiSelect,
-                (ushort)MessageID.TableSingleSelect,
-                (ushort)MessageID.KeyDown,
+                MessageID.TableColumDragChange,
+                MessageID.TableRowDragChange,
+                MessageID.TableMutiSelect,
+                MessageID.TableSingleSelect,
+                MessageID.KeyDown,
             });
         }
 
@@ -40,7 +40,7 @@ namespace DalviTra
                 return;
             }
             base.ProcessEvent(msg);
-            if (msg.msgId == (ushort)MessageID.TableColumDragChange)   //上边框
+            if (msg.msgId == MessageID.TableColumDragChange)   //上边框
             {
                 double[] changeData = msg.data as double[];
                 if (Shape.id == changeData[0])
@@ -48,7 +48,7 @@ namespace DalviTra
                     ColumeLineDragChange((int)changeData[1], changeData[2], changeData[3]);    
                 }
             }
-            else if (msg.msgId == (ushort)MessageID.TableRowDragChange)  //左边框
+            else if (msg.msgId == MessageID.TableRowDragChange)  //左边框
             {
                 double[] changeData = msg.data as double[];
                 if (Shape.id == changeData[0])
@@ -56,7 +56,7 @@ namespace DalviTra
                     RowLineDragChange((int)changeData[1], changeData[2], changeData[3]);   
                 }
             }
-            else if (msg.msgId == (ushort)MessageID.TableMutiSelect)
+            else if (msg.msgId == MessageID.TableMutiSelect)
             {
                 object[] shapeData = msg.data as object[];
                 if (Shape.id == (int)shapeData[0])
@@ -67,7 +67,7 @@ namespace DalviTra
 
                 }
             }
-            else if (msg.msgId == (ushort)MessageID.TableSingleSelect)
+            else if (msg.msgId == MessageID.TableSingleSelect)
             {
                 object[] shapeData = msg.data as object[];
                 if (Shape.id == (int)shapeData[0])
@@ -78,7 +78,7 @@ namespace DalviTra
                 }
             }
 
-            else if (msg.msgId == (ushort)MessageID.KeyDown)
+            else if (msg.msgId == MessageID.KeyDown)
             {
                 if (MainWindowVM.Instance.CurrentPage != PageType.PreparePage)
                 {
@@ -93,14 +93,14 @@ namespace DalviTra
                     return;
                 }
                 KeyEventArgs keyArgs = msg.data as KeyEventArgs;
-                ModifierKeys key1 = keyArgs.KeyboardDevice.Modifiers;
+                ModifierKeys modifiers = keyArgs.KeyboardDevice.Modifiers;
                 Key key = keyArgs.Key;
                 //只选中一个单元格、正在里面输入文字时，按键（Tab 外）编辑文字；选中多个单元格时按键作用于整个选区
                 if (currentSelectList.Count == 1 && Keyboard.FocusedElement is DalviTraRichTextBox && key != Key.Tab)
                 {
                     return;
                 }
-                if ( key1== ModifierKeys.None)
+                if ( modifiers== ModifierKeys.None)
                 {
                     if (key == Key.Return)  //回车,进入编辑状态
                     {
@@ -139,7 +139,7 @@ namespace DalviTra
                         msg.active = false;
                     }
                 }
-                else if (key1 == ModifierKeys.Control)
+                else if (modifiers == ModifierKeys.Control)
                 {
                     if (key == Key.C)
                     {
@@ -494,12 +494,12 @@ namespace DalviTra
                 }
                 foreach (var item in extStyle.Items)
                 {
-                    foreach (var current in copyItemList)
+                    foreach (var copiedItem in copyItemList)
                     {
-                        if (item.RowIndex - currentTopItem.RowIndex == current.RowIndex - copyTopItem.RowIndex
-                            && item.ColumeIndex - currentTopItem.ColumeIndex == current.ColumeIndex - copyTopItem.ColumeIndex)
+                        if (item.RowIndex - currentTopItem.RowIndex == copiedItem.RowIndex - copyTopItem.RowIndex
+                            && item.ColumeIndex - currentTopItem.ColumeIndex == copiedItem.ColumeIndex - copyTopItem.ColumeIndex)
                         {
-                            item.TextRange.Rtf = current.TextRange.Rtf;
+                            item.TextRange.Rtf = copiedItem.TextRange.Rtf;
                             break;
                         }
                     }
@@ -588,7 +588,7 @@ namespace DalviTra
             {
                 totalStar += extStyle.Rows[i].Star;
             }
-            double info = 1;
+            double newRowStar = 1;
             if (currentSelectList.Count == 0)
             {            
                         if (ifTop == true)
@@ -624,7 +624,7 @@ namespace DalviTra
                             extStyle.InsertNewRow(lastIndex + 1);
                         }
                     }
-            Shape.shapeStyle.Height *= (totalStar + info) / totalStar;
+            Shape.shapeStyle.Height *= (totalStar + newRowStar) / totalStar;
             
         }
 
@@ -644,28 +644,28 @@ namespace DalviTra
             }
             else
             {
-                int firstIndex = -1;
-                int lastIndex = 10000;
+                int lastIndex = -1;
+                int firstIndex = 10000;
                 foreach (var item in currentSelectList)
                 {
-                    if (firstIndex < item.ColumeIndex + item.ColumeSpan - 1)
+                    if (lastIndex < item.ColumeIndex + item.ColumeSpan - 1)
                     {
-                        firstIndex = item.ColumeIndex + item.ColumeSpan - 1;
+                        lastIndex = item.ColumeIndex + item.ColumeSpan - 1;
                     }
-                    if (lastIndex > item.ColumeIndex)
+                    if (firstIndex > item.ColumeIndex)
                     {
-                        lastIndex = item.ColumeIndex;
+                        firstIndex = item.ColumeIndex;
                     }
                 }   
            
            
                if(ifLeft)
                {
-                   extStyle.InsertNewColume(lastIndex);
+                   extStyle.InsertNewColume(firstIndex);
                }
                else
                {
-                   extStyle.InsertNewColume(firstIndex + 1);
+                   extStyle.InsertNewColume(lastIndex + 1);
                }
             }
         
@@ -676,35 +676,35 @@ namespace DalviTra
             ClearUnusedSelectItem();
             if (currentSelectList.Count > 0)
             {
-                int firstIndex = -1;
-                int lastIndex = 10000;
+                int lastIndex = -1;
+                int firstIndex = 10000;
                 foreach (var item in currentSelectList)
                 {
-                    if (firstIndex < item.RowIndex + item.RowSpan - 1)
+                    if (lastIndex < item.RowIndex + item.RowSpan - 1)
                     {
-                        firstIndex = item.RowIndex + item.RowSpan - 1;
+                        lastIndex = item.RowIndex + item.RowSpan - 1;
                     }
-                    if (lastIndex > item.RowIndex)
+                    if (firstIndex > item.RowIndex)
                     {
-                        lastIndex = item.RowIndex;
+                        firstIndex = item.RowIndex;
                     }
                 }
-                if (lastIndex == 0 && firstIndex == extStyle.Rows.Count - 1)  //表格不可以为空，不删除任何东西
+                if (firstIndex == 0 && lastIndex == extStyle.Rows.Count - 1)  //表格不可以为空，不删除任何东西
                 {
                     return;
                 }
-                double cha = 0;
-                double zong = 0;
+                double deletedStar = 0;
+                double totalStar = 0;
                 for (int i = 0; i < extStyle.Rows.Count; i++)
                 {
-                    zong += extStyle.Rows[i].Star;
-                    if (i >= lastIndex && i <= firstIndex)
+                    totalStar += extStyle.Rows[i].Star;
+                    if (i >= firstIndex && i <= lastIndex)
                     {
-                        cha += extStyle.Rows[i].Star;
+                        deletedStar += extStyle.Rows[i].Star;
                     }
                 }
-                Shape.shapeStyle.Height *= (zong - cha) / zong;
-                for (int i = firstIndex; i >= lastIndex; i--)
+                Shape.shapeStyle.Height *= (totalStar - deletedStar) / totalStar;
+                for (int i = lastIndex; i >= firstIndex; i--)
                 {
                     extStyle.DeleteRow(i);
                 }
@@ -720,24 +720,24 @@ namespace DalviTra
             ClearUnusedSelectItem();
             if (currentSelectList.Count > 0)
             {
-                int firstIndex = -1;
-                int lastIndex = 10000;
+                int lastIndex = -1;
+                int firstIndex = 10000;
                 foreach (var item in currentSelectList)
                 {
-                    if (firstIndex < item.ColumeIndex + item.ColumeSpan - 1)
+                    if (lastIndex < item.ColumeIndex + item.ColumeSpan - 1)
                     {
-                        firstIndex = item.ColumeIndex + item.ColumeSpan - 1;
+                        lastIndex = item.ColumeIndex + item.ColumeSpan - 1;
                     }
-                    if (lastIndex > item.ColumeIndex)
+                    if (firstIndex > item.ColumeIndex)
                     {
-                        lastIndex = item.ColumeIndex;
+                        firstIndex = item.ColumeIndex;
                     }
                 }
-                if (lastIndex == 0 && firstIndex == extStyle.Columes.Count - 1)  //表格不可以为空，不删除任何东西
+                if (firstIndex == 0 && lastIndex == extStyle.Columes.Count - 1)  //表格不可以为空，不删除任何东西
                 {
                     return;
                 }
-                for (int i = firstIndex; i >= lastIndex; i--)
+                for (int i = lastIndex; i >= firstIndex; i--)
                 {
                     extStyle.DeleteColume(i);
                 }
@@ -780,7 +780,7 @@ namespace DalviTra
                 int firstRow = 10000;
                 //各单元格的文字各成一段接起来，合并后的单元格按自己的样式生成一份RTF
                 string textContent = "";
-                TableItem lastTopItem= null;
+                TableItem topLeftItem= null;
                 for (int i = 0; i < currentSelectList.Count; i++)
                 {
                     TableItem tableItem = currentSelectList[i];
@@ -805,7 +805,7 @@ namespace DalviTra
                     if (firstColume > tableItem.ColumeIndex)
                     {
                         firstColume = tableItem.ColumeIndex;
-                        lastTopItem = tableItem;
+                        topLeftItem = tableItem;
                     }
                     if (lastRow < tableItem.RowIndex + tableItem.RowSpan - 1)
                     {
@@ -814,19 +814,19 @@ namespace DalviTra
                     if (firstRow > tableItem.RowIndex)
                     {
                         firstRow = tableItem.RowIndex;
-                        lastTopItem = tableItem;
+                        topLeftItem = tableItem;
                     }
 
 
                 }
                 //选区左上角的单元格留下（按选中顺序找到的最小行、最小列可能不在同一个单元格）
-                lastTopItem = currentSelectList.First(item => item.RowIndex == firstRow && item.ColumeIndex == firstColume);
-                extStyle.Items.Add(lastTopItem);
-                lastTopItem.TextRange.Text = textContent;
-                lastTopItem.TextRange.Rtf = RtfHelper.GetRtf(lastTopItem.TextRange);
-                lastTopItem.RowSpan = lastRow - firstRow  + 1;
-                lastTopItem.ColumeSpan = lastColume - firstColume + 1;
-                SingleSelect(lastTopItem);
+                topLeftItem = currentSelectList.First(item => item.RowIndex == firstRow && item.ColumeIndex == firstColume);
+                extStyle.Items.Add(topLeftItem);
+                topLeftItem.TextRange.Text = textContent;
+                topLeftItem.TextRange.Rtf = RtfHelper.GetRtf(topLeftItem.TextRange);
+                topLeftItem.RowSpan = lastRow - firstRow  + 1;
+                topLeftItem.ColumeSpan = lastColume - firstColume + 1;
+                SingleSelect(topLeftItem);
             }
 
         }
@@ -838,24 +838,24 @@ namespace DalviTra
             ClearUnusedSelectItem();
             if (ifCanUnMerge)
             {
-                TableItem lastTopItem = currentSelectList[0];
+                TableItem topLeftItem = currentSelectList[0];
                 TableItem lastItem = null;
-                for (int i = 0; i < lastTopItem.ColumeSpan; i++)
+                for (int i = 0; i < topLeftItem.ColumeSpan; i++)
                 {
-                    for (int j = 0; j < lastTopItem.RowSpan; j++)
+                    for (int j = 0; j < topLeftItem.RowSpan; j++)
                     {
                         if (i == 0 && j == 0)
                         {
                             continue;
                         }
-                        TableItem item = TableItem.DefaultTableItem(lastTopItem.ColumeIndex+i,lastTopItem.RowIndex+j,extStyle.Type);
+                        TableItem item = TableItem.DefaultTableItem(topLeftItem.ColumeIndex+i,topLeftItem.RowIndex+j,extStyle.Type);
                         extStyle.Items.Add(item);
                         lastItem = item;
                     }
                 }
-                lastTopItem.ColumeSpan = 1;
-                lastTopItem.RowSpan = 1;
-                MutiSelect(lastTopItem, lastItem);    
+                topLeftItem.ColumeSpan = 1;
+                topLeftItem.RowSpan = 1;
+                MutiSelect(topLeftItem, lastItem);    
 
             }
         }
@@ -937,18 +937,18 @@ namespace DalviTra
 
         public void ClearUnusedSelectItem()
         {
-            List<TableItem> tempArray = new List<TableItem>();
+            List<TableItem> unusedItems = new List<TableItem>();
             foreach(var item in currentSelectList)
             {
                 if(!extStyle.Items.Contains(item))
                 {
-                    tempArray.Add(item);
+                    unusedItems.Add(item);
                 }else if(item.SelectState == 0)
                 {
-                    tempArray.Add(item);
+                    unusedItems.Add(item);
                 }
             }
-            foreach(var item in tempArray)
+            foreach(var item in unusedItems)
             {
                 currentSelectList.Remove(item);
             }
