@@ -179,8 +179,8 @@ namespace DalviTra
                 {
                     LoadingManager.Hide();
                 }
-                PresentationGroupDbModel one = res.GetData<PresentationGroupDbModel>();
-                if (one == null)
+                PresentationGroupDbModel serverGroup = res.GetData<PresentationGroupDbModel>();
+                if (serverGroup == null)
                 {
                     if (ifShowLoading)
                     {
@@ -189,7 +189,7 @@ namespace DalviTra
                     finish?.Invoke(false);
                     return;
                 }
-                group.id = one.id;
+                group.id = serverGroup.id;
                 PresentationGroupDbModel dbModel = PresentationDbCommand.QueryPresentationGroupById(group.id, -1, true);
                 if (dbModel != null && dbModel.id == group.id)
                 {
@@ -251,23 +251,23 @@ namespace DalviTra
                     model.version = 1;
                     HttpHelper.Post(HttpParam.SubmitUserCoursewareAdd(model), (str, res) =>
                     {
-                        PresentationDbModel temp = res.GetData<PresentationDbModel>();
-                        if (temp != null)
+                        PresentationDbModel serverModel = res.GetData<PresentationDbModel>();
+                        if (serverModel != null)
                         {
-                            model.version = temp.version;
+                            model.version = serverModel.version;
                             model.is_synchro = 1;
 
                             model.RaisePropertyChanged(nameof(model.IsNeedSync));
                             model.RaisePropertyChanged(nameof(model.is_recycle));
 
-                            if (model.sid.Equals(temp.sid))
+                            if (model.sid.Equals(serverModel.sid))
                             {
                                 PresentationDbCommand.UpdatePresentaionToDb(model, false, false);
                             }
                             else
                             {
                                 PresentationDbCommand.DeletePresentaionFromDb(model);
-                                model.sid = temp.sid;
+                                model.sid = serverModel.sid;
                                 PresentationDbModel dbModel = PresentationDbCommand.QueryPresentationById(model.sid, -1, true);
                                 if (dbModel != null && dbModel.sid == model.sid)
                                 {
@@ -363,13 +363,13 @@ namespace DalviTra
             }
             HttpHelper.Post(HttpParam.SubmitUserCoursewaresMove(models), (str, res) =>
             {
-                List<PresentationDbModel> models2 = res.GetListData<PresentationDbModel>();
+                List<PresentationDbModel> serverModels = res.GetListData<PresentationDbModel>();
                 foreach (var model in models)
                 {
-                    int index = models2 != null ? models2.FindIndex(p => p.sid == model.sid) : -1;
-                    if (index >= 0 && models2.Count > index)
+                    int index = serverModels != null ? serverModels.FindIndex(p => p.sid == model.sid) : -1;
+                    if (index >= 0 && serverModels.Count > index)
                     {
-                        model.version = models2[index].version;
+                        model.version = serverModels[index].version;
                     }
                     PresentationDbCommand.UpdatePresentaionToDb(model, false, false);
                 }
@@ -474,13 +474,13 @@ namespace DalviTra
             }
             HttpHelper.Post(HttpParam.SubmitUserCoursewaresRecycle(models), (str, res) =>
             {
-                List<PresentationDbModel> models2 = res.GetListData<PresentationDbModel>();
+                List<PresentationDbModel> serverModels = res.GetListData<PresentationDbModel>();
                 foreach (var model in models)
                 {
-                    int index = models2 != null ? models2.FindIndex(p => p.sid == model.sid) : -1;
-                    if (index >= 0 && models2.Count > index)
+                    int index = serverModels != null ? serverModels.FindIndex(p => p.sid == model.sid) : -1;
+                    if (index >= 0 && serverModels.Count > index)
                     {
-                        model.version = models2[index].version;
+                        model.version = serverModels[index].version;
                     }
                     PresentationDbCommand.UpdatePresentaionToDb(model, false, false);
                 }
@@ -575,10 +575,10 @@ namespace DalviTra
 
             HttpHelper.Post(HttpParam.SubmitUserCoursewaresNameChange(model), (str, res) =>
             {
-                List<PresentationDbModel> models2 = res.GetListData<PresentationDbModel>();
-                if (models2 != null && models2.Count > 0)
+                List<PresentationDbModel> serverModels = res.GetListData<PresentationDbModel>();
+                if (serverModels != null && serverModels.Count > 0)
                 {
-                    model.version = models2[0].version;
+                    model.version = serverModels[0].version;
                 }
 
                 PresentationDbCommand.UpdatePresentaionToDb(model, false, false);
@@ -728,11 +728,11 @@ namespace DalviTra
         {
             string name = resourceModel.name.Trim("/".ToCharArray());
             string path = Path.Combine(unzip_path, name);
-            string name2 = "";
+            string urlFileName = "";
 
             if (!string.IsNullOrEmpty(resourceModel.url))
             {
-                name2 = Path.GetFileName(resourceModel.url);//地址传进来就不需要后缀
+                urlFileName = Path.GetFileName(resourceModel.url);//地址传进来就不需要后缀
             }
 
             resourceModel.update_time = (int)TimeHelper.GetTimeStamp(true);
@@ -755,7 +755,7 @@ namespace DalviTra
                             resourceModel.url = url;
                             finish(true);
                         }
-                    }, name2);
+                    }, urlFileName);
                 }
                 else
                 {
@@ -776,7 +776,7 @@ namespace DalviTra
                         resourceModel.url = url;
                         finish(true);
                     }
-                }, name2);
+                }, urlFileName);
             }
         }
 
