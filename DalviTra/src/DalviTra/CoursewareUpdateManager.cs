@@ -34,23 +34,23 @@ namespace DalviTra
             HttpHelper.Post(HttpParam.UserCoursewareListByGroupId(groupId), (str, res) =>
             {
                 List<PresentationDbModel> courseList = null;
-                List<PresentationGroupDbModel> modelList = null;
+                List<PresentationGroupDbModel> folderList = null;
                 WebPresentationModel model = res.GetData<WebPresentationModel>();
                 if (model != null)
                 {
                     courseList = model.course_ware_list;
-                    modelList = model.folder_list;
+                    folderList = model.folder_list;
                 }
                 if (courseList == null)
                 {
                     courseList = new List<PresentationDbModel>();
                 }
-                if (modelList == null)
+                if (folderList == null)
                 {
-                    modelList = new List<PresentationGroupDbModel>();
+                    folderList = new List<PresentationGroupDbModel>();
                 }
                 SetNewCourseListToLocal(groupId, courseList);
-                SetNewFolderListToLocal(groupId, modelList);
+                SetNewFolderListToLocal(groupId, folderList);
                 finish(true);
             }, res =>
             {
@@ -68,17 +68,17 @@ namespace DalviTra
             for (int i = oldList.Count - 1; i >= 0; i--)
             {
                 PresentationDbModel webModel = null;
-                BaseModel finddModel = newCourseList.Find((p) => { return (p as PresentationDbModel).sid == (oldList[i] as PresentationDbModel).sid; });
-                if (finddModel != null && finddModel is PresentationDbModel)
+                BaseModel foundModel = newCourseList.Find((p) => { return p.sid == oldList[i].sid; });
+                if (foundModel != null && foundModel is PresentationDbModel)
                 {
-                    webModel = finddModel as PresentationDbModel;
+                    webModel = foundModel as PresentationDbModel;
                     newCourseList.Remove(webModel);
                 }
                 RefreshPresentationDbFromWeb(oldList[i], webModel);
             }
-            foreach (BaseModel model in newCourseList)
+            foreach (PresentationDbModel model in newCourseList)
             {
-                RefreshPresentationDbFromWeb(null, model as PresentationDbModel);
+                RefreshPresentationDbFromWeb(null, model);
             }
         }
 
@@ -92,17 +92,17 @@ namespace DalviTra
             for (int i = oldList.Count - 1; i >= 0; i--)
             {
                 PresentationGroupDbModel webGroup = null;
-                BaseModel finddModel = newList.Find((p) => { return (p as PresentationGroupDbModel).id == (oldList[i] as PresentationGroupDbModel).id; });
-                if (finddModel != null && finddModel is PresentationGroupDbModel)
+                BaseModel foundModel = newList.Find((p) => { return p.id == oldList[i].id; });
+                if (foundModel != null && foundModel is PresentationGroupDbModel)
                 {
-                    webGroup = finddModel as PresentationGroupDbModel;
+                    webGroup = foundModel as PresentationGroupDbModel;
                     newList.Remove(webGroup);
                 }
                 RefreshPresentationGroupDbFromWeb(oldList[i], webGroup);
             }
-            foreach (BaseModel model in newList)
+            foreach (PresentationGroupDbModel model in newList)
             {
-                RefreshPresentationGroupDbFromWeb(null, model as PresentationGroupDbModel);
+                RefreshPresentationGroupDbFromWeb(null, model);
             }
         }
 
