@@ -209,19 +209,19 @@ namespace DalviTra
             TimerHelper.Deley(50, () =>
             {
                 ItemList.Clear();
-                var list1 = PresentationDbCommand.QueryPresentationGroupByParentId(CurrentPresentationGroup.id);
-                if (list1 != null)
+                var groupList = PresentationDbCommand.QueryPresentationGroupByParentId(CurrentPresentationGroup.id);
+                if (groupList != null)
                 {
-                    foreach (var model in list1)
+                    foreach (var model in groupList)
                     {
                         ItemList.Add(model);
                     }
                 }
 
-                var list2 = PresentationDbCommand.QueryPresentationByGroupId(CurrentPresentationGroup.id);
-                if (list2 != null)
+                var presentationList = PresentationDbCommand.QueryPresentationByGroupId(CurrentPresentationGroup.id);
+                if (presentationList != null)
                 {
-                    foreach (var model in list2)
+                    foreach (var model in presentationList)
                     {
                         if (model.size == 0)
                         {
@@ -473,12 +473,12 @@ namespace DalviTra
                 return;
             }
             int groupId = ItemList[index].IfGroup ? (ItemList[index] as PresentationGroupDbModel).id : CurrentPresentationGroup.id;
-            PresentitionItemBaseModel copyItem = SelectPresententionItem;
+            PresentitionItemBaseModel moveItem = SelectPresententionItem;
             CopyOrMoveVM.Instance.Show(CopyOrMoveVM.DialogActionType.Move, (group) =>
             {
-                if (copyItem.IfGroup)
+                if (moveItem.IfGroup)
                 {
-                    var item = ItemList.FirstOrDefault(p => p is PresentationGroupDbModel && (p as PresentationGroupDbModel).id == (copyItem as PresentationGroupDbModel).id);
+                    var item = ItemList.FirstOrDefault(p => p is PresentationGroupDbModel && (p as PresentationGroupDbModel).id == (moveItem as PresentationGroupDbModel).id);
                     if (item != null)
                     {
                         MovePresentationGroup(item as PresentationGroupDbModel, group);
@@ -486,7 +486,7 @@ namespace DalviTra
                 }
                 else
                 {
-                    var item = ItemList.FirstOrDefault(p => p is PresentationDbModel && (p as PresentationDbModel).sid == (copyItem as PresentationDbModel).sid);
+                    var item = ItemList.FirstOrDefault(p => p is PresentationDbModel && (p as PresentationDbModel).sid == (moveItem as PresentationDbModel).sid);
                     if (item != null)
                     {
                         MovePresentation((item as PresentationDbModel), group);
@@ -799,10 +799,10 @@ namespace DalviTra
                                     {
                                         foreach (var model in modelList)
                                         {
-                                            var t = ItemList.FirstOrDefault(p => p is PresentationDbModel && (p as PresentationDbModel).sid == model.sid);
-                                            if (t != null)
+                                            var listItem = ItemList.FirstOrDefault(p => p is PresentationDbModel && (p as PresentationDbModel).sid == model.sid);
+                                            if (listItem != null)
                                             {
-                                                ItemList.Remove(t);
+                                                ItemList.Remove(listItem);
                                             }
                                             else
                                             {
@@ -824,10 +824,10 @@ namespace DalviTra
                                     {
                                         foreach (var groupModel in groupList)
                                         {
-                                            var t = ItemList.FirstOrDefault(p => p is PresentationGroupDbModel && (p as PresentationGroupDbModel).id == groupModel.id);
-                                            if (t != null)
+                                            var listItem = ItemList.FirstOrDefault(p => p is PresentationGroupDbModel && (p as PresentationGroupDbModel).id == groupModel.id);
+                                            if (listItem != null)
                                             {
-                                                ItemList.Remove(t);
+                                                ItemList.Remove(listItem);
                                             }
                                             else
                                             {
@@ -895,10 +895,10 @@ namespace DalviTra
                             {
                                 foreach (var model in modelList)
                                 {
-                                    var t = ItemList.FirstOrDefault(p => p is PresentationDbModel && (p as PresentationDbModel).sid == model.sid);
-                                    if (t != null)
+                                    var listItem = ItemList.FirstOrDefault(p => p is PresentationDbModel && (p as PresentationDbModel).sid == model.sid);
+                                    if (listItem != null)
                                     {
-                                        ItemList.Remove(t);
+                                        ItemList.Remove(listItem);
                                     }
                                     else
                                     {
@@ -920,10 +920,10 @@ namespace DalviTra
                             {
                                 foreach (var model in groupList)
                                 {
-                                    var t = ItemList.FirstOrDefault(p => p is PresentationGroupDbModel && (p as PresentationGroupDbModel).id == model.id);
-                                    if (t != null)
+                                    var listItem = ItemList.FirstOrDefault(p => p is PresentationGroupDbModel && (p as PresentationGroupDbModel).id == model.id);
+                                    if (listItem != null)
                                     {
-                                        ItemList.Remove(t);
+                                        ItemList.Remove(listItem);
                                     }
                                     else
                                     {
@@ -1460,27 +1460,27 @@ namespace DalviTra
         {
             try
             {
-                List<PresentationDbModel> dbList2 = ItemList.Where(p => !p.IfGroup).Select(p=>p as PresentationDbModel).ToList();
-                List<PresentationGroupDbModel> dbList = ItemList.Where(p => p.IfGroup).Select(p => p as PresentationGroupDbModel).ToList();
+                List<PresentationDbModel> presentationList = ItemList.Where(p => !p.IfGroup).Select(p=>p as PresentationDbModel).ToList();
+                List<PresentationGroupDbModel> groupList = ItemList.Where(p => p.IfGroup).Select(p => p as PresentationGroupDbModel).ToList();
 
                 if (ColumHeaderList[currentHeaderIndex].OrderMode == SortEnum.ASC)
                 {   
                     if (currentHeaderIndex == 0)
                     {
                         // 按照文件名字排序
-                        dbList2 = dbList2.OrderBy(p => p.NameText).ToList();
-                        dbList = dbList?.OrderBy(p => p.NameText).ToList();
+                        presentationList = presentationList.OrderBy(p => p.NameText).ToList();
+                        groupList = groupList?.OrderBy(p => p.NameText).ToList();
                     }
                     else if (currentHeaderIndex == 1)
                     {
                         // 按照更新时间排序
-                        dbList2 = dbList2.OrderBy(p => p.update_time).ToList();
-                        dbList = dbList?.OrderBy(p => p.update_time).ToList();
+                        presentationList = presentationList.OrderBy(p => p.update_time).ToList();
+                        groupList = groupList?.OrderBy(p => p.update_time).ToList();
                     }
                     else if (currentHeaderIndex == 2)
                     {
                         // 按照文件大小排序
-                        dbList2 = dbList2.OrderBy(p => p.size).ToList();
+                        presentationList = presentationList.OrderBy(p => p.size).ToList();
                     }
                 }
                 else
@@ -1488,24 +1488,24 @@ namespace DalviTra
                     if (currentHeaderIndex == 0)
                     {
                         // 按照文件名字排序
-                        dbList2 = dbList2?.OrderByDescending(p => p.NameText).ToList();
-                        dbList = dbList?.OrderByDescending(p => p.NameText).ToList();
+                        presentationList = presentationList?.OrderByDescending(p => p.NameText).ToList();
+                        groupList = groupList?.OrderByDescending(p => p.NameText).ToList();
                     }
                     else if (currentHeaderIndex == 1)
                     {
                         // 按照更新时间排序
-                        dbList2 = dbList2?.OrderByDescending(p => p.update_time).ToList();
-                        dbList = dbList?.OrderByDescending(p => p.update_time).ToList();
+                        presentationList = presentationList?.OrderByDescending(p => p.update_time).ToList();
+                        groupList = groupList?.OrderByDescending(p => p.update_time).ToList();
                     }
                     else if (currentHeaderIndex == 2)
                     {
                         // 按照文件大小排序
-                        dbList2 = dbList2?.OrderByDescending(p => p.size).ToList();
+                        presentationList = presentationList?.OrderByDescending(p => p.size).ToList();
                     }
                 }
                 ItemList.Clear();
-                dbList?.ForEach(item => ItemList.Add(item));
-                dbList2?.ForEach(item => ItemList.Add(item));
+                groupList?.ForEach(item => ItemList.Add(item));
+                presentationList?.ForEach(item => ItemList.Add(item));
             }
             catch (Exception e)
             {
@@ -1531,7 +1531,7 @@ namespace DalviTra
                         }
                         tempInfoItem.IsSyncSucceed = success;
                         tempInfoItem.PlaySyncIcon = false;
-                    }, (Action)null);
+                    }, null);
                 }
             }
         }
