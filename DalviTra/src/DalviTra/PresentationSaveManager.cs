@@ -46,7 +46,7 @@ namespace DalviTra
         /// <summary>
         /// 课件压缩成zip文件
         /// </summary>
-        public static void ExportQjFileToZip(PresentationDbModel presentationDbModel,string toPath, Action<bool,string> message = null)
+        public static void ExportQjFileToZip(PresentationDbModel presentationDbModel,string toPath, Action<bool,string> finish = null)
         {
             try
             {
@@ -59,13 +59,13 @@ namespace DalviTra
                 else
                     zipped = ZipUtils.ZipDirectory(presentationDbModel.unzip_path,toPath);
                 //成功（压缩失败时报告失败）
-                if (message != null)
-                    message(zipped, zipped ? null : "课件压缩失败");
+                if (finish != null)
+                    finish(zipped, zipped ? null : "课件压缩失败");
             }
             catch (Exception e)
             {
-                if (message != null)
-                    message(false, e.Message);
+                if (finish != null)
+                    finish(false, e.Message);
             }
         }
 
