@@ -89,7 +89,7 @@ namespace DalviTra
                     //服务器存在课件并相等
                     if (model.version == serverModel.version)
                     {
-                        if (model.is_synchro == 1)
+                        if (model.is_synchro == (int)PresentationSynchroEnum.IsSync)
                         {
                             finish(true);
                         }
@@ -103,7 +103,7 @@ namespace DalviTra
                     }
                     else
                     {
-                        if (model.is_synchro == 0 )
+                        if (model.is_synchro == (int)PresentationSynchroEnum.NoSync)
                         {
                             DialogManager.Show("线上已有更新版本是否覆盖？", "覆盖", "保存为副本", "取消", (ClickResult select) =>
                             {
@@ -255,7 +255,7 @@ namespace DalviTra
                         if (serverModel != null)
                         {
                             model.version = serverModel.version;
-                            model.is_synchro = 1;
+                            model.is_synchro = (int)PresentationSynchroEnum.IsSync;
 
                             model.RaisePropertyChanged(nameof(model.IsNeedSync));
                             model.RaisePropertyChanged(nameof(model.is_recycle));
@@ -393,7 +393,7 @@ namespace DalviTra
         }
 
         //文件夹回收站
-        public static void SyncRecycle(List<PresentationGroupDbModel> groups, Action<bool, string> finish, int is_recycle = 1)
+        public static void SyncRecycle(List<PresentationGroupDbModel> groups, Action<bool, string> finish, int is_recycle = (int)RecycleEnum.Yes)
         {
             InfoCollectManager.Instance.AddEvent(EventType.SYNC_COURSEWARE, "提交文件夹移入回收站或从回收站移出(多ID)", "0");
             foreach (var group in groups)
@@ -433,7 +433,7 @@ namespace DalviTra
 
                 foreach (var group in groups)
                 {
-                    group.is_recycle = is_recycle == 1 ? 0 : 1;
+                    group.is_recycle = is_recycle == (int)RecycleEnum.Yes ? (int)RecycleEnum.No : (int)RecycleEnum.Yes;
                     group.update_time = oldTimes[groups.IndexOf(group)];
                 }
                 finish(false, err);
@@ -441,7 +441,7 @@ namespace DalviTra
         }
 
         //文件夹回收站
-        public static void SyncRecycle(PresentationGroupDbModel group, Action<bool, string> finish, int is_recycle = 1)
+        public static void SyncRecycle(PresentationGroupDbModel group, Action<bool, string> finish, int is_recycle = (int)RecycleEnum.Yes)
         {
             SyncRecycle(new List<PresentationGroupDbModel>() { group }, finish, is_recycle);
         }
@@ -449,19 +449,19 @@ namespace DalviTra
         //从文件夹回收站移除
         public static void SyncUnRecycle(List<PresentationGroupDbModel> groups, Action<bool, string> finish)
         {
-            SyncRecycle(groups, finish, 0);
+            SyncRecycle(groups, finish, (int)RecycleEnum.No);
         }
 
         //从文件夹回收站移除
         public static void SyncUnRecycle(PresentationGroupDbModel group, Action<bool, string> finish)
         {
-            SyncRecycle(group, finish, 0);
+            SyncRecycle(group, finish, (int)RecycleEnum.No);
         }
 
 
 
         //课件回收站
-        public static void SyncRecycle(List<PresentationDbModel> models, Action<bool, string> finish, int is_recycle = 1)
+        public static void SyncRecycle(List<PresentationDbModel> models, Action<bool, string> finish, int is_recycle = (int)RecycleEnum.Yes)
         {
             InfoCollectManager.Instance.AddEvent(EventType.SYNC_COURSEWARE, "提交课件移入回收站或从回收站移出(多ID)", "0");
             List<int> oldTimes = new List<int>();
@@ -491,7 +491,7 @@ namespace DalviTra
 
                 foreach (var model in models)
                 {
-                    model.is_recycle = is_recycle == 1 ? 0 : 1;
+                    model.is_recycle = is_recycle == (int)RecycleEnum.Yes ? (int)RecycleEnum.No : (int)RecycleEnum.Yes;
                     model.update_time = oldTimes[models.IndexOf(model)];
                 }
                 finish(false, err);
@@ -500,7 +500,7 @@ namespace DalviTra
 
 
         //课件回收站
-        public static void SyncRecycle(PresentationDbModel model, Action<bool, string> finish, int is_recycle = 1)
+        public static void SyncRecycle(PresentationDbModel model, Action<bool, string> finish, int is_recycle = (int)RecycleEnum.Yes)
         {
             SyncRecycle(new List<PresentationDbModel>() { model }, finish, is_recycle);
         }
@@ -509,14 +509,14 @@ namespace DalviTra
         public static void SyncUnRecycle(List<PresentationDbModel> models, Action<bool, string> finish)
         {
 
-            SyncRecycle(models, finish, 0);
+            SyncRecycle(models, finish, (int)RecycleEnum.No);
 
         }
 
         //从课件回收站移除
         public static void SyncUnRecycle(PresentationDbModel model, Action<bool, string> finish)
         {
-            SyncRecycle(model, finish, 0);
+            SyncRecycle(model, finish, (int)RecycleEnum.No);
         }
 
 
@@ -625,7 +625,7 @@ namespace DalviTra
                         if (models != null && models.Count > 0)
                         {
                             model.version = models[0].version;
-                            model.is_synchro = 1;
+                            model.is_synchro = (int)PresentationSynchroEnum.IsSync;
 
 
                             model.RaisePropertyChanged(nameof(model.IsNeedSync));

@@ -83,7 +83,7 @@ namespace DalviTra
                 {
                     presentationDbModel.size = 1;
                 }
-                presentationDbModel.is_synchro = 0;
+                presentationDbModel.is_synchro = (int)PresentationSynchroEnum.NoSync;
                 if(presentationDbModel.version <= 1)
                 {
                     presentationDbModel.version = 1;

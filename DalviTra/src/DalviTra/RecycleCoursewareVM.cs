@@ -143,7 +143,7 @@ namespace DalviTra
                 //还原操作
                 var oldGroupId = model.group_id;
                 model.group_id = group.id;
-                model.is_recycle = 0;
+                model.is_recycle = (int)RecycleEnum.No;
                 CoursewareSyncManager.SyncUnRecycle(model, (success, msg) =>
                 {
                     if (success)
@@ -157,7 +157,7 @@ namespace DalviTra
                     else
                     {
                         model.group_id = oldGroupId;
-                        model.is_recycle = 1;
+                        model.is_recycle = (int)RecycleEnum.Yes;
                         PresentationDbCommand.UpdatePresentaionToDb(model, false, false);
                         TipManager.Tips($"还原失败,{msg}");
                     }
