@@ -93,7 +93,7 @@ namespace DalviTra
                         {
                             continue;
                         }
-                        MessengerHelper.Send(66, one, null, null);
+                        MessengerHelper.Send((ushort)PrepareEvents.EditorDrop, one, null, null);
                     }
                 }
                 catch (System.Exception ex)
@@ -139,11 +139,11 @@ namespace DalviTra
                     {
                         if (i == 0)//第一个清空
                         {
-                            MessengerHelper.Send(38, newShapes[0].id, null, null);
+                            MessengerHelper.Send((ushort)PrepareEvents.SelectShape, newShapes[0].id, null, null);
                         }
                         else
                         {
-                            MessengerHelper.Send(39, newShapes[i].id, null, null);
+                            MessengerHelper.Send((ushort)PrepareEvents.MultiSelectShape, newShapes[i].id, null, null);
                         }
                     }
                     var indexs = new List<int>();
@@ -215,7 +215,7 @@ namespace DalviTra
                     PrepareEditorVM.Instance.Slide.shapes.Remove(one.Shape);
                     ShapeVMPoolManager.RecycleOneShapeVM(one);
                 }
-                MessengerHelper.Send(41, null, null, null);
+                MessengerHelper.Send((ushort)PrepareEvents.UnSelectShape, null, null, null);
             }
         }
 
