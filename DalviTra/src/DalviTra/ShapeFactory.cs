@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml.Linq;
-using TaskTask = System.Threading.Tasks.Task;
 
 
 namespace DalviTra
