@@ -324,7 +324,7 @@ namespace DalviTra
                             else
                             {
                                 QLocationModel filling = fastJSON.JSON.ToObject<QLocationModel>(area.absolute_location);
-                                int pageLocX = 0;
+                                int pageOffsetY = 0;
                                 foreach (QLocationModel page in absoluteLocation)
                                 {
                                     if (page.page_id == filling.page_id)
@@ -343,17 +343,17 @@ namespace DalviTra
                                         }
                                         if (filling.y1 < filling.y2)
                                         {
-                                            area.top = filling.y1 - pageY + pageLocX;
-                                            area.bottom = filling.y2 - pageY + pageLocX;
+                                            area.top = filling.y1 - pageY + pageOffsetY;
+                                            area.bottom = filling.y2 - pageY + pageOffsetY;
                                         }
                                         else
                                         {
-                                            area.top = filling.y2 - pageY + pageLocX;
-                                            area.bottom = filling.y1 - pageY + pageLocX;
+                                            area.top = filling.y2 - pageY + pageOffsetY;
+                                            area.bottom = filling.y1 - pageY + pageOffsetY;
                                         }
                                         break;
                                     }
-                                    pageLocX += Math.Abs(page.y2 - page.y1);
+                                    pageOffsetY += Math.Abs(page.y2 - page.y1);
                                 }
                                 if (!string.IsNullOrEmpty(area.connection_point_location))
                                 {
