@@ -60,12 +60,12 @@ namespace DalviTra
         //* SlideIndexChange,
         //* SlideBackground,
         //* SlideAnimation
-        public static void AddAction(ActionType type, object t, object n = null, object o = null, string combinetag = null)
+        public static void AddAction(ActionType type, object target, object newValue = null, object oldValue = null, string combinetag = null)
         {
-            AddAction(type, SlideListVM.Instance.CurrentIndex, t, n, o, combinetag);
+            AddAction(type, SlideListVM.Instance.CurrentIndex, target, newValue, oldValue, combinetag);
         }
 
-        public static void AddAction(ActionType type, int slideIndex, object t, object n = null, object o = null, string combinetag = null)
+        public static void AddAction(ActionType type, int slideIndex, object target, object newValue = null, object oldValue = null, string combinetag = null)
         {
             if (ActionList.Count > 0 && ActionIndex < ActionList.Count - 1)
             {
@@ -76,11 +76,11 @@ namespace DalviTra
             if (ActionList.Count > 0 && !string.IsNullOrEmpty(combinetag) && type == ActionList[ActionList.Count - 1].type
                 && combinetag == ActionList[ActionList.Count - 1].combinetag)
             {
-                ActionList[ActionList.Count - 1].newValue = n;
+                ActionList[ActionList.Count - 1].newValue = newValue;
             }
             else
             {
-                ActionList.Add(new ActionItem() { type = type, target = t, oldValue = o, newValue = n, slideIndex = slideIndex, combinetag = combinetag });
+                ActionList.Add(new ActionItem() { type = type, target = target, oldValue = oldValue, newValue = newValue, slideIndex = slideIndex, combinetag = combinetag });
                 ActionIndex++;
                 TopToolBarVM.Instance.ResetBackAndForwardButton();
             }
@@ -104,20 +104,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeCommonAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeCommonAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeCommonAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<ShapeStyle> oldValue = new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeCommonAttribute, new List<Shape> { shape }, new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeCommonAttribute, new List<Shape> { shape }, new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) }, oldValue, combineTag);
         }
 
 
@@ -139,20 +139,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeTextAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeTextAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeTextAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<TextRange> oldValue = new List<TextRange> { fastJSON.JSON.DeepCopy(shape.TextRange) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeTextAttribute, new List<Shape> { shape }, new List<TextRange> { shape.TextRange }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeTextAttribute, new List<Shape> { shape }, new List<TextRange> { shape.TextRange }, oldValue, combineTag);
         }
 
 
@@ -174,20 +174,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeExtensionAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeExtensionAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeExtensionAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<ExtensionStyle> oldValue = new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeExtensionAttribute, new List<Shape> { shape }, new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeExtensionAttribute, new List<Shape> { shape }, new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) }, oldValue, combineTag);
         }
 
 
@@ -209,20 +209,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeTotalAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeTotalAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeTotalAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<Shape> oldValue = new List<Shape> { fastJSON.JSON.DeepCopy(shape) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeTotalAttribute, new List<Shape> { shape }, new List<Shape> { fastJSON.JSON.DeepCopy(shape) }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeTotalAttribute, new List<Shape> { shape }, new List<Shape> { fastJSON.JSON.DeepCopy(shape) }, oldValue, combineTag);
         }
 
         public static void AddSlideTimelineAction(Action action)
