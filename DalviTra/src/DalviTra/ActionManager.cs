@@ -302,9 +302,9 @@ namespace DalviTra
                             }
                         case ActionType.ShapeIndexChange:
                             {
-                                List<Shape> e = item.target as List<Shape>;
+                                List<Shape> shapes = item.target as List<Shape>;
                                 List<int> oldValue = item.oldValue as List<int>;
-                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], e, oldValue, false);
+                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], shapes, oldValue, false);
                                 SlideListVM.Instance.CurrentIndex = item.slideIndex;
                                 break;
                             }
@@ -376,12 +376,12 @@ namespace DalviTra
                             }
                         case ActionType.SlideAdd:
                             {
-                                SlideItemVM si = item.target as SlideItemVM;
-                                int sitem = SlideListVM.Instance.SlideItemVMs.IndexOf(si);
-                                int sc = SlideListVM.Instance.CurrentIndex;
-                                si.Remove();
-                                if (sc >= sitem && sitem != -1)
-                                    SlideListVM.Instance.CurrentIndex = sc - 1;
+                                SlideItemVM slideItemVM = item.target as SlideItemVM;
+                                int removedIndex = SlideListVM.Instance.SlideItemVMs.IndexOf(slideItemVM);
+                                int currentIndex = SlideListVM.Instance.CurrentIndex;
+                                slideItemVM.Remove();
+                                if (currentIndex >= removedIndex && removedIndex != -1)
+                                    SlideListVM.Instance.CurrentIndex = currentIndex - 1;
                                 break;
                             }
                         case ActionType.SlideDelete:
@@ -392,22 +392,22 @@ namespace DalviTra
                             SlideListVM.Instance.DragChange((int)item.newValue, (int)item.oldValue, false);
                             break;
                         case ActionType.SlideBackground:
-                            Slide s2 = item.target as Slide;
-                            string[] info2 = item.oldValue as string[];
-                            s2.BackgroundColor = info2[0];
-                            s2.BackgroundImage = info2[1];
+                            Slide backgroundSlide = item.target as Slide;
+                            string[] background = item.oldValue as string[];
+                            backgroundSlide.BackgroundColor = background[0];
+                            backgroundSlide.BackgroundImage = background[1];
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlideAnimation:
-                            Slide s1 = item.target as Slide;
-                            s1.timeLine = item.oldValue as ObservableCollection<ZAnimation>;
+                            Slide timelineSlide = item.target as Slide;
+                            timelineSlide.timeLine = item.oldValue as ObservableCollection<ZAnimation>;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlidePageAnimation:
-                            Slide s2_ = item.target as Slide;
-                            s2_.slideAnimation = item.oldValue as ZAnimation;
+                            Slide pageAnimationSlide = item.target as Slide;
+                            pageAnimationSlide.slideAnimation = item.oldValue as ZAnimation;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
@@ -474,9 +474,9 @@ namespace DalviTra
                             }
                         case ActionType.ShapeIndexChange:
                             {
-                                List<Shape> e = item.target as List<Shape>;
+                                List<Shape> shapes = item.target as List<Shape>;
                                 List<int> newValue = item.newValue as List<int>;
-                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], e, newValue, false);
+                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], shapes, newValue, false);
                                 SlideListVM.Instance.CurrentIndex = item.slideIndex;
                                 break;
                             }
@@ -552,34 +552,34 @@ namespace DalviTra
                             break;
                         case ActionType.SlideDelete:
                             {
-                                SlideItemVM si = item.target as SlideItemVM;
-                                int sitem = SlideListVM.Instance.SlideItemVMs.IndexOf(si);
-                                int sc = SlideListVM.Instance.CurrentIndex;
-                                si.Remove();
-                                if (sc >= sitem && sitem != -1)
-                                    SlideListVM.Instance.CurrentIndex = sc - 1;
+                                SlideItemVM slideItemVM = item.target as SlideItemVM;
+                                int removedIndex = SlideListVM.Instance.SlideItemVMs.IndexOf(slideItemVM);
+                                int currentIndex = SlideListVM.Instance.CurrentIndex;
+                                slideItemVM.Remove();
+                                if (currentIndex >= removedIndex && removedIndex != -1)
+                                    SlideListVM.Instance.CurrentIndex = currentIndex - 1;
                                 break;
                             }
                         case ActionType.SlideIndexChange:
                             SlideListVM.Instance.DragChange((int)item.oldValue, (int)item.newValue, false);
                             break;
                         case ActionType.SlideBackground:
-                            Slide s2 = item.target as Slide;
-                            string[] info2 = item.newValue as string[];
-                            s2.BackgroundColor = info2[0];
-                            s2.BackgroundImage = info2[1];
+                            Slide backgroundSlide = item.target as Slide;
+                            string[] background = item.newValue as string[];
+                            backgroundSlide.BackgroundColor = background[0];
+                            backgroundSlide.BackgroundImage = background[1];
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlideAnimation:
-                            Slide s1 = item.target as Slide;
-                            s1.timeLine = item.newValue as ObservableCollection<ZAnimation>;
+                            Slide timelineSlide = item.target as Slide;
+                            timelineSlide.timeLine = item.newValue as ObservableCollection<ZAnimation>;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlidePageAnimation:
-                            Slide s2_ = item.target as Slide;
-                            s2_.slideAnimation = item.newValue as ZAnimation;
+                            Slide pageAnimationSlide = item.target as Slide;
+                            pageAnimationSlide.slideAnimation = item.newValue as ZAnimation;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
