@@ -58,17 +58,17 @@ namespace DalviTra
             var focusedElement = Keyboard.FocusedElement;
             if (focusedElement != null)
             {
-                TextBox text1;
-                if ((text1 = focusedElement as TextBox) != null)
+                TextBox textBox;
+                if ((textBox = focusedElement as TextBox) != null)
                 {
-                    if (text1.IsFocused)
+                    if (textBox.IsFocused)
                         return;
                 }
 
-                RichTextBox text2;
-                if ((text2 = focusedElement as RichTextBox) != null)
+                RichTextBox richTextBox;
+                if ((richTextBox = focusedElement as RichTextBox) != null)
                 {
-                    if (text2.IsFocused)
+                    if (richTextBox.IsFocused)
                         return;
                 }
             }
