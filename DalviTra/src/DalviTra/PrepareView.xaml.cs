@@ -105,7 +105,7 @@ namespace DalviTra
 
         #region 输入框检验
 
-        private void TextLText_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             if (CommonUtils.LimitSpecialCharacter(e.Text))
             {
