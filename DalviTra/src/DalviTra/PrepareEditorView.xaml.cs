@@ -215,7 +215,7 @@ namespace DalviTra
                 {
                     try
                     {
-                        MessengerHelper.Send(MessageType.OpenFile, (object)file);
+                        MessengerHelper.Send(MessageType.OpenFile, file);
                         if (FileManager.GetFileType(file) == FileManager.LocalFileType.PPT || FileManager.GetFileType(file) == FileManager.LocalFileType.Dalvitra)
                             break;
                     }

@@ -50,7 +50,7 @@ namespace DalviTra
 
         private void EditorBack_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            MessengerHelper.Send(MessageType.SliderSizeChangeLimit, (object)new int[] { (int)this.EditorBack.ActualWidth, (int)this.EditorBack.ActualHeight });
+            MessengerHelper.Send(MessageType.SliderSizeChangeLimit, new int[] { (int)this.EditorBack.ActualWidth, (int)this.EditorBack.ActualHeight });
         }
 
         private void EditorBack_MouseWheel(object sender, MouseWheelEventArgs e)
@@ -75,7 +75,7 @@ namespace DalviTra
 
             if (Keyboard.IsKeyDown(Key.LeftCtrl))
             {
-                MessengerHelper.Send(MessageType.GoNextPrevious, (object)(e.Delta > 0));
+                MessengerHelper.Send(MessageType.GoNextPrevious, e.Delta > 0);
                 e.Handled = true;
             }
         }
