@@ -136,7 +136,7 @@ namespace DalviTra
 
         private void TopDropEvent()
         {
-            List<ListAlertItem> dic = new List<ListAlertItem>
+            List<ListAlertItem> menuItems = new List<ListAlertItem>
             {
                 ListAlertItem.PrepareCreate,
                 ListAlertItem.PrepareImport,
@@ -146,10 +146,10 @@ namespace DalviTra
 
             if (GlobalConfig.IfCanMakeDaMei)
             {
-                dic.Add(ListAlertItem.Common("导出大美课件"));
+                menuItems.Add(ListAlertItem.Common("导出大美课件"));
             }
 
-            RightMenuManager.Show(dic, delegate (int select)
+            RightMenuManager.Show(menuItems, delegate (int select)
             {
                 //新建
                 if (select == 0)
@@ -159,9 +159,9 @@ namespace DalviTra
                     {
                         gid = UserCoursewareVM.Instance.CurrentPresentationGroup.id;
                     }
-                    var qjFilePath = PresentationDbModel.GetDefaultPresentationDbModel(gid);
+                    var newDbModel = PresentationDbModel.GetDefaultPresentationDbModel(gid);
 
-                    if (qjFilePath == null)
+                    if (newDbModel == null)
                     {
                         TipManager.Tips("当前无法新建课件");
                         return;
@@ -169,7 +169,7 @@ namespace DalviTra
 
                     PresentationSave(false, delegate (bool success)
                     {
-                        PresentationDbModel = qjFilePath;
+                        PresentationDbModel = newDbModel;
                         TipManager.Tips("新建课件成功");
                     });
                 }
