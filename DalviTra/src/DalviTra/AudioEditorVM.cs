@@ -12,21 +12,21 @@ namespace DalviTra
         {
             get
             {
-                int index = 0;
+                int repeatCount = 0;
                 for (int i = 0; i < PrepareEditorVM.Instance.SelectShapeVMs.Count; i++)
                 {
                     ShapeBaseVM vm = PrepareEditorVM.Instance.SelectShapeVMs[i];
                     if (i == 0)
                     {
-                        index = (vm.Shape.extensionStyle as AudioExtStyle).RepeatCount;
+                        repeatCount = (vm.Shape.extensionStyle as AudioExtStyle).RepeatCount;
                     }
-                    if (index != (vm.Shape.extensionStyle as AudioExtStyle).RepeatCount)
+                    if (repeatCount != (vm.Shape.extensionStyle as AudioExtStyle).RepeatCount)
                     {
-                        index = 0;
+                        repeatCount = 0;
                         break;
                     }
                 }
-                return index;
+                return repeatCount;
             }
             set
             {
