@@ -77,28 +77,28 @@ namespace DalviTra
         }
         private void MoreClickEvent(ZAnimation z)
         {
-            string res = "/DalviTra;component/Resource/Image/Common/Tool/Opacity.png";
-            string res2 = "/DalviTra;component/Resource/Image/Common/RightMenuCheckIcon.png";
+            string blankIcon = "/DalviTra;component/Resource/Image/Common/Tool/Opacity.png";
+            string checkedIcon = "/DalviTra;component/Resource/Image/Common/RightMenuCheckIcon.png";
             List<ListAlertItem> itemSource = new List<ListAlertItem>()
             {
-                 ListAlertItem.Common("点击下一页触发").ChangeIcon(res),
-                 ListAlertItem.Common("与上一个动画同时      ").ChangeIcon(res),
-                 ListAlertItem.Common("上一个动画之后").ChangeIcon(res).SetSeperate(true),
-                 ListAlertItem.Common("删除").ChangeIcon(res),
-                 ListAlertItem.Common("上移").ChangeIcon(res),
-                 ListAlertItem.Common("下移").ChangeIcon(res)
+                 ListAlertItem.Common("点击下一页触发").ChangeIcon(blankIcon),
+                 ListAlertItem.Common("与上一个动画同时      ").ChangeIcon(blankIcon),
+                 ListAlertItem.Common("上一个动画之后").ChangeIcon(blankIcon).SetSeperate(true),
+                 ListAlertItem.Common("删除").ChangeIcon(blankIcon),
+                 ListAlertItem.Common("上移").ChangeIcon(blankIcon),
+                 ListAlertItem.Common("下移").ChangeIcon(blankIcon)
             };
             if (z.animationCondition == AnimationCondition.Click)
             {
-                itemSource[0].ChangeIcon(res2);
+                itemSource[0].ChangeIcon(checkedIcon);
             }
             else if (z.animationCondition == AnimationCondition.SameLastOne)
             {
-                itemSource[1].ChangeIcon(res2);
+                itemSource[1].ChangeIcon(checkedIcon);
             }
             else if (z.animationCondition == AnimationCondition.AfterLastOne)
             {
-                itemSource[2].ChangeIcon(res2);
+                itemSource[2].ChangeIcon(checkedIcon);
             }
             System.Windows.Point p = PositionHelper.MousePoint();
             var size = PositionHelper.WindowSize();
