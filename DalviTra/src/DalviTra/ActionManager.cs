@@ -60,12 +60,12 @@ namespace DalviTra
         //* SlideIndexChange,
         //* SlideBackground,
         //* SlideAnimation
-        public static void AddAction(ActionType type, object t, object n = null, object o = null, string combinetag = null)
+        public static void AddAction(ActionType type, object target, object newValue = null, object oldValue = null, string combinetag = null)
         {
-            AddAction(type, SlideListVM.Instance.CurrentIndex, t, n, o, combinetag);
+            AddAction(type, SlideListVM.Instance.CurrentIndex, target, newValue, oldValue, combinetag);
         }
 
-        public static void AddAction(ActionType type, int slideIndex, object t, object n = null, object o = null, string combinetag = null)
+        public static void AddAction(ActionType type, int slideIndex, object target, object newValue = null, object oldValue = null, string combinetag = null)
         {
             if (ActionList.Count > 0 && ActionIndex < ActionList.Count - 1)
             {
@@ -76,11 +76,11 @@ namespace DalviTra
             if (ActionList.Count > 0 && !string.IsNullOrEmpty(combinetag) && type == ActionList[ActionList.Count - 1].type
                 && combinetag == ActionList[ActionList.Count - 1].combinetag)
             {
-                ActionList[ActionList.Count - 1].newValue = n;
+                ActionList[ActionList.Count - 1].newValue = newValue;
             }
             else
             {
-                ActionList.Add(new ActionItem() { type = type, target = t, oldValue = o, newValue = n, slideIndex = slideIndex, combinetag = combinetag });
+                ActionList.Add(new ActionItem() { type = type, target = target, oldValue = oldValue, newValue = newValue, slideIndex = slideIndex, combinetag = combinetag });
                 ActionIndex++;
                 TopToolBarVM.Instance.ResetBackAndForwardButton();
             }
@@ -104,20 +104,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeCommonAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeCommonAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeCommonAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<ShapeStyle> oldValue = new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeCommonAttribute, new List<Shape> { shape }, new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeCommonAttribute, new List<Shape> { shape }, new List<ShapeStyle> { fastJSON.JSON.DeepCopy(shape.shapeStyle) }, oldValue, combineTag);
         }
 
 
@@ -139,20 +139,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeTextAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeTextAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeTextAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<TextRange> oldValue = new List<TextRange> { fastJSON.JSON.DeepCopy(shape.TextRange) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeTextAttribute, new List<Shape> { shape }, new List<TextRange> { shape.TextRange }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeTextAttribute, new List<Shape> { shape }, new List<TextRange> { shape.TextRange }, oldValue, combineTag);
         }
 
 
@@ -174,20 +174,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeExtensionAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeExtensionAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeExtensionAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<ExtensionStyle> oldValue = new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeExtensionAttribute, new List<Shape> { shape }, new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeExtensionAttribute, new List<Shape> { shape }, new List<ExtensionStyle> { fastJSON.JSON.DeepCopy(shape.extensionStyle) }, oldValue, combineTag);
         }
 
 
@@ -209,20 +209,20 @@ namespace DalviTra
             {
                 target.Add(PrepareEditorVM.Instance.SelectShapeVMs[i].Shape);
             }
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + GetTag();
-            AddAction(ActionType.ShapeTotalAttribute, target, newValue, oldValue, temp);
+                combineTag = tagStart + GetTag();
+            AddAction(ActionType.ShapeTotalAttribute, target, newValue, oldValue, combineTag);
         }
 
         public static void AddShapeTotalAttributeActionWithShape(Shape shape, Action action, string tagStart = null)
         {
             List<Shape> oldValue = new List<Shape> { fastJSON.JSON.DeepCopy(shape) };
             action();
-            string temp = null;
+            string combineTag = null;
             if (!string.IsNullOrEmpty(tagStart))
-                temp = tagStart + shape.id;
-            AddAction(ActionType.ShapeTotalAttribute, new List<Shape> { shape }, new List<Shape> { fastJSON.JSON.DeepCopy(shape) }, oldValue, temp);
+                combineTag = tagStart + shape.id;
+            AddAction(ActionType.ShapeTotalAttribute, new List<Shape> { shape }, new List<Shape> { fastJSON.JSON.DeepCopy(shape) }, oldValue, combineTag);
         }
 
         public static void AddSlideTimelineAction(Action action)
@@ -302,9 +302,9 @@ namespace DalviTra
                             }
                         case ActionType.ShapeIndexChange:
                             {
-                                List<Shape> e = item.target as List<Shape>;
+                                List<Shape> shapes = item.target as List<Shape>;
                                 List<int> oldValue = item.oldValue as List<int>;
-                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], e, oldValue, false);
+                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], shapes, oldValue, false);
                                 SlideListVM.Instance.CurrentIndex = item.slideIndex;
                                 break;
                             }
@@ -376,12 +376,12 @@ namespace DalviTra
                             }
                         case ActionType.SlideAdd:
                             {
-                                SlideItemVM si = item.target as SlideItemVM;
-                                int sitem = SlideListVM.Instance.SlideItemVMs.IndexOf(si);
-                                int sc = SlideListVM.Instance.CurrentIndex;
-                                si.Remove();
-                                if (sc >= sitem && sitem != -1)
-                                    SlideListVM.Instance.CurrentIndex = sc - 1;
+                                SlideItemVM slideItemVM = item.target as SlideItemVM;
+                                int removedIndex = SlideListVM.Instance.SlideItemVMs.IndexOf(slideItemVM);
+                                int currentIndex = SlideListVM.Instance.CurrentIndex;
+                                slideItemVM.Remove();
+                                if (currentIndex >= removedIndex && removedIndex != -1)
+                                    SlideListVM.Instance.CurrentIndex = currentIndex - 1;
                                 break;
                             }
                         case ActionType.SlideDelete:
@@ -392,22 +392,22 @@ namespace DalviTra
                             SlideListVM.Instance.DragChange((int)item.newValue, (int)item.oldValue, false);
                             break;
                         case ActionType.SlideBackground:
-                            Slide s2 = item.target as Slide;
-                            string[] info2 = item.oldValue as string[];
-                            s2.BackgroundColor = info2[0];
-                            s2.BackgroundImage = info2[1];
+                            Slide backgroundSlide = item.target as Slide;
+                            string[] background = item.oldValue as string[];
+                            backgroundSlide.BackgroundColor = background[0];
+                            backgroundSlide.BackgroundImage = background[1];
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlideAnimation:
-                            Slide s1 = item.target as Slide;
-                            s1.timeLine = item.oldValue as ObservableCollection<ZAnimation>;
+                            Slide timelineSlide = item.target as Slide;
+                            timelineSlide.timeLine = item.oldValue as ObservableCollection<ZAnimation>;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlidePageAnimation:
-                            Slide s2_ = item.target as Slide;
-                            s2_.slideAnimation = item.oldValue as ZAnimation;
+                            Slide pageAnimationSlide = item.target as Slide;
+                            pageAnimationSlide.slideAnimation = item.oldValue as ZAnimation;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
@@ -474,9 +474,9 @@ namespace DalviTra
                             }
                         case ActionType.ShapeIndexChange:
                             {
-                                List<Shape> e = item.target as List<Shape>;
+                                List<Shape> shapes = item.target as List<Shape>;
                                 List<int> newValue = item.newValue as List<int>;
-                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], e, newValue, false);
+                                ShapeSortIndexManager.ExchangeShapesIndex(PrepareVM.Instance.Presentation.slides[item.slideIndex], shapes, newValue, false);
                                 SlideListVM.Instance.CurrentIndex = item.slideIndex;
                                 break;
                             }
@@ -552,34 +552,34 @@ namespace DalviTra
                             break;
                         case ActionType.SlideDelete:
                             {
-                                SlideItemVM si = item.target as SlideItemVM;
-                                int sitem = SlideListVM.Instance.SlideItemVMs.IndexOf(si);
-                                int sc = SlideListVM.Instance.CurrentIndex;
-                                si.Remove();
-                                if (sc >= sitem && sitem != -1)
-                                    SlideListVM.Instance.CurrentIndex = sc - 1;
+                                SlideItemVM slideItemVM = item.target as SlideItemVM;
+                                int removedIndex = SlideListVM.Instance.SlideItemVMs.IndexOf(slideItemVM);
+                                int currentIndex = SlideListVM.Instance.CurrentIndex;
+                                slideItemVM.Remove();
+                                if (currentIndex >= removedIndex && removedIndex != -1)
+                                    SlideListVM.Instance.CurrentIndex = currentIndex - 1;
                                 break;
                             }
                         case ActionType.SlideIndexChange:
                             SlideListVM.Instance.DragChange((int)item.oldValue, (int)item.newValue, false);
                             break;
                         case ActionType.SlideBackground:
-                            Slide s2 = item.target as Slide;
-                            string[] info2 = item.newValue as string[];
-                            s2.BackgroundColor = info2[0];
-                            s2.BackgroundImage = info2[1];
+                            Slide backgroundSlide = item.target as Slide;
+                            string[] background = item.newValue as string[];
+                            backgroundSlide.BackgroundColor = background[0];
+                            backgroundSlide.BackgroundImage = background[1];
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlideAnimation:
-                            Slide s1 = item.target as Slide;
-                            s1.timeLine = item.newValue as ObservableCollection<ZAnimation>;
+                            Slide timelineSlide = item.target as Slide;
+                            timelineSlide.timeLine = item.newValue as ObservableCollection<ZAnimation>;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;
                         case ActionType.SlidePageAnimation:
-                            Slide s2_ = item.target as Slide;
-                            s2_.slideAnimation = item.newValue as ZAnimation;
+                            Slide pageAnimationSlide = item.target as Slide;
+                            pageAnimationSlide.slideAnimation = item.newValue as ZAnimation;
                             SlideListVM.Instance.CurrentIndex = item.slideIndex;
                             AttributeListVM.Instance.UpdateShow(true);
                             break;

@@ -50,7 +50,7 @@ namespace DalviTra
 
         private void EditorBack_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            MessengerHelper.Send(MessageType.SliderSizeChangeLimit, (object)new int[] { (int)this.EditorBack.ActualWidth, (int)this.EditorBack.ActualHeight });
+            MessengerHelper.Send(MessageType.SliderSizeChangeLimit, new int[] { (int)this.EditorBack.ActualWidth, (int)this.EditorBack.ActualHeight });
         }
 
         private void EditorBack_MouseWheel(object sender, MouseWheelEventArgs e)
@@ -58,24 +58,24 @@ namespace DalviTra
             var focusedElement = Keyboard.FocusedElement;
             if (focusedElement != null)
             {
-                TextBox text1;
-                if ((text1 = focusedElement as TextBox) != null)
+                TextBox textBox;
+                if ((textBox = focusedElement as TextBox) != null)
                 {
-                    if (text1.IsFocused)
+                    if (textBox.IsFocused)
                         return;
                 }
 
-                RichTextBox text2;
-                if ((text2 = focusedElement as RichTextBox) != null)
+                RichTextBox richTextBox;
+                if ((richTextBox = focusedElement as RichTextBox) != null)
                 {
-                    if (text2.IsFocused)
+                    if (richTextBox.IsFocused)
                         return;
                 }
             }
 
             if (Keyboard.IsKeyDown(Key.LeftCtrl))
             {
-                MessengerHelper.Send(MessageType.GoNextPrevious, (object)(e.Delta > 0));
+                MessengerHelper.Send(MessageType.GoNextPrevious, e.Delta > 0);
                 e.Handled = true;
             }
         }
@@ -105,7 +105,7 @@ namespace DalviTra
 
         #region 输入框检验
 
-        private void TextLText_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             if (CommonUtils.LimitSpecialCharacter(e.Text))
             {
