@@ -278,7 +278,7 @@ namespace DalviTra
 
             if (presentation.contentMd5 != presentation.GetNewContentMd5() || oldName != PresentationDbModel.name)
                 content = "是否保存对\"" + PresentationDbModel.name + "\"的更改";
-            else if (PresentationDbModel.is_synchro == 0 && !ifTempEdit)
+            else if (PresentationDbModel.is_synchro == (int)PresentationSynchroEnum.NoSync && !ifTempEdit)
                 content = "课件\"" + PresentationDbModel.name + "\"未同步到网络，是否立即同步？";
 
             if (!string.IsNullOrEmpty(content))
