@@ -5,10 +5,9 @@ using System.Collections.ObjectModel;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows;
-using AsposeExtract = Aspose.Slides.LoadFormat;
-using AsposeOptions = Aspose.Slides.LoadOptions;
+using AsposeLoadFormat = Aspose.Slides.LoadFormat;
+using AsposeLoadOptions = Aspose.Slides.LoadOptions;
 using AsposePresentation = Aspose.Slides.Presentation;
-using surface = System.Drawing;
 
 namespace DalviTra
 {
@@ -136,7 +135,7 @@ namespace DalviTra
                         MainWindowVM.Instance.ShowProgress(2);
                     }));
 
-                    AsposeOptions opt = new AsposeOptions(AsposeExtract.Auto);
+                    AsposeLoadOptions opt = new AsposeLoadOptions(AsposeLoadFormat.Auto);
                     ///不加载文档内容，只加载文档属性
                     opt.OnlyLoadDocumentProperties = true;
                     ///加载后释放源文件
@@ -238,7 +237,7 @@ namespace DalviTra
                         string resourceName = resourceIndex.ToString() + TimeHelper.GetTimeStamp(false) + ".png";
                         string exportPath = Path.Combine(unzipPath, resourceName);
                         ///如果大于1200需要压缩
-                        using (surface.Image src = image.SystemImage)
+                        using (System.Drawing.Image src = image.SystemImage)
                         {
                             if (image.Width > 1200 || image.Height > 1200)
                             {
@@ -254,7 +253,7 @@ namespace DalviTra
                                     toWidth = 1200 * toWidth / toHeight;
                                     toHeight = 1200;
                                 }
-                                using (surface.Bitmap bitmap = ImageCompressHelper.CompressBitmapSize(src, toWidth, toHeight))
+                                using (System.Drawing.Bitmap bitmap = ImageCompressHelper.CompressBitmapSize(src, toWidth, toHeight))
                                 {
                                     ///png带透明通道，比jpg大4倍,jpg128压缩效果已经很清晰了，可惜微软不支持                               
                                     bitmap.Save(exportPath);
@@ -489,7 +488,7 @@ namespace DalviTra
                 height = 1600 * height / width;
                 width = 1600;
             }
-            using (surface.Bitmap bmp = addSlide.GetThumbnail(new surface.Size(width, height)))
+            using (System.Drawing.Bitmap bmp = addSlide.GetThumbnail(new System.Drawing.Size(width, height)))
             {
                 bmp.Save(thumbnail);
                 bmp.Dispose();
@@ -556,7 +555,7 @@ namespace DalviTra
                 }
 
                 ///Slide缩略图
-                using (surface.Bitmap bmp = slide.GetThumbnail())
+                using (System.Drawing.Bitmap bmp = slide.GetThumbnail())
                 {
                     res.thumbnailBase64 = ImageConvertHelper.BitmapToBase64(bmp);
                     bmp.Dispose();
@@ -848,7 +847,7 @@ namespace DalviTra
         {
             string thumb_media = TimeHelper.GetTimeStamp(false) + "_" + shapeIndex++ + "_" + sp.OfficeInteropShapeId + "_otherShape_thumb.png";
             string thumb_path = Path.Combine(unzipPath, thumb_media);
-            using (surface.Bitmap bmp = sp.GetThumbnail())
+            using (System.Drawing.Bitmap bmp = sp.GetThumbnail())
             {
                 bmp.Save(thumb_path, bmp.RawFormat);
                 bmp.Dispose();
