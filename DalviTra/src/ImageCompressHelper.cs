@@ -122,8 +122,8 @@ public class ImageCompressHelper
         }
     }
 
-    public static bool CompressImageFileTo(string fromPath, string toPath, int maxWidthOrHeight, int flag = 90)
+    public static bool CompressImageFileTo(string fromPath, string toPath, int maxWidthOrHeight, int quality = 90)
     {
-        return ImageFileCompressHelper.CompressImage(fromPath, toPath, maxWidthOrHeight, flag);
+        return ImageFileCompressHelper.CompressImage(fromPath, toPath, maxWidthOrHeight, quality);
     }
 }

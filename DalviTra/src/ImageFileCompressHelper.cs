@@ -13,15 +13,15 @@ public class ImageFileCompressHelper
 {
 
 
-    public static bool CompressImage(string sFile, string dFile, int maxWidthOrHeight, int flag)
+    public static bool CompressImage(string sFile, string dFile, int maxWidthOrHeight, int quality)
     {
         Image iSource = Image.FromFile(sFile);
         bool isPNG = iSource.RawFormat.Equals(ImageFormat.Png); //在转换成bitmap的时候会丢失该信息
-        return CompressImage(iSource, dFile, maxWidthOrHeight, flag, isPNG, sFile);
+        return CompressImage(iSource, dFile, maxWidthOrHeight, quality, isPNG, sFile);
     }
 
 
-    public static bool CompressImage(Image iSource, String dFile, int maxWidthOrHeight, int flag, bool ifPNG = false, string sFile = null)
+    public static bool CompressImage(Image iSource, String dFile, int maxWidthOrHeight, int quality, bool ifPNG = false, string sFile = null)
     {
         ImageFormat tFormat = iSource.RawFormat;
         Size size = new Size(iSource.Width, iSource.Height);
@@ -58,7 +58,7 @@ public class ImageFileCompressHelper
         g.Dispose();
         EncoderParameters iEncoderParameters = new EncoderParameters();
         // Quality value handed to the encoder, 90 from the callers shown.
-        EncoderParameter iEncoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, new long[] { flag });
+        EncoderParameter iEncoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, new long[] { quality });
         iEncoderParameters.Param[0] = iEncoderParameter;
         try
         {
