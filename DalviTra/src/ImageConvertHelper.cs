@@ -163,8 +163,7 @@ public class ImageConvertHelper
     {
         MemoryStream ss = new MemoryStream(bytes);
         //GDI+位图要求流一直打开，不关闭内存流（它随位图一起回收），位图保留原格式RawFormat
-        Bitmap bitmap = new Bitmap(ss);
-        return bitmap;
+        return new Bitmap(ss);
     }
 
     /// <summary>

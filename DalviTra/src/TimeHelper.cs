@@ -11,13 +11,13 @@ public class TimeHelper
 {
     static DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 
-    public static long GetTimeStamp(bool bflag = true)
+    public static long GetTimeStamp(bool inSeconds = true)
     {
         // UtcNow against the UTC epoch makes the count independent of the local zone.
         // Convert.ToInt64 rounds to the nearest unit instead of truncating.
         TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
         long ret;
-        if (bflag)
+        if (inSeconds)
             ret = Convert.ToInt64(ts.TotalSeconds);
         else
             ret = Convert.ToInt64(ts.TotalMilliseconds);
@@ -45,8 +45,7 @@ public class TimeHelper
         long lTime = timpStamp * 10000000;
         TimeSpan toNow = new TimeSpan(lTime);
         DateTime targetDt = dtStart.Add(toNow);
-        string s = targetDt.ToString("yyyy-MM-dd");
-        return s;
+        return targetDt.ToString("yyyy-MM-dd");
     }
 
     //根据时间戳返回友好的时间字符串
@@ -131,8 +130,7 @@ public class TimeHelper
         DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
         // DateTime subtraction ignores Kind, so time must be a local time for the result to count
         // seconds from the Unix epoch.
-        double t = (time - startTime).TotalSeconds;
-        return t;
+        return (time - startTime).TotalSeconds;
     }
 
 
