@@ -251,36 +251,36 @@ public class ZipUtil
 
         foreach (var item in directories)
         {
-            var directories1 = item.GetDirectories();
-            if (directories1.Length > 0)
+            var subDirectories = item.GetDirectories();
+            if (subDirectories.Length > 0)
             {
-                foreach (var item2 in directories1)
+                foreach (var subDirectory in subDirectories)
                 {
                     string temp = string.Empty;
                     if (string.IsNullOrEmpty(parentPath))
                     {
                         // A grandchild folder is recursed with its parent's name, so its own files
                         // and subfolders get prefixes under that name.
-                        CheckFolderFile(item2.FullName, item.Name);
+                        CheckFolderFile(subDirectory.FullName, item.Name);
                         temp = item.Name + "/";
                     }
                     else
                     {
-                        CheckFolderFile(item2.FullName, parentPath + item.Name);
+                        CheckFolderFile(subDirectory.FullName, parentPath + item.Name);
                         temp = parentPath + item.Name + "/";
                     }
 
-                    pathList.Add(new CheckFile() { Path = item2.FullName, ParentPath = temp });
+                    pathList.Add(new CheckFile() { Path = subDirectory.FullName, ParentPath = temp });
                 }
             }
             // This is the path relative to the root with the leading separator removed. With
             // slashes it becomes the prefix for this folder's files, e.g. R\A\C gives A/C/.
             string tempStr = item.FullName.Replace(rootpath, "").Substring(1);
             pathList.Add(new CheckFile() { Path = item.FullName, ParentPath = parentPath });
-            var filetemp = item.GetFiles();
-            foreach (var filetemp2 in filetemp)
+            var files = item.GetFiles();
+            foreach (var file in files)
             {
-                pathList.Add(new CheckFile() { Path = filetemp2.FullName, ParentPath = tempStr.Replace("\\", "/") + "/" });
+                pathList.Add(new CheckFile() { Path = file.FullName, ParentPath = tempStr.Replace("\\", "/") + "/" });
             }
         }
         var fileInfos = di.GetFiles();
