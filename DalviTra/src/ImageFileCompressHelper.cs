@@ -57,7 +57,7 @@ public class ImageFileCompressHelper
             0, 0, iSource.Width, iSource.Height, GraphicsUnit.Pixel);
         g.Dispose();
         EncoderParameters iEncoderParameters = new EncoderParameters();
-        // Quality value handed to the encoder, 90 from the callers shown.
+        // Quality value handed to the encoder (ImageCompressHelper passes 90).
         EncoderParameter iEncoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, new long[] { quality });
         iEncoderParameters.Param[0] = iEncoderParameter;
         try
